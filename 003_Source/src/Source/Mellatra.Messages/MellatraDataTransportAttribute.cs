@@ -1,0 +1,9 @@
+using System;
+
+namespace Mellatra.Messages
+{
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false, Inherited = false)]
+    public sealed class MellatraDataTransportAttribute : Attribute
+    {
+    }
+}

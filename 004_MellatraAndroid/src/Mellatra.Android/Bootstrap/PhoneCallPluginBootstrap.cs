@@ -1,0 +1,8 @@
+using Cirrious.CrossCore.Plugins;
+
+namespace Mellatra.Android.Bootstrap
+{
+    public class PhoneCallPluginBootstrap : MvxPluginBootstrapAction<Cirrious.MvvmCross.Plugins.PhoneCall.PluginLoader>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System.Globalization;
+
+namespace Mellatra.SharedLib
+{
+    public interface ILocaleService
+    {
+        CultureInfo Current { get; }
+    }
+}

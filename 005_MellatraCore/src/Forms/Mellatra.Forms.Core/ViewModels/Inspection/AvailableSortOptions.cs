@@ -1,0 +1,9 @@
+namespace Mellatra.Core.ViewModels.Inspection
+{
+    public enum AvailableSortOptions
+    {
+        ExpectedCompletionDate = 1,
+        CompletedOn = 2,
+        Building = 3
+    }
+}

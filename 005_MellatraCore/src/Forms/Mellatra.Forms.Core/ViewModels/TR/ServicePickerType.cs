@@ -1,0 +1,8 @@
+namespace Mellatra.Core.ViewModels.Tr
+{
+    public enum ServicePickerType
+    {
+        RequestType = 1,
+        All
+    }
+}

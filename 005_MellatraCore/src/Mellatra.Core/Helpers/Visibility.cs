@@ -1,0 +1,43 @@
+using Mellatra.Employees.Api.PermissionsModels;
+
+namespace Mellatra.Core
+{
+    public static class VisibilityExtension
+    {
+        public static bool ShowOverviewTile()
+        {
+            return AppGlobal.User.CanViewPortfolioData && (AppGlobal.User.ShowTR || (AppGlobal.User.ShowEmergencySection && AppGlobal.User.NotificationPermission >= NotificationPermissionsEnum.View) || (AppGlobal.User.ShowPI && AppGlobal.User.IsAvailablePI && AppGlobal.User.CanViewInspections >= InspectionsPermissionEnum.View));
+        }
+
+        public static bool ShowCreateTile()
+        {
+            return AppGlobal.User.ShowTR || AppGlobal.User.ShowPM || (AppGlobal.User.ShowPI && AppGlobal.User.IsAvailablePI && AppGlobal.User.CanViewInspections >= InspectionsPermissionEnum.View) || (AppGlobal.User.ShowEmergencySection && AppGlobal.User.NotificationPermission >= NotificationPermissionsEnum.Create);
+        }
+
+        public static bool ShowSearchTile()
+        {
+            return AppGlobal.User.CanViewPortfolioData;
+        }
+
+        public static bool IsInspectionsVisible()
+        {
+            return AppGlobal.User.ShowPI && AppGlobal.User.IsAvailablePI && AppGlobal.User.CanViewInspections >= InspectionsPermissionEnum.View;
+        }
+
+        public static bool IsCreateEmergencyVisible()
+        {
+            return AppGlobal.User.ShowEmergencySection && AppGlobal.User.NotificationPermission >= NotificationPermissionsEnum.Create;
+        }
+
+        public static bool IsOverviewEmergencyVisible()
+        {
+            return AppGlobal.User.ShowEmergencySection && AppGlobal.User.NotificationPermission >= NotificationPermissionsEnum.View;
+        }
+
+        public static bool IsAssetTagVisible() 
+        {
+            var userInfo = AppGlobal.User;
+            return userInfo.ShowPM && userInfo.CompanyUsesAssetCode && userInfo.CanScanAssetCode;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Mellatra.Employees.Api.Models
+{
+	public enum CommunicationDeviceType
+	{
+		None = 0
+		, Email = 1
+		, SMS = 2
+		, Voice = 3
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Mellatra.Employees.Api.Client.v2Models.GeoDispatch
+{
+    public class EmployeeAvailability
+    {
+        public DayOfWeek DayOfWeek { get; set; }
+        public TimeSpan TimeFrom { get; set; }
+        public TimeSpan TimeTo { get; set; }
+    }
+}

@@ -1,0 +1,19 @@
+namespace Mellatra.Employees.Api.Client.v2Models.Inspections.Args
+{
+	public class InspectionSectionResultEntryArgs
+	{
+
+		public virtual int TemplateSectionId { get; set; }
+
+		public virtual int AreaId { get; set; }
+
+		public virtual int InspectionId { get; set; }
+
+		public virtual int ScaleId { get; set; }
+
+		public virtual bool RequiresCorrection { get; set; }
+
+		public virtual string Notes { get; set; }
+
+	}
+}

@@ -1,0 +1,9 @@
+namespace Mellatra.Employees.Api.Models
+{
+	public enum CommunicationStatus
+	{
+		Pending = 0
+		, Complete = 1
+		, Failed = 2
+	}
+}

@@ -1,0 +1,19 @@
+using System;
+
+namespace Mellatra.Employees.Api.Models
+{
+	public enum DeviceType : Int32
+	{
+		// Device type	
+		None = 0
+		, Email = 1
+		, ShortEmail = 2
+		, Printer = 4
+		, Mobile = 12
+		, Other = 15
+
+		// Message type
+		, RIMData = 16
+		, RIMAttachment = 17
+	}
+}

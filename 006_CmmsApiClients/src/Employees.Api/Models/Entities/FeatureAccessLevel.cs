@@ -1,0 +1,10 @@
+namespace Mellatra.Employees.Api.Models
+{
+	public enum FeatureAccessLevel
+	{
+		Hidden = 0
+		, ReadOnly = 1
+		, Edit = 2
+		, AddDelete = 3
+	}
+}

@@ -1,0 +1,8 @@
+namespace Mellatra.Employees.Api.Models
+{
+	public enum LoginType
+	{
+		UserNamePassword = 0
+		, AccessToken = 1
+	}
+}

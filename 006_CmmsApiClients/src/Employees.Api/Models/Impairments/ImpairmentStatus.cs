@@ -1,0 +1,9 @@
+namespace Mellatra.Employees.Api.Models
+{
+	public enum ImpairmentStatus
+	{
+		NotStarted 
+		, Started 
+		, Completed
+	}
+}

@@ -1,0 +1,14 @@
+namespace Mellatra.Employees.Api.Models
+{
+	public enum LoginResultCode
+	{
+		Failed = 0
+		, Success = 1
+		, PasswordExpired = 2
+		, MobileAccessDenied = 3
+		, InactiveAccount = 4
+		, UpgradeRequired = 5
+		, ExternalProviderRequired = 6
+		, ExternalProviderNotRequired = 7
+	}
+}

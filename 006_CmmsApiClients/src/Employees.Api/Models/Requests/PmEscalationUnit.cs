@@ -1,0 +1,8 @@
+namespace Mellatra.Employees.Api.Models
+{
+	public enum PmEscalationUnit
+	{
+		Hour = 1
+		, Day = 2
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Mellatra.Employees.Api.Models
+{
+	public interface ISyncModel
+	{
+		int ID { get; }
+
+		DateTime DateUpdated { get; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace Mellatra.Employees.Api.Models
+{
+    public sealed class HashArgs
+    {
+        public string Hash { get; set; }
+    }
+}

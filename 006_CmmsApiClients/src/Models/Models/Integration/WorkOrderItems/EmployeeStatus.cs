@@ -1,0 +1,9 @@
+namespace Mellatra.Employees.Api.Client.v2Models.GeoDispatch
+{
+    public enum EmployeeStatus
+    {
+		Unavailable
+		, Available
+		, Break
+    }
+}

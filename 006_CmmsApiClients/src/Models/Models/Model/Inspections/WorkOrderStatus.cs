@@ -1,0 +1,17 @@
+namespace Mellatra.Employees.Api.Models
+{
+    public enum WorkOrderStatus
+    {
+		None = 0
+		, Open = 6
+		, Delayed = 10
+		, Cancelled = 12
+		, Completed = 14
+		, Closed = 16
+		, Verified = 18
+		, Billed = 20
+		, PendingReversalVerification = 21
+		, Reversed = 22
+		, ReversedBilled = 24
+    }
+}

@@ -1,0 +1,9 @@
+namespace Mellatra.Employees.Api.Models
+{
+    public enum WorkOrderType
+    {
+		Real = 1
+		, Virtual = 2
+		, OnDemand = 3
+    }
+}
