@@ -5,5 +5,6 @@ namespace Mellatra.Employees.Api.Models
 		None = 0
 		, All = 1
 		, Only = 2
+		, AllPages = All
 	}
 }

@@ -9,7 +9,8 @@ namespace Mellatra.Employees.Api.Client.v2Models.Inspections.Queries
 		public enum ShowOnlyEnum
 		{
 			Pending = 100,
-			InProgress = 200
+			InProgress = 200,
+			Fixed = 300
 		}
 		public int? PropertyId { get; set; }
 
@@ -25,7 +26,7 @@ namespace Mellatra.Employees.Api.Client.v2Models.Inspections.Queries
 
 		public int? TemplateId { get; set; }
 
-		public Mellatra.Model.WorkOrderStatus? LastEvent { get; set; }
+		public WorkOrderStatus? LastEvent { get; set; }
 
 		public int? EmployeeAssignedId { get; set; }
 

@@ -5,5 +5,7 @@ namespace Mellatra.Employees.Api.Models
 		Pending = 0
 		, Complete = 1
 		, Failed = 2
+		, CommError = 3
+		, Completed = Complete
 	}
 }

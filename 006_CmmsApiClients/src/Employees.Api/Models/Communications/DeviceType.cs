@@ -15,5 +15,15 @@ namespace Mellatra.Employees.Api.Models
 		// Message type
 		, RIMData = 16
 		, RIMAttachment = 17
+
+		// Names used by the mobile screens
+		, NA = None
+		, SmartPhoneOrGateway = Email
+		, RimEmail = ShortEmail
+		, MobileIndirect = Mobile
+		, RimData = RIMData
+		, RimAttachments = RIMAttachment
+		, BitanCityDudesPhone = 18
+		, HudsonseaasgDudesPhone = 19
 	}
 }

@@ -15,5 +15,11 @@ namespace Mellatra.Employees.Api.Models
 
 		, ThirdPartyVendor = 12
 		, CoiAdmin = 8
+
+		, All = 13
+		, Sales = 14
+		, Leasing = 15
+		, ResidentServices = 16
+		, ResidentSupport = 17
 	}
 }

@@ -6,5 +6,9 @@ namespace Mellatra.Employees.Api.Models
 		, ReadOnly = 1
 		, Edit = 2
 		, AddDelete = 3
+		, Read = ReadOnly
+		, Normal = 4
+		, AllowOnlyTasks = 5
+		, AllowToAccess = 6
 	}
 }

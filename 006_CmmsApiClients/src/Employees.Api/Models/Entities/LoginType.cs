@@ -4,5 +4,8 @@ namespace Mellatra.Employees.Api.Models
 	{
 		UserNamePassword = 0
 		, AccessToken = 1
+		, Password = UserNamePassword
+		, UserName = UserNamePassword
+		, Sso = AccessToken
 	}
 }

@@ -6,5 +6,6 @@ namespace Mellatra.Employees.Api.Models
 		, MissingParameters = 1
 		, Error = 2
 		, Unknown = -1
+		, Normal = Success
 	}
 }

@@ -5,5 +5,7 @@ namespace Mellatra.Employees.Api.Models
 		NotStarted 
 		, Started 
 		, Completed
+		, Default = NotStarted
+		, None = NotStarted
 	}
 }

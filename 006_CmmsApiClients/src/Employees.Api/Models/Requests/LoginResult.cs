@@ -10,5 +10,10 @@ namespace Mellatra.Employees.Api.Models
 		, UpgradeRequired = 5
 		, ExternalProviderRequired = 6
 		, ExternalProviderNotRequired = 7
+		, FAILED = Failed
+		, PASSWORD_EXPIRED = PasswordExpired
+		, MOBILE_ACCESS_DENIED = MobileAccessDenied
+		, INACTIVE_ACCOUNT = InactiveAccount
+		, UPGRADE_REQUIRED = UpgradeRequired
 	}
 }

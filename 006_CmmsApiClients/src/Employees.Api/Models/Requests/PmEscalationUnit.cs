@@ -4,5 +4,6 @@ namespace Mellatra.Employees.Api.Models
 	{
 		Hour = 1
 		, Day = 2
+		, Days = Day
 	}
 }

@@ -12,5 +12,10 @@ namespace Mellatra.Employees.Api.Models
 		, NonBillableCharge = 7
 		, MissingRevenueCode = 8
 		, MissingCostCode = 9
+		, DifferentDollarValue = DifferentCharge
+		, NoCharges = BillableNoCharge
+		, NonBillableForRequestType = BillableNonBillableRT
+		, DifferentMarkupPct = 10
+		, DifferentTaxability = 11
     }
 }

@@ -8,7 +8,10 @@ namespace Mellatra.Model.Inspections
         Assigned = 200,
         InProgress = 300,
         Cancelled = 400,
-        Completed = 500
+        Completed = 500,
+        Scheduled = 250,
+        Incomplete = 350,
+        ReadyForQA = 600
     }
 
     [Obsolete("Shouldn't be used", true)]
@@ -26,7 +29,12 @@ namespace Mellatra.Model.Inspections
         InProgress = 250,
         TimeTaken = 300,
         Cancelled = 400,
-        Completed = 500
+        Completed = 500,
+        Cancel = Cancelled,
+        Complete = Completed,
+        CompleteInspection = Completed,
+        Comment = 600,
+        SentToSupervisor = 700
     }
 
     public enum ScheduleFrequencyType
@@ -36,6 +44,7 @@ namespace Mellatra.Model.Inspections
         Biweekly = 10,
         Monthly = 15,
         SemiAnnually = 20,
-        Annually = 25
+        Annually = 25,
+        OnDemand = 30
     }
 }

@@ -6,5 +6,6 @@ namespace Mellatra.Employees.Api.Models
 		, Email = 1
 		, SMS = 2
 		, Voice = 3
+		, Phone = Voice
 	}
 }

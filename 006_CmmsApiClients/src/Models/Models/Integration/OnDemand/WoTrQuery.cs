@@ -32,6 +32,8 @@ namespace Mellatra.Employees.Api.Client.Models
 
 		public bool IncludeClosed { get; set; }
 
+		public string UtcOffset { get; set; }
+
 		public override string ToQueryString()
 		{
 			var nvc = new StringBuilder(base.ToQueryString());
@@ -74,6 +76,9 @@ namespace Mellatra.Employees.Api.Client.Models
 
 			if (this.IncludeClosed)
 				nvc.AppendFormat("&includeclosed=true");
+
+			if (!string.IsNullOrWhiteSpace(this.UtcOffset))
+				nvc.AppendFormat("&utcoffset={0}", this.UtcOffset);
 
 			return nvc.ToString();
 		}

@@ -5,5 +5,6 @@ namespace Mellatra.Employees.Api.Client.v2Models.GeoDispatch
 		Unavailable
 		, Available
 		, Break
+		, Off = Unavailable
     }
 }

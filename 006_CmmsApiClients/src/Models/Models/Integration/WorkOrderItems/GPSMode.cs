@@ -4,5 +4,7 @@ namespace Mellatra.Employees.Api.Client.v2Models.GeoDispatch
 	{
 		WIFIGPS = 1
 		, GPS = 2
+		, HighAccuracy = WIFIGPS
+		, BatterySaving = 3
 	}
 }

@@ -153,5 +153,38 @@ namespace Mellatra.Employees.Api.Models
 		, ImpairExtended = 158
 		//     Tech has added notes to a work order.
 		, Notes = 160
+
+		// Names used by the mobile screens for the events above
+		, Acceptance = Accepted
+		, Assert = Accepted
+		, Assign = Assigned
+		, Assignment = Assigned
+		, Cancel = Cancelled
+		, Close = Closed
+		, WorkOrderClosed = Closed
+		, Completion = Completed
+		, Delay = Delayed
+		, Reject = Rejected
+		, Start = Started
+		, WorkCommence = Started
+		, Travel = Travelling
+		, StartTravel = Travelling
+		, AddNotes = Notes
+		, ChargeTime = TimeTaken
+
+		// Mobile events
+		, Pending = 162
+		, Progress = 164
+		, Other = 166
+		, PartOrdered = 168
+		, PartReceived = 170
+		, Pause = 172
+		, Complete1 = 174
+		, Complete2 = 176
+		, Unassigned = 178
+		, UnassignedEmp1 = 180
+		, UnassignedEmp2 = 182
+		, DollarAmount = 184
+		, PartsTime = 186
 	}
 }

@@ -13,5 +13,13 @@ namespace Mellatra.Employees.Api.Models
 		, PendingReversalVerification = 21
 		, Reversed = 22
 		, ReversedBilled = 24
+
+		// Mobile statuses, numbered to keep the life-cycle order (open ones below Completed)
+		, Assigned = 7
+		, AssignedToPool = 8
+		, InProgress = 9
+		, Pending = 11
+		, BillingApproval = 15
+		, Invoiced = 19
     }
 }

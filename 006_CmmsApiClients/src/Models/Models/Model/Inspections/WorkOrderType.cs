@@ -5,5 +5,9 @@ namespace Mellatra.Employees.Api.Models
 		Real = 1
 		, Virtual = 2
 		, OnDemand = 3
+		, Corrective = Real
+		, WorkOrderAssigned = Real
+		, WorkOrderVirtual = Virtual
+		, WorkOrderRequest = OnDemand
     }
 }

@@ -4,7 +4,7 @@ namespace Mellatra.Employees.Api.Client.v2Models.GeoDispatch
 {
     public class EmployeeAvailability
     {
-        public DayOfWeek DayOfWeek { get; set; }
+        public System.DayOfWeek DayOfWeek { get; set; }
         public TimeSpan TimeFrom { get; set; }
         public TimeSpan TimeTo { get; set; }
     }

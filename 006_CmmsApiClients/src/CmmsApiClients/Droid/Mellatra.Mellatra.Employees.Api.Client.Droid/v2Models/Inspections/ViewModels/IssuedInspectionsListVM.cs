@@ -50,7 +50,7 @@ namespace Mellatra.Employees.Api.Client.v2Models.Inspections.ViewModels
 
         public virtual string TemplateName { get; set; }
 
-        public virtual Model.InspectionStatus LastEvent { get; set; }
+        public virtual global::Mellatra.Model.Inspections.InspectionStatus LastEvent { get; set; }
 
 
         public virtual int PropertyId { get; set; }

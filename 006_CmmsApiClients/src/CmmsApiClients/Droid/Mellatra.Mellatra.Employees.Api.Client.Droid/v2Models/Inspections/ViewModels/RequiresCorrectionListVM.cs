@@ -1,4 +1,5 @@
 using Mellatra.Model;
+using WorkOrderStatus = Mellatra.Employees.Api.Models.WorkOrderStatus;
 
 using System;
 

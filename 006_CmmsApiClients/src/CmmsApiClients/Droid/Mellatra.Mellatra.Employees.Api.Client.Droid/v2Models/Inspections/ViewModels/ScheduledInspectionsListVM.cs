@@ -23,7 +23,7 @@ namespace Mellatra.Employees.Api.Client.v2Models.Inspections.ViewModels
         /// </summary>
         public virtual DateTimeOffset ExpectedCompletionDate { get; set; }
 
-        public virtual Model.ScheduleFrequencyType Frequency { get; set; }
+        public virtual global::Mellatra.Model.Inspections.ScheduleFrequencyType Frequency { get; set; }
 
         public virtual int Backlog { get; set; }
 

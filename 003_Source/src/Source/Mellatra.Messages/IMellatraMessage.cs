@@ -1,0 +1,6 @@
+namespace Mellatra.Messages
+{
+    public interface IMellatraMessage
+    {
+    }
+}

@@ -1,0 +1,13 @@
+namespace Mellatra.Model
+{
+    public enum TimeUnit
+    {
+        Second,
+        Minute,
+        Hour,
+        Day,
+        Week,
+        Month,
+        Year
+    }
+}

@@ -1,0 +1,9 @@
+namespace Mellatra.Paging
+{
+    public class LinqPageableList<T> : PageableListBase<T>
+    {
+        public LinqPageableList()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Mellatra.Paging
+{
+    public class StaticPageableList<T> : PageableListBase<T>
+    {
+        public StaticPageableList()
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Mellatra.Employees.Api.Client.v2Models.Inspections.SyncModels
+{
+    public interface ISyncModel
+    {
+        int ID { get; }
+
+        DateTimeOffset DateUpdated { get; }
+    }
+}

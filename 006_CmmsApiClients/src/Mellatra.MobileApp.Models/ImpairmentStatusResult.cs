@@ -1,0 +1,7 @@
+namespace Mellatra.Employees.Api.Models
+{
+    public class ImpairmentStatusResult : SaveResult
+    {
+        public ImpairmentStatusArgs Status { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Mellatra.Employees.Api.Models
+{
+    public class SSOFeatureFlagResult
+    {
+    }
+}

@@ -1,0 +1,16 @@
+// Stand-in for Plugin.Messaging's IEmailMessage (not served here): an e-mail ready to send.
+using System.Collections.Generic;
+
+namespace Plugin.Messaging
+{
+	public interface IEmailMessage
+	{
+		IReadOnlyList<string> To { get; }
+		IReadOnlyList<string> Cc { get; }
+		IReadOnlyList<string> Bcc { get; }
+		string Subject { get; }
+		string Message { get; }
+		bool IsHtml { get; }
+		IReadOnlyList<EmailAttachment> Attachments { get; }
+	}
+}
