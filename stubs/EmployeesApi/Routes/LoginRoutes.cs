@@ -1,0 +1,134 @@
+// Stands in for the remote Employees API server: login, settings refresh, sign-out, SSO and the token endpoint.
+using System;
+using Mellatra.Employees.Api.Models;
+using Mellatra.Stubs.EmployeesApi.Data;
+using Mellatra.Stubs.EmployeesApi.Infrastructure;
+using Microsoft.AspNetCore.Http;
+
+namespace Mellatra.Stubs.EmployeesApi.Routes
+{
+	public static class LoginRoutes
+	{
+		/// <summary>Scope and redirect the SSO data names (the app's deep link).</summary>
+		private const string SCOPE = "openid profile employeeapi offline_access";
+		private const string REDIRECT = "example-scheme://access_token";
+
+		public static void Map(Router r, Store store)
+		{
+			// #1 password login (also the 3-minute keep-alive). App-level failures are codes, not HTTP errors.
+			r.Post(ApiRoot.V1, "mobile/login", c =>
+			{
+				var args = c.Read<MobileLoginWithUserNameArgs>() ?? new MobileLoginWithUserNameArgs();
+				AuthService.SplitUser(args.UserName, out string domain, out string user);
+				if (string.IsNullOrEmpty(domain))
+					domain = args.Domain;
+
+				EmployeeRecord e = store.Auth.FindAccount(domain, user);
+				if (e == null || !AuthService.PasswordMatches(e, args.Password))
+					return new MobileLoginResult { Code = LoginResultCode.Failed, Pools = new int[0] };
+				if (!e.Account.IsActive)
+					return new MobileLoginResult { Code = LoginResultCode.InactiveAccount, Pools = new int[0] };
+
+				Remember(e, args);
+				return store.LoginResult(e);
+			}, anonymous: true);
+
+			// #2 SSO login / keep-alive: the login arguments come as the query string, the user from the Bearer token.
+			r.Get(ApiRoot.V1, "mobile/getUserSettings", c =>
+			{
+				AuthOutcome outcome = store.Auth.Authenticate(c.Http.Request, out EmployeeRecord user);
+				if (outcome == AuthOutcome.Inactive)
+					return new MobileLoginResult { Code = LoginResultCode.InactiveAccount, Pools = new int[0] };
+				if (outcome == AuthOutcome.None || outcome == AuthOutcome.BadCredentials)
+					return Results.StatusCode(StatusCodes.Status403Forbidden);
+				if (outcome != AuthOutcome.Ok)
+				{
+					c.Http.Response.Headers["WWW-Authenticate"] = "Bearer error=\"invalid_token\"";
+					return Results.StatusCode(StatusCodes.Status401Unauthorized);
+				}
+
+				Remember(user, new MobileLoginArgs
+				{
+					UserAgent = c.Query.Get("UserAgent"),
+					Version = c.Query.Get("Version"),
+					FcmDeviceId = c.Query.Get("FcmDeviceId")
+				});
+				return store.LoginResult(user);
+			}, anonymous: true);
+
+			// #3 sign-out: the push token is forgotten and a Bearer token ends.
+			r.Get(ApiRoot.V1, "mobile/signout", c =>
+			{
+				c.User.Account.FcmDeviceId = null;
+				string header = c.Http.Request.Headers["Authorization"].ToString();
+				if (header.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase))
+					store.Auth.Revoke(header.Substring(7).Trim());
+				store.Record("signout", c.UserID, c.UserID, null);
+				return true;
+			});
+
+			// #4 feature flags shown on the login screen.
+			r.Get(ApiRoot.V2, "anonymous/features", c => new SSOFeatureFlagResult(), anonymous: true);
+
+			// #5 SSO by e-mail. With no identity provider here, the code the provider would return is issued at once.
+			r.Get(ApiRoot.V2, "users/samltoken", c =>
+			{
+				EmployeeRecord e = store.Auth.FindByEmail(c.Query.Get("email"));
+				var data = new SingleSignOnData
+				{
+					CodeVerifier = Guid.NewGuid().ToString("N"),
+					redirect_uri = REDIRECT,
+					scope = SCOPE,
+					client_id = "mellatra-mobile"
+				};
+				if (e != null && e.Account.IsActive)
+					data.Code = store.Auth.IssueCode(e.ID);
+				return data;
+			}, anonymous: true);
+
+			// #7 e-mail verification probe.
+			r.Get(ApiRoot.V2, "employees/email/requires-verification", c => false);
+
+			// #6 OAuth token endpoint (form-encoded): authorization_code and refresh_token grants.
+			r.Post(ApiRoot.Auth, "connect/token", c =>
+			{
+				var form = new QueryArgs(c.Body);
+				string grant = form.Get("grant_type");
+				int employeeID;
+				bool ok;
+				if (grant == "authorization_code")
+					ok = store.Auth.RedeemCode(form.Get("code"), out employeeID);
+				else if (grant == "refresh_token")
+					ok = store.Auth.RedeemRefreshToken(form.Get("refresh_token"), out employeeID);
+				else
+					return Results.Json(new { error = "unsupported_grant_type" }, statusCode: StatusCodes.Status400BadRequest);
+
+				EmployeeRecord e = ok ? store.EmployeeOf(employeeID) : null;
+				if (e == null || !e.Account.IsActive)
+					return Results.Json(new { error = "invalid_grant" }, statusCode: StatusCodes.Status400BadRequest);
+
+				store.Auth.IssueTokens(e.ID, out string access, out string refresh);
+				return new
+				{
+					access_token = access,
+					refresh_token = refresh,
+					expires_in = (int)AuthService.AccessTokenLifetime.TotalSeconds,
+					token_type = "Bearer",
+					scope = SCOPE,
+					AccessToken = access,
+					RefreshToken = refresh
+				};
+			}, anonymous: true);
+		}
+
+		private static void Remember(EmployeeRecord e, MobileLoginArgs args)
+		{
+			if (!string.IsNullOrEmpty(args.FcmDeviceId))
+				e.Account.FcmDeviceId = args.FcmDeviceId;
+			else if (!string.IsNullOrEmpty(args.PushNotificationToken))
+				e.Account.FcmDeviceId = args.PushNotificationToken;
+			e.Account.UserAgent = args.UserAgent ?? e.Account.UserAgent;
+			e.Account.Version = args.Version ?? e.Account.Version;
+		}
+	}
+}
