@@ -1,5 +1,3 @@
-using Mellatra.Core.ViewModels.WorkOrder;
-using Mellatra.Core.ViewModels.Inspections;
 using Mellatra.Employees.Api;
 using Mellatra.Employees.Api.Models;
 

@@ -82,14 +82,30 @@ namespace SerilogMetrics
 	}
 }
 
-namespace SerilogTimings.Extensions
+namespace Serilog
 {
 	public static class LoggerTimedOperationExtensions
 	{
 		public static IDisposable BeginTimedOperation(this ILogger logger, string identifier, string description = null,
 			LogEventLevel level = LogEventLevel.Information)
 		{
-			return new Operation(logger, "{TimedOperationId} {TimedOperationDescription}", new object[] { identifier, description }, level);
+			var operation = new Operation(logger, "{TimedOperationId} {TimedOperationDescription}", new object[] { identifier, description }, level);
+			return new TimedOperation(operation);
+		}
+
+		private sealed class TimedOperation : IDisposable
+		{
+			private readonly Operation _operation;
+
+			public TimedOperation(Operation operation)
+			{
+				_operation = operation;
+			}
+
+			public void Dispose()
+			{
+				_operation.Complete();
+			}
 		}
 	}
 }

@@ -74,5 +74,27 @@ namespace SerilogTimings.Extensions
 		{
 			return new Operation(logger, messageTemplate, args);
 		}
+
+		public static LevelledOperation OperationAt(this ILogger logger, LogEventLevel completion, LogEventLevel? abandonment = null)
+		{
+			return new LevelledOperation(logger, completion);
+		}
+	}
+
+	public class LevelledOperation
+	{
+		private readonly ILogger _log;
+		private readonly LogEventLevel _completion;
+
+		public LevelledOperation(ILogger log, LogEventLevel completion)
+		{
+			_log = log;
+			_completion = completion;
+		}
+
+		public Operation Begin(string messageTemplate, params object[] args)
+		{
+			return new Operation(_log, messageTemplate, args, _completion);
+		}
 	}
 }

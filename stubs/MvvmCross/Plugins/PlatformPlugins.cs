@@ -37,6 +37,11 @@ namespace Cirrious.MvvmCross.Plugins.Color
 
 namespace Cirrious.MvvmCross.Plugins.PictureChooser
 {
+	public interface IMvxPictureChooserTask
+	{
+		void TakePicture(int maxPixelDimension, int percentQuality, System.Action<System.IO.Stream> pictureAvailable, System.Action assumeCancelled);
+	}
+
 	public class PluginLoader : MvxPlatformPluginLoaderBase
 	{
 		public static readonly PluginLoader Instance = new PluginLoader();

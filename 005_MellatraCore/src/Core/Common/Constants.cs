@@ -11,7 +11,20 @@ namespace Mellatra.Core
 		PM,
 		Communication,
 		Emergency,
-		PI
+		PI,
+		Contact,
+		VellevikFieldServices,
+
+		// Other names the screens use for the same modules
+		TenantRequests = TR,
+		Maintenance = TR,
+		MaintenanceRequest = TR,
+		ServiceRequest = TR,
+		ServicesAndPM = TR,
+		PreventiveMaintenance = PM,
+		WorkOrder = PM,
+		WO = PM,
+		PropertyInspection = PI
 	}
 
 	public enum WoListType // Must match OfficeDB & EmployeeDB listcodes
@@ -24,7 +37,22 @@ namespace Mellatra.Core
 		TrEscalated = 6,
 		TrCompleted = 7,
 		SearchTr = 8,
-        MyPropertyInspections = 9
+        MyPropertyInspections = 9,
+
+		// Other names the screens use for the same lists
+		MyTr = MyTrWork,
+		MyTickets = MyTrWork,
+		Assigned = MyTrWork,
+		MyPm = MyPmWork,
+		MyPms = MyPmWork,
+		PM = MyPmWork,
+		RouteList = MyPmWork,
+		Open = TrOutstanding,
+		Scheduled = TrScheduled,
+		Completed = TrCompleted,
+		Search = SearchTr,
+		SearchResults = SearchTr,
+		PropertyInspections = MyPropertyInspections
 	}
 
     public enum LogLevel
@@ -34,19 +62,24 @@ namespace Mellatra.Core
         Warn = 3,
         Error = 4,
         Fatal = 5,
+        Information = Info,
+        Warning = Warn,
     }
 
     public enum DataSyncDirection
     {
         Incoming = 1,
         Outgoing = 2,
+        Down = Incoming,
+        Pull = Incoming,
     }
 
 	public enum SignOutReason
 	{
 		UserSignOut = 1,
 		UpgradeRequired = 2,
-		ServerInactivated = 3
+		ServerInactivated = 3,
+		UserChoice = UserSignOut
 	}
 
 	public interface ISystemServiceProvider

@@ -20,6 +20,13 @@ namespace Mellatra.Core.Models
         TimeTaken = 13,
         Complete = 14,
         Close = 15,
-        AttachFiles = 16
+        AttachFiles = 16,
+
+        // Other names the screens use for the same selections
+        Attachment = Attachments,
+        Message = Messages,
+        WoService = Services,
+        CloseAction = Close,
+        NewAttachment = AttachFiles
     }
 }

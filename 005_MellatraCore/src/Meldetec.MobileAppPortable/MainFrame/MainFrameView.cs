@@ -2,7 +2,6 @@ using Mellatra.Core.Infrastructure;
 using Mellatra.Employees.Api;
 using Cirrious.MvvmCross.ViewModels;
 using Serilog;
-using Mellatra.Core.ViewModels.Inspections;
 using Mellatra.Core.ViewModels.Communication;
 
 namespace Mellatra.Core.ViewModels

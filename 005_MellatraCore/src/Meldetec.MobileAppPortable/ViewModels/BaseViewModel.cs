@@ -10,7 +10,6 @@ using Cirrious.MvvmCross.Plugins.Messenger;
 using Cirrious.MvvmCross.Platform.Converters;
 using Cirrious.MvvmCross.ViewModels;
 using Serilog;
-using Mellatra.Core.ViewModels.Inspections;
 
 namespace Mellatra.Core.ViewModels
 {
@@ -22,6 +21,15 @@ namespace Mellatra.Core.ViewModels
         protected IUserDialogs userInteraction;
         protected IProgressDialog progressDialog;
         protected ISystemServices systemServices;
+
+        // Other names the view models use for the same services and messenger
+        protected ISystemServices oq { get { return systemServices; } set { systemServices = value; } }
+        protected ISystemServices systemUtil { get { return systemServices; } set { systemServices = value; } }
+        protected ISystemServices _systemServices { get { return systemServices; } set { systemServices = value; } }
+        protected ISystemServices AppServices { get { return systemServices; } set { systemServices = value; } }
+        protected ISystemServices SystemServices { get { return systemServices; } set { systemServices = value; } }
+        protected IMvxMessenger oo { get { return messenger; } set { messenger = value; } }
+        protected IMvxMessenger Messenger { get { return messenger; } set { messenger = value; } }
 
         protected ILogger _log;
         protected ILogger Log { get 

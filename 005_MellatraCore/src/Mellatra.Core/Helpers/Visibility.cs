@@ -1,4 +1,4 @@
-using Mellatra.Employees.Api.PermissionsModels;
+using Mellatra.Employees.Api.Models;
 
 namespace Mellatra.Core
 {
@@ -6,12 +6,12 @@ namespace Mellatra.Core
     {
         public static bool ShowOverviewTile()
         {
-            return AppGlobal.User.CanViewPortfolioData && (AppGlobal.User.ShowTR || (AppGlobal.User.ShowEmergencySection && AppGlobal.User.NotificationPermission >= NotificationPermissionsEnum.View) || (AppGlobal.User.ShowPI && AppGlobal.User.IsAvailablePI && AppGlobal.User.CanViewInspections >= InspectionsPermissionEnum.View));
+            return AppGlobal.User.CanViewPortfolioData && (AppGlobal.User.ShowTR || (AppGlobal.User.ShowEmergencySection && AppGlobal.User.NotificationPermission >= FeatureAccessLevel.ReadOnly) || (AppGlobal.User.ShowPI && AppGlobal.User.IsAvailablePI && AppGlobal.User.CanViewInspections >= FeatureAccessLevel.ReadOnly));
         }
 
         public static bool ShowCreateTile()
         {
-            return AppGlobal.User.ShowTR || AppGlobal.User.ShowPM || (AppGlobal.User.ShowPI && AppGlobal.User.IsAvailablePI && AppGlobal.User.CanViewInspections >= InspectionsPermissionEnum.View) || (AppGlobal.User.ShowEmergencySection && AppGlobal.User.NotificationPermission >= NotificationPermissionsEnum.Create);
+            return AppGlobal.User.ShowTR || AppGlobal.User.ShowPM || (AppGlobal.User.ShowPI && AppGlobal.User.IsAvailablePI && AppGlobal.User.CanViewInspections >= FeatureAccessLevel.ReadOnly) || (AppGlobal.User.ShowEmergencySection && AppGlobal.User.NotificationPermission >= FeatureAccessLevel.Edit);
         }
 
         public static bool ShowSearchTile()
@@ -21,17 +21,17 @@ namespace Mellatra.Core
 
         public static bool IsInspectionsVisible()
         {
-            return AppGlobal.User.ShowPI && AppGlobal.User.IsAvailablePI && AppGlobal.User.CanViewInspections >= InspectionsPermissionEnum.View;
+            return AppGlobal.User.ShowPI && AppGlobal.User.IsAvailablePI && AppGlobal.User.CanViewInspections >= FeatureAccessLevel.ReadOnly;
         }
 
         public static bool IsCreateEmergencyVisible()
         {
-            return AppGlobal.User.ShowEmergencySection && AppGlobal.User.NotificationPermission >= NotificationPermissionsEnum.Create;
+            return AppGlobal.User.ShowEmergencySection && AppGlobal.User.NotificationPermission >= FeatureAccessLevel.Edit;
         }
 
         public static bool IsOverviewEmergencyVisible()
         {
-            return AppGlobal.User.ShowEmergencySection && AppGlobal.User.NotificationPermission >= NotificationPermissionsEnum.View;
+            return AppGlobal.User.ShowEmergencySection && AppGlobal.User.NotificationPermission >= FeatureAccessLevel.ReadOnly;
         }
 
         public static bool IsAssetTagVisible() 

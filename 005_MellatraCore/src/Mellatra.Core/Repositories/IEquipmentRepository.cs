@@ -15,7 +15,7 @@ namespace Mellatra.Core.Repositories
 		/// <param name="equipmentId">Equipment ID</param>
 		/// <param name="assetCode">Asset Code to assign to Equipment</param>
 		/// <returns>SaveResult</returns>
-		Task<SaveResult> AssignAssetCodeToEquipment(int equipmentId, string assetCode);
+		Task<Employees.Api.Models.SaveResult> AssignAssetCodeToEquipment(int equipmentId, string assetCode);
 
 		/// <summary>
 		/// Gets work orders for equipments.

@@ -4,6 +4,8 @@ using System.Threading.Tasks;
 
 namespace Mellatra.Core.Repositories
 {
+	using Message = Mellatra.Employees.Api.Models.Message;
+
 	/// <summary>
 	/// Interface for MessageRepository.
 	/// This repository can be used to send messages between Technicians and Dispatcher's regarding a work order.

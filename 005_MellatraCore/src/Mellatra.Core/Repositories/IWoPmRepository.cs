@@ -106,7 +106,7 @@ namespace Mellatra.Core.Repositories
 		/// </summary>
 		/// <param name="scheduleId">schedule item id</param>
 		/// <param name="dateSchedule">date of the wo schedule item</param>
-		Task<SaveResult> GenerateRealWorkOrder(int scheduleId, DateTime dateSchedule);
+		Task<Employees.Api.Models.SaveResult> GenerateRealWorkOrder(int scheduleId, DateTime dateSchedule);
 
 		/// <summary>
 		/// Assign a technician to/dispatch a workorder pm (available for super admin level)

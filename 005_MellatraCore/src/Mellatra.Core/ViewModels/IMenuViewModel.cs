@@ -61,6 +61,12 @@ namespace Mellatra.Core.ViewModels
 		/// <summary>
 		/// Asset Scan captures the Identifiers scanned and the option to continue
 		/// </summary>
-		AssetScan
+		AssetScan,
+
+		// Other names the screens use for the same items
+		AppInfo = Info,
+		Logout = LogOut,
+		Tag = AssetScan,
+		MyWorldInspectionView = Overview
 	}
 }

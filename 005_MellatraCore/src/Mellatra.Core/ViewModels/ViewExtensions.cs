@@ -87,12 +87,12 @@ namespace Mellatra.Core.ViewModels
         {
             var baseAllow = wo.Status == WorkOrderStatus.Assigned || wo.Status == WorkOrderStatus.AssignedToPool || wo.Status == WorkOrderStatus.Completed;
 
-            var servicesAllow = wo.PropertyShowServicesOnMobile && AppGlobal.User.ShowServices >= 1;
+            var servicesAllow = wo.PropertyShowServicesOnMobile && (int)AppGlobal.User.ShowServices >= 1;
 
             var canClose = ((!AppGlobal.User.IsRequestTypeRequired || (AppGlobal.User.IsRequestTypeRequired && wo.RequestTypeID > 0))
                                 && !AppGlobal.User.UsesBillingApproval) 
                                 && servicesAllow && !wo.IsPendingInvoice
-                                && AppGlobal.User.CanCloseWorkOrder >= 1;
+                                && (int)AppGlobal.User.CanCloseWorkOrder >= 1;
 
             var actions = new WoActions()
             {
@@ -100,7 +100,7 @@ namespace Mellatra.Core.ViewModels
                 CanClose = wo.Status == WorkOrderStatus.Completed && canClose,
                 CanCloseOnComplete = wo.ServiceCount > 0 && canClose,
                 CanShowServices = servicesAllow,
-                CanShowServiceDollarValues = AppGlobal.User.ShowServiceDollarValues >= 1
+                CanShowServiceDollarValues = (int)AppGlobal.User.ShowServiceDollarValues >= 1
             };
 
             if(wo.EmployeeAssignedID > 0)

@@ -78,7 +78,7 @@ namespace Mellatra.Core.Repositories.Impl
         {
         }
 
-        public virtual void ProcessPull(Action<DataSyncEventArgs> callback)
+        public virtual void ProcessPull(Action<DataSyncEventArgs> callback = null)
         {
         }
        
@@ -86,8 +86,8 @@ namespace Mellatra.Core.Repositories.Impl
                                Func<string, DataSyncResult<T>> syncFunc, 
                                Action<DataSyncEventArgs> callback, 
                                Action<T, IDbConnection> insert, 
-                               Action<T, IDbConnection> update, 
-                               Action<int, IDbConnection> delete)
+                               Action<T, IDbConnection> update = null, 
+                               Action<int, IDbConnection> delete = null)
         {
             using (var op = Log.OperationAt(Serilog.Events.LogEventLevel.Information, Serilog.Events.LogEventLevel.Information).Begin("ProcessPullResult"))
             {
@@ -151,7 +151,7 @@ namespace Mellatra.Core.Repositories.Impl
                 },                
                 // Isolation level
                 // Specifies what is visible and lockable while the UnitOfWork is active.
-                IsolationLevel.Snapshot);
+                IsolationLevel.ReadCommitted);
         }
 
         protected async Task ProcessPullServerResultAsync<T>(string hashKey,
@@ -188,7 +188,7 @@ namespace Mellatra.Core.Repositories.Impl
                 },                
                 // Isolation level
                 // Specifies what is visible and lockable while the UnitOfWork is active.
-                IsolationLevel.Snapshot);
+                IsolationLevel.ReadCommitted);
         }
 
         public void ResetSyncFlag()

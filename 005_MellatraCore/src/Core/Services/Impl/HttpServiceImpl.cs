@@ -433,7 +433,7 @@ namespace Mellatra.Core.Services.Impl
             Log.Information("CheckResponse Status code is: " + response.StatusCode);
             switch (response.StatusCode)
             {
-               case HttpStatusCode.VersionNotSupported:
+               case HttpStatusCode.HttpVersionNotSupported:
                 {
                    if (AppGlobal.User != null)
                        AppGlobal.SignOut(SignOutReason.UpgradeRequired);

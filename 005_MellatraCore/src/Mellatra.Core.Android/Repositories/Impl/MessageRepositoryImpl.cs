@@ -14,6 +14,8 @@ using Query = Mellatra.Core.Sql.SqlSelectBuilder;
 
 namespace Mellatra.Core.Repositories.Impl
 {
+    using Message = Mellatra.Employees.Api.Models.Message;
+
     public class MessageRepositoryImpl : AbstractOfflineRepository, IMessageRepository
     {
         private readonly ICoreRepository coreRepository;

@@ -61,8 +61,7 @@ VALUES (
                     DataHelper.Execute(
                         SqlUpdateBuilder.Create("PmScheduledItems")
                             .Set("State", item.State)
-                            .WhereEq("PmScheduledItemID", item.ID),
-                        autoCommit: true);
+                            .WhereEq("PmScheduledItemID", item.ID));
                 }
             });
         }
@@ -110,7 +109,7 @@ VALUES (
                 RemoteFactory.Create<PmScheduledItemService>().Sync,
                 callback,
                 Insert,
-                deleteAction: Delete);
+                delete: Delete);
         }
     }
 }

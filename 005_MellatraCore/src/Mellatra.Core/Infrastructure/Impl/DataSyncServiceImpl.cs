@@ -30,7 +30,7 @@ namespace Mellatra.Core.Infrastructure.Impl
         {
             get
             {
-                if (_log == null) _log = Serilog.Log.ForContext("ClazzName", nameof(DataSyncService));
+                if (_log == null) _log = Serilog.Log.ForContext("ClazzName", nameof(DataSyncServiceImpl));
                 return _log;
             }
         }

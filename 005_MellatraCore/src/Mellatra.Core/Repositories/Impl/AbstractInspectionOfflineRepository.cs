@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Serilog;
-using Mellatra.Employees.Api.Client.Adapters;
 using Mellatra.Employees.Api.Client.Shared;
 using Mellatra.Employees.Api.Models;
 using Cirrious.CrossCore;

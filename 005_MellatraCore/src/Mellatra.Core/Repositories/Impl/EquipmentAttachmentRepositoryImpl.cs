@@ -7,6 +7,7 @@ using Mellatra.Employees.Api;
 using Mellatra.Employees.Api.Client.Shared;
 using Mellatra.Employees.Api.Client.Shared.Models;
 using Mellatra.Employees.Api.Models;
+using Api = Mellatra.Employees.Api;
 
 namespace Mellatra.Core.Repositories.Impl
 {

@@ -1,11 +1,12 @@
 using System.Collections.Generic;
 using Mellatra.Employees.Api.Models;
-using Mellatra.Employees.Api.Client.Adapters;
 using Mellatra.Employees.Api.Client.Shared;
 using System.Threading.Tasks;
 
 namespace Mellatra.Core.Repositories.Impl
 {
+	using SaveResult = Mellatra.Employees.Api.Models.SaveResult;
+
 	public class EquipmentRepositoryImpl : IEquipmentRepository
 	{
 		public EquipmentRepositoryImpl ()

@@ -9,6 +9,7 @@ using Mellatra.Employees.Api.Client;
 using Mellatra.Employees.Api.Client.Shared;
 using Mellatra.Employees.Api.Client.Shared.Models;
 using Mellatra.Employees.Api.Models;
+using Api = Mellatra.Employees.Api;
 using Serilog;
 using SerilogTimings;
 using SerilogTimings.Extensions;

@@ -146,11 +146,11 @@ WHERE InspectionId = @InspectionID";
             this.coreRepository = coreRepository;
         }
 
-        public Task<QueryResult<Inspection>> GetMyIssuedList(IssuedInspectionsListQuery view, CancellationToken token = default(CancellationToken))
+        public Task<Employees.Api.Models.QueryResult<Inspection>> GetMyIssuedList(IssuedInspectionsListQuery view, CancellationToken token = default(CancellationToken))
         {
-            return Task<QueryResult<Inspection>>.Factory.StartNew(() =>
+            return Task<Employees.Api.Models.QueryResult<Inspection>>.Factory.StartNew(() =>
             {
-                var r = new QueryResult<Inspection>();
+                var r = new Employees.Api.Models.QueryResult<Inspection>();
 
                 Task.WaitAll(
                     GetIssuedListCount(view.PropertyId ?? 0).ContinueWith(x => { r.Total = x.Result; }, token),
@@ -214,12 +214,12 @@ WHERE InspectionId = @InspectionID";
             return await DataHelper.GetListAsync<Inspection>(sql);
         }
 
-        public async Task<QueryResult<RequiresCorrectionListVM>> GetRequiresCorrectionTasks(RequiresCorrectionListQuery args)
+        public async Task<Employees.Api.Models.QueryResult<RequiresCorrectionListVM>> GetRequiresCorrectionTasks(RequiresCorrectionListQuery args)
         {
             string uri = string.Format("inspections/requirescorrection/{0}&ShowNonCompletedTasks=true", ConvertRequiresCorrectionQuery(args));
 
             var response = await httpService.Get<Mellatra.Paging.LinqPageableList<RequiresCorrectionListVM>>(uri);
-            var r = new QueryResult<RequiresCorrectionListVM>();
+            var r = new Employees.Api.Models.QueryResult<RequiresCorrectionListVM>();
             r.Total = response.TotalItemCount;
             r.Results = response.Items.ToArray();
 
@@ -491,7 +491,7 @@ WHERE InspectionId = @InspectionID";
 
         public override bool CanSync(UserInfo user, bool initialSync)
         {
-            return user.ShowPI && user.IsAvailablePI && user.CanViewInspections >= ViewInspections.ViewAssignedQuickFacts;
+            return user.ShowPI && user.IsAvailablePI && user.CanViewInspections >= FeatureAccessLevel.ReadOnly;
         }
 
         public async Task<DataSyncResult<InspectionSM>> ForceSync()

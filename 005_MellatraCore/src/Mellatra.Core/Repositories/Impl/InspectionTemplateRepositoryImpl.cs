@@ -10,7 +10,6 @@ using Mellatra.Core.ViewModels;
 using Mellatra.Core.Views.Inspections;
 using Mellatra.Employees.Api.Client.v2Models.Inspections.SyncModels;
 using Mellatra.Employees.Api.Client.v2Models.Inspections.ViewModels;
-using Mellatra.Employees.Api.Client.v2Models.Inspections.ViewModels.Request;
 using Mellatra.Employees.Api.Models;
 using Mono.Data.Sqlite;
 
@@ -373,7 +372,7 @@ WHERE TemplateID = @TemplateID";
 
         public override bool CanSync(UserInfo user, bool initialSync)
         {
-            return user.ShowPI && user.IsAvailablePI && user.CanViewInspections >= PermissionType.ENABLED;
+            return user.ShowPI && user.IsAvailablePI && user.CanViewInspections >= FeatureAccessLevel.ReadOnly;
         }
 
         DataSyncResult<TemplateSM> Sync(string hash)

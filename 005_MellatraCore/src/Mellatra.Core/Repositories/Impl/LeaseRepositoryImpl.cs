@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Mellatra.Core.Services;
-using Mellatra.Employees.Api.Client.v2Models.Requests.LeaseRequests;
 using Mellatra.Employees.Api.Models;
 using Mellatra.Core.Sql;
 

@@ -808,7 +808,7 @@ VALUES (
             return user.ShowPM;
         }
 
-        public override void ProcessPull(Action<DataSyncEventArgs> callback)
+        public override void ProcessPull(Action<DataSyncEventArgs> callback = null)
         {
             ProcessPullResult(
                 "HashPmWorkOrders",

@@ -4,8 +4,8 @@ namespace Mellatra.Core.ViewModels.Tr
 
     public class ServicePickerView
     {
-        public Service[] RequestTypeServices { get; set; }
+        public Employees.Api.Models.Service[] RequestTypeServices { get; set; }
 
-        public Service[] AllOtherServices { get; set; }
+        public Employees.Api.Models.Service[] AllOtherServices { get; set; }
     }
 }

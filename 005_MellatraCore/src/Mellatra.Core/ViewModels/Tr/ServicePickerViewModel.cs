@@ -21,7 +21,7 @@ namespace Mellatra.Core.ViewModels.Tr
         public WorkOrderTr wo;
         private ServicePickerType pickerType;
         private string requestTypeText;
-        private IEnumerable<Service> services;
+        private IEnumerable<Employees.Api.Models.Service> services;
         private bool noData = false;
         private string searchText = string.Empty;
 
@@ -112,7 +112,7 @@ namespace Mellatra.Core.ViewModels.Tr
             }
         }
 
-        public IEnumerable<Service> Services
+        public IEnumerable<Employees.Api.Models.Service> Services
         {
             get
             {
@@ -192,8 +192,8 @@ namespace Mellatra.Core.ViewModels.Tr
         {
             get
             {
-                return new MvxCommand<Service>(
-                (Service item) =>
+                return new MvxCommand<Employees.Api.Models.Service>(
+                (Employees.Api.Models.Service item) =>
                 {
                     oo.Publish<ServicePickerMessage>(
                         new ServicePickerMessage(this)

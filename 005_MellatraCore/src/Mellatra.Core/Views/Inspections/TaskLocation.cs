@@ -1,5 +1,3 @@
-using Mellatra.Employees.Api.PermissionsModels;
-
 namespace Mellatra.Core.Views.Inspections
 {
     public class TaskLocation

@@ -57,7 +57,7 @@ namespace Mellatra.Core.Repositories.Impl
 						PropertyId = propertyId,
 						BuildingId = buildingId,
 						AreaId = areaId,
-						Module = Module.Pm
+						Module = Employees.Api.Client.Models.Module.PM
 					});
 
 					return tenants.Select(x => new GenericListView() { ID = x.ID, Name = x.Name });

@@ -3,7 +3,7 @@ using Mellatra.Core.Sql;
 using Mellatra.Core.ViewModels;
 using Mellatra.Employees.Api.Client.v2Models;
 using DayOfWeek = System.DayOfWeek;
-using Models = Mellatra.Employees.Api.Models;
+using ApiModels = Mellatra.Employees.Api.Models;
 using Newtonsoft.Json;
 using System;
 using System.Collections;
@@ -87,7 +87,7 @@ namespace Mellatra.Core
         /// <summary>
         /// Converts Employees Api Model to Core or device, engine specific SaveResult
         /// </summary>
-        public static SaveResult ToCoreResult(this Models.SaveResult r, object entity = null)
+        public static SaveResult ToCoreResult(this ApiModels.SaveResult r, object entity = null)
         {
             var nr = new SaveResult(entity);
             r.Errors.Each(x => nr.AddInvalid(x.Key, x.Value ));
@@ -115,7 +115,7 @@ namespace Mellatra.Core
         /// </summary>
         private static bool IsWoTrIncoming(this DataSyncEventArgs args)
         {
-            return args.Direction == DataSyncDirection.Incoming && args.ObjectType == typeof(Models.WorkOrderTr);
+            return args.Direction == DataSyncDirection.Incoming && args.ObjectType == typeof(ApiModels.WorkOrderTr);
         }
 
         /// <summary>
@@ -123,7 +123,7 @@ namespace Mellatra.Core
         /// </summary>
         public static bool IsWoPmIncoming(this DataSyncEventArgs args)
         {
-            return args.Direction == DataSyncDirection.Incoming && args.ObjectType == typeof(Models.WorkOrderPm);
+            return args.Direction == DataSyncDirection.Incoming && args.ObjectType == typeof(ApiModels.WorkOrderPm);
         }
 
         /// <summary>
@@ -132,8 +132,8 @@ namespace Mellatra.Core
         public static bool IsWoIncoming(this DataSyncEventArgs args)
         {
             return args.Direction == DataSyncDirection.Incoming && (
-                args.ObjectType == typeof(Models.WorkOrderTr) || 
-                args.ObjectType == typeof(Models.WorkOrderPm) ||
+                args.ObjectType == typeof(ApiModels.WorkOrderTr) || 
+                args.ObjectType == typeof(ApiModels.WorkOrderPm) ||
                 args.ObjectType == typeof(Mellatra.Employees.Api.Client.v2Models.Inspections.SyncModels.InspectionSM));
         }
 
@@ -143,7 +143,7 @@ namespace Mellatra.Core
         /// <typeparam name="T"></typeparam>
         /// <param name="result"></param>
         /// <returns></returns>
-        public static DataSyncEventArgs ToIncomingEventArgs<T>(this Models.DataSyncResult<T> result)
+        public static DataSyncEventArgs ToIncomingEventArgs<T>(this ApiModels.DataSyncResult<T> result)
         {
             var ret = new DataSyncEventArgs
                 {

@@ -27,7 +27,7 @@ namespace Mellatra.Core
         /// <summary>
         /// Create a new instance. Constructor will set IsValid to true
         /// </summary>
-        public SaveResult(object entity)
+        public SaveResult(object entity = null)
         {
             this.IsValid = true;
             this.Entity = entity;

@@ -49,7 +49,7 @@ namespace Mellatra.Core.Sql
 
         private string GetValue(InsertValue value, bool generateRawSql)
         {
-            return generateRawSql ? Mellatra.Core.Sql.Extensions.ToRawSql(value.Value) : value.ParameterName;
+            return generateRawSql ? Mellatra.Core.Extensions.ToRawSql(value.Value) : value.ParameterName;
         }
 
         public override string ToString()

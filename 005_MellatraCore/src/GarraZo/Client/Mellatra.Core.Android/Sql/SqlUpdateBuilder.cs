@@ -52,7 +52,7 @@ namespace Mellatra.Core.Sql
 
         private string GetValue(UpdateValue value, bool generateRawSql)
         {
-            return generateRawSql ? Mellatra.Core.Sql.Extensions.ToRawSql(value.Value) : value.ParameterName;
+            return generateRawSql ? Mellatra.Core.Extensions.ToRawSql(value.Value) : value.ParameterName;
         }
 
         public override string ToString()

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Acr.UserDialogs;
-using Mellatra.Core.Common;
 using Mellatra.Core.Infrastructure;
 using Mellatra.Core.Message;
 using Mellatra.Core.Models;
@@ -102,7 +101,7 @@ namespace Mellatra.Core.ViewModels.Tr.Service
 		{
 			get
 			{
-				return AppGlobal.User.ShowServices >= ShowType.Read && AppGlobal.User.ShowServiceDollarValues >= ShowType.Read;
+				return AppGlobal.User.ShowServices >= FeatureAccessLevel.Read && AppGlobal.User.ShowServiceDollarValues >= FeatureAccessLevel.Read;
 			}
 		}
 
@@ -110,7 +109,7 @@ namespace Mellatra.Core.ViewModels.Tr.Service
 		{
 			get
 			{
-				return AppGlobal.User.UsesAdmin && AppGlobal.User.ShowServiceDollarValues >= ShowType.Read;
+				return AppGlobal.User.UsesAdmin && AppGlobal.User.ShowServiceDollarValues >= FeatureAccessLevel.Read;
 			}
 		}
 

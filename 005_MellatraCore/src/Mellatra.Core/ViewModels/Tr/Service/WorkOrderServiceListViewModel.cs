@@ -7,7 +7,6 @@ using Mellatra.Core.Models;
 using Mellatra.Core.Repositories;
 using Mellatra.Core.Views.Tr.Service;
 using Acr.UserDialogs;
-using Mellatra.Core.Service.Constants;
 using Mellatra.Core.ViewModels.Tr.Lease;
 using Mellatra.Employees.Api.Models;
 using Cirrious.CrossCore;

@@ -14,6 +14,8 @@ using System.Threading.Tasks;
 
 namespace Mellatra.Core.Repositories.Impl
 {
+    using SaveResult = Mellatra.Employees.Api.Client.v2Models.SaveResult;
+
     public class InspectionTaskAttachmentRepositoryImpl : AbstractInspectionOfflineRepository, IInspectionTaskAttachmentRepository
     {
         private readonly Services.IHttpService httpService;
@@ -121,7 +123,7 @@ DeleteSyncRequired
 
         public override bool CanSync(UserInfo user, bool initialSync)
         {
-            return user.ShowPI && user.IsAvailablePI && user.CanViewInspections >= PICheckType.Editor;
+            return user.ShowPI && user.IsAvailablePI && user.CanViewInspections >= Mellatra.Employees.Api.Models.FeatureAccessLevel.Edit;
         }
 
         public override TimeSpan SyncFrequency

@@ -12,7 +12,7 @@ using Serilog.Sinks.RollingFileAlternate;
 
 namespace Mellatra.Core
 {
-    public static class AppGlobal
+    public static partial class AppGlobal
     {
         private static ISystemServices _services;
         internal const string SETTING_URL = "BaseUrl";

@@ -69,7 +69,7 @@ namespace Mellatra.Core
 
         static Constants() 
         {
-            var rootDir = Environment.GetFolderPath (Environment.SpecialFolder.Personal);
+            var rootDir = System.Environment.GetFolderPath (System.Environment.SpecialFolder.Personal);
             DatabaseDirectory = System.IO.Path.Combine (rootDir, "data");
             LogDirectory = System.IO.Path.Combine (rootDir, "logs");
             if ((int)Build.VERSION.SdkInt >= 23)

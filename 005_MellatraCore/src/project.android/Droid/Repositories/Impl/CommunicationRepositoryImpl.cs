@@ -1,14 +1,12 @@
 using System.Linq;
 using System.Threading.Tasks;
 using System.Collections.Generic;
-using Mellatra.Core.Proxy;
 using Mellatra.Core.Services;
 using Mellatra.Core.ViewModels;
 using Mellatra.Employees.Api.Models;
 using Mellatra.Employees.Api.Client.Models;
 using Mellatra.Employees.Api.Client;
 using Mellatra.Employees.Api;
-using Mellatra.Employees.Api.Client.Types;
 
 namespace Mellatra.Core.Repositories.Impl
 {

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using System.Collections.Generic;
 using Mellatra.Core.Services;
 using Mellatra.Core.ViewModels;
-using Mellatra.Core.Proxy;
 using Mellatra.Employees.Api.Models;
 using Mellatra.Employees.Api.Client;
 

@@ -2,12 +2,10 @@ using System.Linq;
 using System.Data;
 using System.Linq.Expressions;
 using System.Threading;
-using Mellatra.Core.Domain;
 using Mellatra.Core.Infrastructure;
 using Mellatra.Core.ViewModels;
 using Mellatra.Core.Services;
 using Mellatra.Core.Sql;
-using Mellatra.Core.Sql.Query;
 
 namespace Mellatra.Core.Repositories.Impl
 {

@@ -110,7 +110,7 @@ namespace Mellatra.Core.ViewModels.Communication
                     {
                         this.Recipient = x.Result;
                         this.Calls = Recipient.Calls.Select(y => new CommunicationCallViewModel(y, Recipient,
-                            onChangeCommand,
+                            systemServices,
                             this.emailTask, this.smsTask, this.phoneCallTask));
                     }
 

@@ -131,13 +131,13 @@ WHERE WorkOrderID = @WorkOrderID";
         public WoTrRepositoryImpl(IHttpService httpService)
             : base(AppGlobal.DatabaseProvider, AppGlobal.SettingsProvider)
         {
-            this.areaRepository = this.Data.Areas;
-            this.fileAttachmentRepository = this.Data.FileAttachments;
-            this.requestTypeRepository = this.Data.RequestTypes;
-            this.tenantRepository = this.Data.Tenants;
-            this.userRepository = this.Data.Users;
-            this.historyRepository = this.Data.WoHistories;
-            this.serviceRepository = this.Data.WoServies;
+            this.areaRepository = Data.Areas;
+            this.fileAttachmentRepository = Data.FileAttachments;
+            this.requestTypeRepository = Data.RequestTypes;
+            this.tenantRepository = Data.Tenants;
+            this.userRepository = Data.Users;
+            this.historyRepository = Data.WoHistories;
+            this.serviceRepository = Data.WoServies;
         }
 
         public WoTrRepositoryImpl(
@@ -170,7 +170,7 @@ WHERE WorkOrderID = @WorkOrderID";
             }
         }
         
-        public Task<QueryResult<WorkOrderTr>> GetTrWorkOrderList(WoListType listType, WoListSearchView view, CancellationToken token = default)
+        public Task<Employees.Api.Models.QueryResult<WorkOrderTr>> GetTrWorkOrderList(WoListType listType, WoListSearchView view, CancellationToken token = default)
         {
             switch (listType)
             {
@@ -331,11 +331,11 @@ WHERE WorkOrderID = @WorkOrderID";
         }
 
         #region Query Methods
-        public Task<QueryResult<WorkOrderTr>> GetMyWorkList(WoListSearchView view, CancellationToken token = default)
+        public Task<Employees.Api.Models.QueryResult<WorkOrderTr>> GetMyWorkList(WoListSearchView view, CancellationToken token = default)
         {
-            return Task<QueryResult<WorkOrderTr>>.Factory.StartNew(() =>
+            return Task<Employees.Api.Models.QueryResult<WorkOrderTr>>.Factory.StartNew(() =>
             {
-                var result = new QueryResult<WorkOrderTr>();
+                var result = new Employees.Api.Models.QueryResult<WorkOrderTr>();
                 Task.WaitAll(
                     this.GetMyWorkCount(view.PropertyID)
                         .ContinueWith(x => result.Total = x.Result, token),
@@ -346,32 +346,32 @@ WHERE WorkOrderID = @WorkOrderID";
             }, token);
         }
 
-        public Task<QueryResult<WorkOrderTr>> GetOutstandingList(WoListSearchView view, CancellationToken token = default)
+        public Task<Employees.Api.Models.QueryResult<WorkOrderTr>> GetOutstandingList(WoListSearchView view, CancellationToken token = default)
         {
             return RemoteFactory.Create<WorkOrderTrService>().GetOutstandingListAsync(ToQuery(view), token);
         }
 
-        public Task<QueryResult<WorkOrderTr>> GetScheduledList(WoListSearchView view, CancellationToken token = default)
+        public Task<Employees.Api.Models.QueryResult<WorkOrderTr>> GetScheduledList(WoListSearchView view, CancellationToken token = default)
         {
             return RemoteFactory.Create<WorkOrderTrService>().GetScheduledListAsync(ToQuery(view));
         }
 
-        public Task<QueryResult<WorkOrderTr>> GetToDispatchList(WoListSearchView view, CancellationToken token = default)
+        public Task<Employees.Api.Models.QueryResult<WorkOrderTr>> GetToDispatchList(WoListSearchView view, CancellationToken token = default)
         {
             return RemoteFactory.Create<WorkOrderTrService>().GetToDispatchListAsync(ToQuery(view), token);
         }
 
-        public Task<QueryResult<WorkOrderTr>> GetEscalationList(WoListSearchView view, CancellationToken token = default)
+        public Task<Employees.Api.Models.QueryResult<WorkOrderTr>> GetEscalationList(WoListSearchView view, CancellationToken token = default)
         {
             return RemoteFactory.Create<WorkOrderTrService>().GetEscalationListAsync(ToQuery(view), token);
         }
 
-        public Task<QueryResult<WorkOrderTr>> GetCompletedList(WoListSearchView view, CancellationToken token = default)
+        public Task<Employees.Api.Models.QueryResult<WorkOrderTr>> GetCompletedList(WoListSearchView view, CancellationToken token = default)
         {
             return RemoteFactory.Create<WorkOrderTrService>().GetCompletedListAsync(ToQuery(view), token);
         }
 
-        public Task<QueryResult<WorkOrderTr>> Search(WoListSearchView view, CancellationToken token = default)
+        public Task<Employees.Api.Models.QueryResult<WorkOrderTr>> Search(WoListSearchView view, CancellationToken token = default)
         {
             WorkOrderTrService client = RemoteFactory.Create<WorkOrderTrService>();
             var query = new WoTrQuery

@@ -1,4 +1,3 @@
-using Mellatra.Core.MenuProvider;
 using Mellatra.Employees.Api.Client.v2Models.Inspections.Queries;
 using Mellatra.Core.Repositories;
 using Mellatra.Core.Infrastructure;

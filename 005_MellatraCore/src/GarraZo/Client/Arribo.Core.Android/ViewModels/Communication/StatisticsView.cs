@@ -3,7 +3,6 @@ using System.Windows.Input;
 using Cirrious.MvvmCross.ViewModels;
 using Mellatra.Core.Infrastructure;
 using Mellatra.Core.Repositories;
-using Mellatra.Core.ViewModels.Communication.Home;
 using Mellatra.Employees.Api.Models;
 using AS.Google.Analytics.Droid;
 

@@ -1,4 +1,3 @@
-using Mellatra.Core.MenuProvider;
 using Mellatra.Core.Repositories;
 using Mellatra.Core.Infrastructure;
 using Mellatra.Employees.Api.Models;

@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Mellatra.Core.Extensions;
 using Mellatra.Core.Infrastructure;
 using Mellatra.Core.ViewModels;
 using Serilog;

@@ -10,7 +10,7 @@ using Mellatra.Employees.Api.Models;
 using Cirrious.CrossCore;
 using Newtonsoft.Json;
 using Serilog;
-using WoListType = Mellatra.Core.ViewModels.WoListType;
+using WoListType = Mellatra.Core.WoListType;
 
 namespace Mellatra.Core.Repositories.Impl
 {
@@ -100,7 +100,7 @@ SELECT COUNT(*) FROM Messages WHERE MessageID < 0;";
                     );
                 }
 
-                if (me.ShowPI && me.IsAvailablePI && p.HasInspections && me.CanViewInspections >= InspectionPermission.ResponsibleFor)
+                if (me.ShowPI && me.IsAvailablePI && p.HasInspections && me.CanViewInspections >= FeatureAccessLevel.Edit)
                 {
                     tasks.Add(
                         InspectionRepository.GetIssuedListCount(propertyID ?? 0, cancelToken)
@@ -157,7 +157,7 @@ SELECT COUNT(*) FROM Messages WHERE MessageID < 0;";
             return Task.Factory.StartNew(() =>
             {
                 var result = 0;
-                using (var conn = db.GetConnection(reuseExisting: true))
+                using (var conn = db.GetConnection(autoOpen: true))
                 using (var reader = DataHelper.ExecuteReader(conn, SYNC_SQL))
                 {
                     do

@@ -19,16 +19,12 @@ using Mellatra.Core.Models;
 using Mellatra.Core.Services;
 using Mellatra.Core.ViewModels;
 
-using Mellatra.Core.Sql.Extensions;
 using Mellatra.Employees.Api.Models;
 
 using Mellatra.Core.Sql;
 using Mellatra.Core.ViewModels.Inspection.MyWorks;
 using Mellatra.Employees.Api.Client.v2Models;
-using Mellatra.Employees.Api.Models.Constants;
-using Mellatra.Employees.Api.Client.Shared.See;
 
-using Mellatra.Employees.Api.Client.Shared.Extensions;
 using Mellatra.Employees.Api.Client.v2Models.Inspections.Args;
 using Mellatra.Employees.Api.Client.v2Models.Inspections.SyncModels;
 using Mellatra.Employees.Api.Client.v2Models.Inspections.ViewModels;
@@ -605,7 +601,7 @@ WHERE TaskID = @TaskID";
         {
             return user.ShowPI &&
                 user.IsAvailablePI &&
-                user.CanViewInspections >= UserViewState.Limited;
+                user.CanViewInspections >= FeatureAccessLevel.ReadOnly;
         }
 
         public override void ProcessPush(Action<DataSyncEventArgs> callback)

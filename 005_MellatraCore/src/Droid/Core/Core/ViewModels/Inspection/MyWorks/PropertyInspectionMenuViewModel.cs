@@ -1,4 +1,3 @@
-using Mellatra.Core.CustomControls;
 using Mellatra.Core.Message;
 using Mellatra.Core.Repositories;
 using Mellatra.Core.Views.Inspections;
