@@ -17,6 +17,7 @@ namespace Mellatra.Tests.Core
 	{
 		public EmployeesApiServer Server { get; }
 		public TestServiceProvider Platform { get; } = new TestServiceProvider();
+		public Mellatra.Employees.Api.Models.MobileLoginResult Login { get; }
 
 		public CoreFixture()
 		{
@@ -27,6 +28,10 @@ namespace Mellatra.Tests.Core
 			Cirrious.CrossCore.Mvx.RegisterSingleton<Mellatra.Core.Services.IFileService>(new LocalFileService());
 			new App();
 			AppGlobal.BaseUrl = Server.BaseUrl;
+			AppGlobal.DataSyncService.Pause();
+
+			Login = Data.Users.Login("demo\\tech", "tech123").GetAwaiter().GetResult();
+			Data.InitialDataSync(e => { }).GetAwaiter().GetResult();
 		}
 
 		public void Dispose()
@@ -40,7 +45,8 @@ namespace Mellatra.Tests.Core
 
 			public override IGeoDispatchService GeoDispatchService => null;
 			public override void Log(LogLevel level, string message, Exception ex = null) { }
-			public override bool IsNetworkOnline() => true;
+			public bool Online { get; set; } = true;
+			public override bool IsNetworkOnline() => Online;
 			public override void OnSignOut(SignOutReason reason) { }
 			protected override void SendNotification(string title, string description, object entity) => Notifications.Add(title);
 		}

@@ -22,23 +22,46 @@ namespace Mellatra.Tests.Core
 		[Fact]
 		public async Task SignInSyncsTheUsersWorkOrdersIntoTheDatabaseAndKeepsTheirHistory()
 		{
-			MobileLoginResult login = await Data.Users.Login("demo\\tech", "tech123");
-			Assert.Equal(LoginResultCode.Success, login.Code);
-			await Data.InitialDataSync(e => { });
+			Assert.Equal(LoginResultCode.Success, core.Login.Code);
 
 			var workOrders = Mvx.Resolve<IWoTrRepository>();
 			Assert.Same(Data.TrWorkOrders, workOrders);
 			WorkOrderTr wo = await workOrders.GetByID(5001);
-			Assert.Equal(login.EmployeeID, wo.EmployeeAssignedID);
+			Assert.Equal(core.Login.EmployeeID, wo.EmployeeAssignedID);
 
 			var result = await Mvx.Resolve<IWoHistoryRepository>().Save(new WoHistory
 			{
-				WorkOrderID = wo.ID, EmployeeID = login.EmployeeID, Event = WoHistoryEvent.Progress, Notes = "Checked the valve", Date = DateTime.Now
+				WorkOrderID = wo.ID, EmployeeID = core.Login.EmployeeID, Event = WoHistoryEvent.Progress, Notes = "Checked the valve", Date = DateTime.Now
 			});
 			Assert.True(result.IsValid);
 
 			var history = await Data.WoHistories.GetByWorkOrder(wo.ID);
 			Assert.Contains(history, h => h.Notes == "Checked the valve");
+		}
+
+		[Fact]
+		public async Task OfflineHistoryIsKeptLocallyAndPushedByTheNextSyncRun()
+		{
+			core.Platform.Online = false;
+			try
+			{
+				var close = await Data.WoHistories.Save(new WoHistory { WorkOrderID = 5003, EmployeeID = core.Login.EmployeeID, Event = WoHistoryEvent.Close });
+				Assert.False(close.IsValid);
+
+				var start = await Data.WoHistories.Save(new WoHistory { WorkOrderID = 5003, EmployeeID = core.Login.EmployeeID, Event = WoHistoryEvent.Started });
+				Assert.True(start.IsValid);
+				Assert.Contains(await Data.WoHistories.GetByWorkOrder(5003), h => h.ID < 0 && h.Event == WoHistoryEvent.Started);
+			}
+			finally
+			{
+				core.Platform.Online = true;
+			}
+
+			AppGlobal.DataSyncService.ForcePush();
+
+			lock (core.Server.Store)
+				Assert.Equal(WorkOrderStatus.InProgress, core.Server.Store.WorkOrdersTr.Single(w => w.ID == 5003).Status);
+			Assert.DoesNotContain(await Data.WoHistories.GetByWorkOrder(5003), h => h.ID < 0);
 		}
 	}
 }
