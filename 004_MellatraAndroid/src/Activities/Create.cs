@@ -9,9 +9,7 @@ using System.Globalization;
 using Android.OS;
 using Android.Graphics;
 using Mellatra.Core;
-using Mellatra.Core.ServiceProvider;
 using Mellatra.SharedLib;
-using Mellatra.Sync;
 using Mellatra.Employees.Api.Models;
 using Mellatra.Android;
 using Mellatra.Android.Activities.Base;
@@ -45,7 +43,7 @@ namespace Mellatra.Android.Activities.Create
             RequestWindowFeature (WindowFeatures.NoTitle); 
             SetContentView (Resource.Layout.create_inspection_confirmation);
             
-            FindViewById<TextView> (Resource.Id.titleTV1).Text = AppGlobal.Resources.GetString ("create_done_title1", CultureInfo.CurrentCulture).Replace ("\\n", Environment.NewLine);
+            FindViewById<TextView> (Resource.Id.titleTV1).Text = AppGlobal.Resources.GetString ("create_done_title1", CultureInfo.CurrentCulture).Replace ("\\n", System.Environment.NewLine);
             FindViewById<TextView> (Resource.Id.okButtonTV).Text = AppGlobal.Resources.GetString ("OK");
 
             returnActivityType = Intent.GetStringExtra("ReturnActivityType") ?? typeof(PendingRequiresCorrectionTask).AssemblyQualifiedName;

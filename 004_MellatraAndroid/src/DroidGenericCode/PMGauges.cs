@@ -6,7 +6,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using Mellatra.Core;
-using Mellatra.Android.Activities.Network;
 using System.Threading.Tasks;
 using Android.Content.PM;
 using System.Linq;

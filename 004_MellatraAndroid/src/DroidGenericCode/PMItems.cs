@@ -4,7 +4,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using Mellatra.Core;
-using Mellatra.Android.Activities.Network;
 using Android.Graphics;
 using Android.Content.PM;
 using Mellatra.Employees.Api.Models;

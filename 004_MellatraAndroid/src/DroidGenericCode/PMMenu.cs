@@ -53,7 +53,7 @@ namespace Mellatra.Android
 		
 		private void UpdatePMCounts()
 		{
-            UiHelper.DataBindAsync(this, Data.PmWorkOrders.GetByID(base.WorkOrderID, new System.Threading.CancellationToken()),
+            UiHelper.DataBindAsync(this, Data.PmWorkOrders.GetByID(WorkOrderID, new System.Threading.CancellationToken()),
                 x => BindWorkOrder(x));
 		}
 	
@@ -302,11 +302,11 @@ namespace Mellatra.Android
                 return;
             }
             this.pm = wo;
-            subMenu.ToggleMenuItem(160, true, noAnim: true);
-            subMenu.ToggleMenuItem(110, pm.IsAssignedToPool, noAnim: true);
-            subMenu.ToggleMenuItem(112, pm.IsAssignedToPool, noAnim: true);
-            subMenu.ToggleMenuItem(102, !pm.IsAssignedToPool, noAnim: true);
-            subMenu.ToggleMenuItem(14, !pm.IsAssignedToPool, noAnim: true);
+            subMenu.ToggleMenuItem(160, true);
+            subMenu.ToggleMenuItem(110, pm.IsAssignedToPool);
+            subMenu.ToggleMenuItem(112, pm.IsAssignedToPool);
+            subMenu.ToggleMenuItem(102, !pm.IsAssignedToPool);
+            subMenu.ToggleMenuItem(14, !pm.IsAssignedToPool);
             subMenu.UpdateCount(6, pm.TaskCount);
             subMenu.UpdateCount(7, pm.GaugeReadingCount);
             subMenu.UpdateCount(8, pm.ScheduledItemCount);

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Android.Content;
+using Android.Graphics;
 using Cirrious.CrossCore;
 using Cirrious.CrossCore.Exceptions;
 using Uri = Android.Net.Uri;

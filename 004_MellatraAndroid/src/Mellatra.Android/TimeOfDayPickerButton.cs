@@ -26,7 +26,7 @@ namespace Mellatra.Android.Activities.Controller
     {
         Activity activity;
         TimeSpan timeOfDaySelection = new TimeSpan(12, 0, 0);
-        public TimePickerDialog timePickerDialog;
+        public global::Android.App.TimePickerDialog timePickerDialog;
 
         public TimeOfDayPickerButton(Context context) : this(context, null, 0)
         {
@@ -72,14 +72,14 @@ namespace Mellatra.Android.Activities.Controller
             String format = ((DateTimeFormatInfo)Thread.CurrentThread.CurrentCulture.DateTimeFormat.Clone()).ShortTimePattern;
 
             // show dialog
-            timePickerDialog = new TimePickerDialog(this.activity,
+            timePickerDialog = new global::Android.App.TimePickerDialog(this.activity,
                 OnTimeSet, currently.Hours, currently.Minutes,
                 format == "HH:mm" ? true : false);
 
             timePickerDialog.Show();
         }
 
-        private void OnTimeSet(object sender, TimePickerDialog.TimeSetEventArgs args)
+        private void OnTimeSet(object sender, global::Android.App.TimePickerDialog.TimeSetEventArgs args)
         {
             TimeOfDaySelection = new TimeSpan(args.HourOfDay, args.Minute, 0);
             timePickerDialog.Dismiss();

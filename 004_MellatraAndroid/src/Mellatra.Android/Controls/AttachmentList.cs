@@ -12,7 +12,7 @@ using Android.Views;
 using Android.Text;
 
 using Mellatra.Core;
-using Mellatra.Core.Data;
+using static Mellatra.Core.Data;
 using Mellatra.Core.ViewModels;
 using Mellatra.Employees.Api;
 using Mellatra.Employees.Api.Client.Shared.Models;

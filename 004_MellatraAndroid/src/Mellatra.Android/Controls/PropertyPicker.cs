@@ -8,7 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Android.OS;
-using Mellatra.Core.Data;
+using static Mellatra.Core.Data;
 
 namespace Mellatra.Android.Controls
 {

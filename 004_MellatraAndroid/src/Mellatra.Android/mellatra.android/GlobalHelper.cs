@@ -15,7 +15,6 @@ using Mellatra.Core;
 using Mellatra.Core.ViewModels.Tr;
 using Mellatra.Employees.Api.Models;
 using Android.Content.Res;
-using Mellatra.Core.Store;
 using System;
 
 namespace Mellatra.Android
@@ -194,7 +193,7 @@ namespace Mellatra.Android
             alert.Show();
         }
 
-        public static void NotifyGeneralError(this Activity activity, SaveResult saved, System.Action onClose = null)
+        public static void NotifyGeneralError(this Activity activity, Core.SaveResult saved, System.Action onClose = null)
         {
             var message = string.Join(System.Environment.NewLine, saved.Errors.Select(er => er.Value).ToArray());
             activity.NotifyGeneralError(message, "", onClose);

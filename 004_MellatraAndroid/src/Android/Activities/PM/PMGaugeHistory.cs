@@ -10,7 +10,7 @@ using Mellatra.Android;
 using Mellatra.Android.Activities;
 using Mellatra.Android.Activities.PM.Adapters;
 using Mellatra.Core;
-using Mellatra.Core.Data;
+using static Mellatra.Core.Data;
 using Mellatra.Employees.Api.Models;
 using Newtonsoft.Json;
 

@@ -5,12 +5,10 @@ using Android.Widget;
 using Mellatra.Android.Activities.Model;
 using Mellatra.Android.Activities.TR.Adapters;
 using Mellatra.Core;
-using Mellatra.Core.Data;
-using Mellatra.Android.Activities.Helper;
+using static Mellatra.Core.Data;
 using Android.Views;
 using Android.Graphics;
 using Android.Runtime;
-using ZXing.Mobile;
 
 namespace Mellatra.Android.Activities.PM
 {

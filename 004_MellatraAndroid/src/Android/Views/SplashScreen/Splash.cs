@@ -12,7 +12,6 @@ using Mellatra.Android.Services;
 using Java.Lang;
 using Java.Util;
 using Android.Gms.Common;
-using Mellatra.Core.AppSession;
 
 namespace Mellatra.Android.Activities
 {

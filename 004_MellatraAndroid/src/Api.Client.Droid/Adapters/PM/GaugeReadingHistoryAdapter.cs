@@ -8,7 +8,7 @@ namespace Mellatra.Android.Activities.PM.Adapters
     using global::Android.Views;
     using global::Android.Widget;
     using Mellatra.Core;
-    using Mellatra.Core.Data;
+    using static Mellatra.Core.Data;
     using Mellatra.Employees.Api.Models;
 
     public class GaugeReadingHistoryAdapter : BaseAdapter<GaugeReading>

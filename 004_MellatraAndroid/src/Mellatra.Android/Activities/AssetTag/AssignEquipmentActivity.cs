@@ -10,8 +10,6 @@ using Android.Views;
 using Android.Widget;
 using Mellatra.Android.Controls;
 using Mellatra.Core;
-using Mellatra.Core.DataAccess;
-using Mellatra.Core.DataContext;
 using Mellatra.Core.ViewModels;
 using Mellatra.Core.Views;
 using Mellatra.Employees.Api.Models;
@@ -591,7 +589,7 @@ namespace Mellatra.Android.Activities.AssetTag
             UiHelper.DataBindAsync(this, Data.PmWorkOrders.SearchEquipments(request.PropertyId, request.BuildingId, request.Floor, request.Suite), OnLoadEquipmentList);
         }
 
-        private void OnEquipmentAssigned(SaveResult obj)
+        private void OnEquipmentAssigned(Employees.Api.Models.SaveResult obj)
         {
             if (obj.Success)
             {

@@ -8,7 +8,6 @@ using Mellatra.Employees.Api.Models;
 using System;
 using System.Threading.Tasks;
 
-using EmployeeData = Mellatra.Core.Data.Employees;
 
 namespace Mellatra.Android.Activities.Search
 {
@@ -62,7 +61,7 @@ namespace Mellatra.Android.Activities.Search
                 Name = searchArgs.Name
             };
 
-            return EmployeeData.SearchDirectory(search);
+            return Data.Employees.SearchDirectory(search);
         }
     }
     #endregion

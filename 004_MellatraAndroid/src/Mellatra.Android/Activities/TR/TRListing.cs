@@ -14,7 +14,7 @@ using Mellatra.Android.Activities.TR;
 using Mellatra.Android.Activities.TR.Adapters;
 using Mellatra.Android.Controls;
 using Mellatra.Core;
-using Mellatra.Core.Data;
+using static Mellatra.Core.Data;
 using Mellatra.Core.ViewModels;
 using Mellatra.Employees.Api.Models;
 using System.Collections.Generic;

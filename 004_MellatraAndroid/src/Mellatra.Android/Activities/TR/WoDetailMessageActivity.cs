@@ -157,7 +157,7 @@ namespace Mellatra.Android.Activities.TR
             });
 		}
 			
-	    private void OnMessageSave(SaveResult result)
+	    private void OnMessageSave(Core.SaveResult result)
         {            
             if (result.IsValid)
             {
@@ -173,7 +173,7 @@ namespace Mellatra.Android.Activities.TR
         {
             newBtn.Enabled = true;
             newMessagePanel.Visibility = ViewStates.Gone;
-            EnableSubMenu();
+            EnableSubMenu(true);
         }
 
         protected override void LoadMesssageView(){/*ignore*/}

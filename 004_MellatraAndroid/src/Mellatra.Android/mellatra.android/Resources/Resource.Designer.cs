@@ -3,13 +3,12 @@
 namespace Mellatra.Android {
 	
 	
-	[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.2.2.120")]
 	public partial class Resource {
 		
 		public Resource() {
 		}
 		
-		public class Animation {
+		public partial class Animation {
 			
 			public const int fragment_fast_out_extra_slow_in = 2130771968;
 			
@@ -27,7 +26,7 @@ namespace Mellatra.Android {
 			}
 		}
 		
-		public class Animator {
+		public partial class Animator {
 			
 			public const int fragment_close_enter = 2130837504;
 			
@@ -49,7 +48,7 @@ namespace Mellatra.Android {
 			}
 		}
 		
-		public class Attribute {
+		public partial class Attribute {
 			
 			public const int ahBarColor = 2130903047;
 			
@@ -299,7 +298,7 @@ namespace Mellatra.Android {
 			}
 		}
 		
-		public class Boolean {
+		public partial class Boolean {
 			
 			public const int default_circle_indicator_centered = 2130968576;
 			
@@ -319,7 +318,7 @@ namespace Mellatra.Android {
 			}
 		}
 		
-		public class Color {
+		public partial class Color {
 			
 			public const int actionbar_accentcolor_black = 2131034123;
 			
@@ -663,7 +662,7 @@ namespace Mellatra.Android {
 			}
 		}
 		
-		public class Dimension {
+		public partial class Dimension {
 			
 			public const int actionbar_accentheight = 2131099648;
 			

@@ -7,7 +7,7 @@ using Android.Content.PM;
 using Android.OS;
 using Android.Views;
 using Mellatra.Core;
-using Mellatra.Core.Data;
+using static Mellatra.Core.Data;
 using Mellatra.Employees.Api.Models;
 
 namespace Mellatra.Android.Activities.Search

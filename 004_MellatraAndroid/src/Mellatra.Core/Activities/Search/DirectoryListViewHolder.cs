@@ -1,7 +1,7 @@
 using Android.Views;
 using Android.Widget;
 using Mellatra.Core;
-using Mellatra.Core.Data;
+using static Mellatra.Core.Data;
 using Mellatra.Employees.Api.Models;
 
 namespace Mellatra.Android.Activities.Search

@@ -13,7 +13,6 @@ using Android.OS;
 using Android.Provider;
 using Android.Views;
 using Android.Widget;
-using ZXing.Mobile;
 
 using static Android.Views.View;
 using Mellatra.Employees.Api.Models;
@@ -260,7 +259,7 @@ namespace Mellatra.Android.Activities.AssetTag
 						OnSelectedUnAssignedWo(false,equipmentWorkOrder);
 					}
 					break;
-				case Employees.Api.Models.WorkOrderType.WorkOrderVirtual:
+				case Employees.Api.Models.WorkOrderType.WorkOrderRequest:
 					if(isWorkOrderAssignedToMyself(equipmentWorkOrder)) {
                             if (DateTime.Compare(equipmentWorkOrder.DispatchDate,Convert.ToDateTime("1/1/1900")) == 0)
                             {
@@ -275,7 +274,7 @@ namespace Mellatra.Android.Activities.AssetTag
 						OnSelectedUnAssignedWo(false,equipmentWorkOrder);
 					}
 					break;
-				case Employees.Api.Models.WorkOrderType.WorkOrderRequest:
+				case Employees.Api.Models.WorkOrderType.WorkOrderVirtual:
 					if(isWorkOrderAssignedToMyself(equipmentWorkOrder)) {
                             if (DateTime.Compare(equipmentWorkOrder.DispatchDate,Convert.ToDateTime("1/1/1900")) == 0)
                             {
@@ -389,7 +388,7 @@ namespace Mellatra.Android.Activities.AssetTag
 						UiHelper.NotifyError (this,AppGlobal.Resources.GetString ("DispatchFailed"));
 					} else {
 				    var msg = string.Empty;
-				    result.Errors.Each(x => msg = msg + x.Value + Environment.NewLine);
+				    result.Errors.Each(x => msg = msg + x.Value + System.Environment.NewLine);
 				    UiHelper.NotifyError(this, msg);
 				}
 

@@ -26,7 +26,7 @@ namespace Mellatra.Android.Activities.Overview
 
             this.header = this.FindViewById<RelativeLayout>(Resource.Id.overview_header);
             this.overviewList = this.FindViewById<ListView>(Resource.Id.lstOverview);
-            this.SetDefaultMenuItem(MenuItem.Home);
+            this.SetDefaultMenuItem((int)SubmenuHelper.SUBMENU.OVERVIEW);
         }
 
         protected override void OnResume()

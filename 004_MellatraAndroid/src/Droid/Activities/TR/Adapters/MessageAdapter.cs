@@ -4,7 +4,7 @@ namespace Mellatra.Android.Activities.TR.Adapters {
 	using System.Text;
 	using Mellatra.Android.Adapters;
 	using Mellatra.Core;
-	using Mellatra.Core.Data;
+	using static Mellatra.Core.Data;
 	using Mellatra.Core.ViewModels;
 	using Mellatra.Employees.Api.Client.Shared.Models;
 	using Mellatra.Employees.Api.Models;

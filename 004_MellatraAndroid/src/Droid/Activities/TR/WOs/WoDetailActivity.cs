@@ -2,7 +2,7 @@ namespace Mellatra.Android.Activities.TR {
 	using Adapters;
 	using Mellatra.Employees.Api.Models;
 	using Core;
-	using Core.Data;
+	using static Core.Data;
 	using Core.ViewModels;
 	using global::Android.App;
 	using global::Android.Content;

@@ -2,7 +2,7 @@ using Mellatra.Android.Adapters;
 using Mellatra.Core;
 using Mellatra.Employees.Api.Client.Shared.Models;
 using Mellatra.Employees.Api.Models;
-using Mellatra.Core.Data;
+using static Mellatra.Core.Data;
 using Mellatra.Core.ViewModels;
 using Android.App;
 using Android.Text.Method;

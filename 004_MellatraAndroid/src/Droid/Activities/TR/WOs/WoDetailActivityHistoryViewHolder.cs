@@ -129,7 +129,7 @@ namespace Mellatra.Android.Activities.TR.Adapters {
 			{
 				if (AppGlobal.User.UsesBillingApproval)
 				{
-					hideDollarData = AppGlobal.User.ShowServiceDollarValues < ShowServiceDollarValues.OnWoDetailsAndHistory;
+					hideDollarData = AppGlobal.User.ShowServiceDollarValues < FeatureAccessLevel.Read;
 				}
 			}
 

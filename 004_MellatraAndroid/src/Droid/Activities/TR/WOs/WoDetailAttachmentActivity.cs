@@ -3,7 +3,7 @@ namespace Mellatra.Android.Activities.TR {
 	using Mellatra.Employees.Api.Models;
 	using Mellatra.Android.Adapters;
 	using Mellatra.Core;
-	using Mellatra.Core.Data;
+	using static Mellatra.Core.Data;
 	using global::Android.App;
 	using global::Android.OS;
 	using global::Android.Widget;
@@ -75,7 +75,7 @@ namespace Mellatra.Android.Activities.TR {
 
 		protected override void DataBind() {
 			base.DataBind ();			
-			this.DataBindAsync (FileAttachments.GetByWorkOrder(WorkOrderID, Core.Module.ServicesAndPM),
+			this.DataBindAsync (FileAttachments.GetByWorkOrder(WorkOrderID, Module.ServicesAndPM),
 				(IEnumerable<FileAttachment> x) => {
 					this.adapter.DataBind(x);
 					if (this.attachList.EmptyView == null) {

@@ -4,7 +4,7 @@ namespace Mellatra.Android.Activities.TR {
 	using Mellatra.Employees.Api.Models;
 	using Mellatra.Android;
 	using Mellatra.Core;
-	using Mellatra.Core.Data;
+	using static Mellatra.Core.Data;
 	using global::Android.App;
 	using global::Android.OS;
 	using global::Android.Widget;

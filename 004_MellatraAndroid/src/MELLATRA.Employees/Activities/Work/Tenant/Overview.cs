@@ -8,7 +8,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Mellatra.Android.Controls;
 using Mellatra.Core;
-using Mellatra.Core.Data;
+using static Mellatra.Core.Data;
 using Mellatra.Core.Models;
 using Mellatra.Core.ViewModels;
 using ListView = Android.Widget.ListView;
@@ -16,7 +16,6 @@ using static Android.App.ActionBar;
 using System.Threading;
 using Mellatra.Employees.Api.Models;
 using Android.Graphics;
-using Mellatra.Employees.Api.Shared;
 using Mellatra.Android.Activities.Inspections.MyWork;
 
 namespace Mellatra.Android

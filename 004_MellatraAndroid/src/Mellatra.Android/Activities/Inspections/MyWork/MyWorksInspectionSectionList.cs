@@ -20,6 +20,7 @@ using DK.Ostebaronen.Droid.ViewPagerIndicator;
 using Mellatra.Core.ViewModels;
 using Mellatra.Core.ViewModels.Inspection.MyWorks;
 using Cirrious.CrossCore;
+using Cirrious.CrossCore.WeakSubscription;
 using System.Runtime.CompilerServices;
 using Android.Content;
 

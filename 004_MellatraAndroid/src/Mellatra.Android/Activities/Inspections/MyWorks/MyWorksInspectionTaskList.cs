@@ -8,6 +8,7 @@ using Mellatra.Core.Message.Inspection;
 using Mellatra.Core.ViewModels;
 using Mellatra.Core.ViewModels.Inspection.MyWorks;
 using Cirrious.CrossCore;
+using Cirrious.CrossCore.WeakSubscription;
 using Cirrious.MvvmCross.Droid.Fragging;
 using Cirrious.MvvmCross.Plugins.Messenger;
 using Cirrious.MvvmCross.ViewModels;

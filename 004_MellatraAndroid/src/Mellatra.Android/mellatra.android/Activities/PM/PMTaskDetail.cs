@@ -3,8 +3,6 @@ using Android.App;
 using Android.Content.PM;
 using Android.OS;
 using Mellatra.Android.Activities.PM;
-using AndroidHUD;
-using ApiClient = Mellatra.Core.ApiClient;
 using Mellatra.Core;
 using Mellatra.Employees.Api.Models;
 using Android.Views;
@@ -16,10 +14,9 @@ using Mellatra.Core.ViewModels;
 using System.Threading.Tasks;
 using static Mellatra.Core.Data;
 using Android.Graphics;
-using Mellatra.Core.Extensions;
+using static Mellatra.Core.Extensions;
 using Activity = Android.App.Activity;
 using Mellatra.Android.Activities.Model;
-using Mellatra.Core.ViewModels.CheckIn;
 using Android.Text;
 using Android.Text.Style;
 using System.Collections.Generic;
@@ -312,7 +309,7 @@ namespace Mellatra.Android
 					Event = WoHistoryEvent.AddNotes,
 					Notes = notesText.Text
 				};
-				UiHelper.DataBindAsync<SaveResult>(this, WoHistories.Save(history), delegate(SaveResult x)
+				UiHelper.DataBindAsync<Core.SaveResult>(this, WoHistories.Save(history), delegate(Core.SaveResult x)
 				{
 					if (x.IsValid)
 					{

@@ -5,19 +5,16 @@ using Android.Content.PM;
 using Android.OS;
 using Android.Widget;
 using Mellatra.Android.Activities.PM;
-using AndroidHUD;
 using Newtonsoft.Json;
-using ApiClient = Mellatra.Core.ApiClient;
 using Mellatra.Core;
 using Mellatra.Employees.Api.Models;
 using Android.Views;
 using Mellatra.Core.ViewModels;
-using Mellatra.Core.Extensions;
+using static Mellatra.Core.Extensions;
 using Mellatra.Android.Activities.Model;
 using static Mellatra.Core.Data;
 using Android.Graphics;
 using System.Text;
-using Instructions.InstructionLocations;
 using Java.Util;
 
 namespace Mellatra.Android

@@ -4,13 +4,12 @@ using Android.Content.PM;
 using Android.Views;
 using Android.Widget;
 using Mellatra.Core;
-using Mellatra.Core.Data;
-using Mellatra.Core.Extensions;
+using static Mellatra.Core.Data;
+using static Mellatra.Core.Extensions;
 using Mellatra.Core.ViewModels;
 using System.Collections.Generic;
 using Mellatra.Core.ViewModels.Tr;
 using Mellatra.Employees.Api.Models;
-using Mellatra.Android.View.Fragments;
 using Mellatra.Android.Activities.TR;
 
 namespace Mellatra.Android.Activities.Search

@@ -7,15 +7,13 @@ using Android.Views;
 using Android.Widget;
 using Mellatra.Android.Activities.TR.Adapters;
 using Mellatra.Core;
-using Mellatra.Core.Extensions;
+using static Mellatra.Core.Extensions;
 using Mellatra.Core.ViewModels.Tr;
 using Mellatra.Core.ViewModels.Tr.Service;
 using Mellatra.Employees.Api.Models;
-using Mellatra.Android.Activities.TR.Mappers;
 using Mellatra.Core.ViewModels;
-using Mellatra.Core.Device;
 using Cirrious.MvvmCross.Droid.Views;
-using Mellatra.Core.Data;
+using static Mellatra.Core.Data;
 using Cirrious.CrossCore;
 using AS.Google.Analytics.Droid;
 using Message = Mellatra.Employees.Api.Models.Message;
@@ -297,7 +295,7 @@ namespace Mellatra.Android.Activities.TR
 
 			mainDetailView.Clickable = false;
 
-			var showServices = WorkOrder.PropertyShowServicesOnMobile && AppGlobal.User.ShowServices >= ShowUserServices.WithinPms;
+			var showServices = WorkOrder.PropertyShowServicesOnMobile && AppGlobal.User.ShowServices >= FeatureAccessLevel.Read;
 
 			subMenu.ToggleMenuItem( 305, showServices);
 

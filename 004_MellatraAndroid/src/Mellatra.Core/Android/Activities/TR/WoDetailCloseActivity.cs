@@ -4,7 +4,6 @@ using Android.Content.PM;
 using Mellatra.Core;
 using Mellatra.Core.Droid;
 using Mellatra.Core.ViewModels;
-using Mellatra.Android.View;
 using Mellatra.Core.ViewModels.Tr.Actions;
 using Android.OS;
 using Android.Views;

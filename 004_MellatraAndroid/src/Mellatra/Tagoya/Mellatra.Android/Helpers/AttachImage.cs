@@ -59,7 +59,7 @@ namespace Mellatra.Android
 
 			var permissionCheckResult = UiHelper.RequestAppPermissions(this, new string[] { Manifest.Permission.Camera, permissionReadExternalStorage }, requestCode: CameraRequestCode);
 
-			if (permissionCheckResult == PermissionCheckResult.Nothing)
+			if (permissionCheckResult == Permission.Granted)
 			{
 				alert.Show();
 			}
@@ -272,7 +272,7 @@ namespace Mellatra.Android
 
 		private void AddAttachmentToData(string imagePath)
 		{
-			UiHelper.DataBindAsync<SaveResult>(
+			UiHelper.DataBindAsync<Core.SaveResult>(
 				this,
 				Data.FileAttachments.Create(new FileAttachment { FileName = imagePath, WorkOrderID = workOrderID},module),
 				result =>

@@ -117,7 +117,7 @@ namespace Mellatra.Android.Activities.TR
                 {
                     empData = x;
                     assigneeText.Text = x.Name;
-                });
+                }, Module.TR);
             }
             
             if (historyEvent == WoHistoryEvent.Assign)
@@ -220,7 +220,7 @@ namespace Mellatra.Android.Activities.TR
             }
 		}
 
-		private void OnHistorySave(SaveResult result)
+		private void OnHistorySave(Core.SaveResult result)
 		{
 			if (result.IsValid)
 			{
@@ -379,7 +379,7 @@ namespace Mellatra.Android.Activities.TR
 
         private bool CanAddService()
         {
-            return WorkOrder.PropertyShowServicesOnMobile && AppGlobal.User.ShowServices >= ShowServices.Read;
+            return WorkOrder.PropertyShowServicesOnMobile && AppGlobal.User.ShowServices >= FeatureAccessLevel.Read;
         }
         
         private void AssembleTimeTakenText(decimal timeTaken, IEnumerable<WorkOrderServiceView> services = null)
@@ -392,7 +392,7 @@ namespace Mellatra.Android.Activities.TR
 
             var totalTimeTakenText = $"{AppGlobal.Resources.GetString("total_time_taken_Text")} {result}";
             
-            if (services != null && services.Any() && AppGlobal.User.ShowServiceDollarValues >= ShowServiceDollarValues.Read)
+            if (services != null && services.Any() && AppGlobal.User.ShowServiceDollarValues >= FeatureAccessLevel.Read)
             {
                 var billableSubTotal = services.Where(x => x.IsBillable).Sum(x => x.Total);
                 var nonBillableSubTotal = services.Where(x => !x.IsBillable).Sum(x => x.Total);
@@ -434,8 +434,8 @@ namespace Mellatra.Android.Activities.TR
 
         private bool CanCloseWorkOrder()
         {
-            return AppGlobal.User.CanCloseWorkOrder >= Mellatra.Employees.Api.Models.CanCloseWorkOrder.Read
-                && AppGlobal.User.ShowServices >= ShowServices.Read
+            return AppGlobal.User.CanCloseWorkOrder >= Mellatra.Employees.Api.Models.FeatureAccessLevel.Read
+                && AppGlobal.User.ShowServices >= FeatureAccessLevel.Read
                 && WorkOrder.PropertyShowServicesOnMobile
                 && !WorkOrder.IsPendingInvoice
                 && WorkOrder.ServiceCount > 0

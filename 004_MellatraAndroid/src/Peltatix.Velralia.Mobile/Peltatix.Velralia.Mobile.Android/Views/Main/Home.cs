@@ -10,9 +10,7 @@ using Android.Views;
 using Android.Widget;
 using Android.Content.PM;
 using Mellatra.Android.Services;
-using Mellatra.Core.Infrastructure.Endpoints;
 using Mellatra.Employees.Api.Client.v2Models.GeoDispatch;
-using CrossDevice;
 using Cirrious.CrossCore;
 using Mellatra.Core;
 using Android;
@@ -328,7 +326,7 @@ namespace Mellatra.Android
         {
             if ((int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.Tiramisu)
             {
-                if (UiHelper.RequestAppPermissions(this, new string[] { Manifest.Permission.PostNotifications }, notificationPermissionCode) == PermissionsResult.Granted)
+                if (UiHelper.RequestAppPermissions(this, new string[] { Manifest.Permission.PostNotifications }, notificationPermissionCode) == Permission.Granted)
                 {
                     Log.Debug("NotificationPermission", "Permission Granted");
                 }

@@ -10,7 +10,7 @@ namespace Mellatra.Android
     using Mellatra.Android.Activities.AssetTag;
     using Mellatra.Android.Activities.PM.Adapters;
     using Mellatra.Core;
-    using Mellatra.Core.Data;
+    using static Mellatra.Core.Data;
     using Mellatra.Core.ViewModels;
     using Mellatra.Employees.Api.Models;
     using Extensions = Mellatra.Core.Extensions;
@@ -455,13 +455,13 @@ namespace Mellatra.Android
             }
         }
 
-        private void HandleTimerResult(SaveResult result)
+        private void HandleTimerResult(Core.SaveResult result)
         {
             if (!result.IsValid)
             {
                 var msg = string.Empty;
 
-                result.Errors.Each(x => { msg += x.Value + Environment.NewLine; });
+                result.Errors.Each(x => { msg += x.Value + System.Environment.NewLine; });
                 UiHelper.NotifyError(this, msg);
             }
 

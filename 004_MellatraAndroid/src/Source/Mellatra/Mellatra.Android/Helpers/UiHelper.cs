@@ -289,7 +289,7 @@ namespace Mellatra.Android
 			var activity = (Activity)context;
 			Ok(activity, offlineMessage, () => {
 				activity.Finish();
-				var intent = new Intent(activity, typeof(Activities.Base.Home));
+				var intent = new Intent(activity, typeof(Home));
 				intent.AddFlags(ActivityFlags.ClearTop);
 				activity.StartActivity(intent);
 			});
@@ -303,7 +303,7 @@ namespace Mellatra.Android
 			var activity = (Activity)context;
 			Ok(activity, offlineTitle, offlineMessage, () => {
 				activity.Finish();
-				var intent = new Intent(activity, typeof(Activities.Base.Home));
+				var intent = new Intent(activity, typeof(Home));
 				intent.AddFlags(ActivityFlags.ClearTop);
 				activity.StartActivity(intent);
 			});
@@ -323,7 +323,7 @@ namespace Mellatra.Android
 				return typeof(CreateOnDemandWo);
 
 			if (AppGlobal.User.ShowTR)
-				return typeof(Mellatra.Android.Activities.Create.Create);
+				return typeof(Create);
 
 			if (Convert.ToBoolean (shouldShowCommunicationCriteria)) {
 				MainFrame.FrameFragment = MainFrameFragment.CommunicationCriteria;
@@ -346,7 +346,7 @@ namespace Mellatra.Android
 				return typeof (OverviewList);
 
 			if (Convert.ToBoolean(shouldShowThermostatRepair))
-				return typeof (Mellatra.Android.Activities.Overview.Overview);
+				return typeof (Overview);
 
 			if (Convert.ToBoolean (shouldShowCommunicationList)) {
 				MainFrame.FrameFragment = MainFrameFragment.CommunicationList;

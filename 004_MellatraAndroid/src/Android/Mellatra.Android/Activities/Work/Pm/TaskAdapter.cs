@@ -2,7 +2,7 @@ using Android.Content;
 using Android.Views;
 using Android.Widget;
 using Mellatra.Core;
-using Mellatra.Core.Data;
+using static Mellatra.Core.Data;
 using Mellatra.Core.ViewModels;
 using Mellatra.Employees.Api.Models;
 using Color = Android.Graphics.Color;

@@ -21,7 +21,7 @@ namespace Mellatra.Android
             switch (item.textId)
             {
                 case 101:
-                    StartActivity(typeof(Activities.Setup.GeoDispatch.GeoDispatchSettingsActivity));
+                    StartActivity(typeof(GeoDispatchSettingsActivity));
                     break;
                 case 100:
                     StartActivity(typeof(HomeDetail));

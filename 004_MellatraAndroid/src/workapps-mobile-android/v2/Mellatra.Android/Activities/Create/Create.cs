@@ -15,7 +15,7 @@ using Mellatra.Android.Activities.Inspections.MyWork;
 using Mellatra.Android.Activities.Inspections.Overview;
 using Mellatra.Android.Controls;
 using Mellatra.Core;
-using Mellatra.Core.Data;
+using static Mellatra.Core.Data;
 using Mellatra.Core.ViewModels;
 using Mellatra.Employees.Api.Models;
 // ReSharper disable InconsistentNaming
@@ -581,7 +581,7 @@ namespace Mellatra.Android
 
 					GlobalHelper.NotifyGeneralError(this, saved);
 				}
-			}, showDialog: true
+			}, showLoading: true
 			);
 		}
 

@@ -1,0 +1,8 @@
+namespace Mellatra.Android
+{
+    public enum TimePickerAdapterType
+    {
+        Hour,
+        Minute
+    }
+}

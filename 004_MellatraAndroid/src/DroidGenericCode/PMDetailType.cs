@@ -1,0 +1,11 @@
+namespace Mellatra.Android
+{
+    public enum PMDetailType
+    {
+        Detail,
+        History,
+        Attachment,
+        Action,
+        Complete
+    }
+}

@@ -1,0 +1,8 @@
+namespace Mellatra.Android
+{
+    public enum WorkType
+    {
+        Mine,
+        Manager
+    }
+}

@@ -1,0 +1,7 @@
+namespace Mellatra.Android.Activities.AssetTag
+{
+    public interface IListenEquipmentSelection
+    {
+        void equipmentSelected(int pos);
+    }
+}

@@ -1,0 +1,9 @@
+namespace Mellatra.Android.Activities.PropertyManager
+{
+	public enum AssigneeAdapterDataType
+	{
+		Employees,
+		Vendor,
+		Pool
+	}
+}

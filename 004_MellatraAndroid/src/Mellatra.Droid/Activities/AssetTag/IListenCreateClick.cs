@@ -1,0 +1,7 @@
+namespace Mellatra.Android.Activities.AssetTag
+{
+	public interface IListenCreateClick
+	{
+		void OnCreateClicked();
+	}
+}
