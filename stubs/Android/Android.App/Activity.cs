@@ -86,7 +86,7 @@ namespace Android.App
 		public virtual void SetContentView(View view)
 		{
 			Decor.RemoveAllViews();
-			Decor.AddView(view, new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent));
+			Decor.AddView(view, new ViewGroup.MarginLayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent));
 		}
 
 		public virtual void SetContentView(View view, ViewGroup.LayoutParams @params)

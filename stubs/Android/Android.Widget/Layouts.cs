@@ -41,6 +41,8 @@ namespace Android.Widget
 
 		public Orientation Orientation { get; set; } = Orientation.Horizontal;
 
+		protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() => new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
+
 		internal override ViewGroup.LayoutParams GenerateLayoutParams(int width, int height, IAttributeSet attrs)
 		{
 			var p = new LayoutParams(width, height);
@@ -109,6 +111,8 @@ namespace Android.Widget
 		{
 		}
 
+		protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() => new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
+
 		internal override ViewGroup.LayoutParams GenerateLayoutParams(int width, int height, IAttributeSet attrs)
 		{
 			var p = new LayoutParams(width, height);
@@ -154,6 +158,8 @@ namespace Android.Widget
 		protected FrameLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
+
+		protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() => new MarginLayoutParams(LayoutParams.MatchParent, LayoutParams.MatchParent);
 	}
 
 	public class ScrollView : FrameLayout

@@ -101,9 +101,9 @@ namespace Mellatra.Android.Activities
 
         public override void OnBackPressed()
         {
-            if (ssoContentLayout.Visibility == ViewStates.Visible || ssoWebView.Visibility == ViewStates.Visible)
+            if (ssoWebView.Visibility == ViewStates.Visible || ssoContentLayout.Visibility == ViewStates.Visible)
             {
-                ShowSsoForm(false);
+                ShowSsoForm(ssoWebView.Visibility == ViewStates.Visible);
                 return;
             }
             base.OnBackPressed();
@@ -181,7 +181,7 @@ namespace Mellatra.Android.Activities
                     return;
                 }
 
-                StopProgress();
+                EndLogin();
                 ssoContentLayout.Visibility = ViewStates.Gone;
                 ssoWebView.Visibility = ViewStates.Visible;
                 ssoWebView.LoadUrl(AuthorizeUrl(ssoData, email));
@@ -324,7 +324,8 @@ namespace Mellatra.Android.Activities
 
         private void FetchSsoFeatureFlag()
         {
-            if (!AppGlobal.IsOnline())
+            // The flag belongs to the server the user chose; none is asked before a server address is set.
+            if (!AppGlobal.IsOnline() || AppGlobal.SettingsProvider.GetValue("BaseUrl") == null)
             {
                 return;
             }
@@ -362,10 +363,15 @@ namespace Mellatra.Android.Activities
 
         private void StopLogin(TextView messageView, string message)
         {
+            EndLogin();
+            messageView.Text = message;
+        }
+
+        private void EndLogin()
+        {
             StopProgress();
             loginButton.Enabled = true;
             ssoLoginButton.Enabled = true;
-            messageView.Text = message;
         }
 
         private void ShowProgress(string message)
