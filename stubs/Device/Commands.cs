@@ -1,4 +1,4 @@
-// Stand-in for the phone (the Android host): the touch commands read from standard input (tap, type, pick, menu, back, button, scan, network).
+// Stand-in for the phone (the Android host): the touch commands read from standard input (tap, type, pick, menu, back, button, scan, camera, done, network).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,7 +15,7 @@ namespace Mellatra.Device
 	/// <summary>Carries out one command line on the app, as a person at the phone would. A refused command throws <see cref="CommandException"/>.</summary>
 	internal sealed class Commands
 	{
-		public const string Usage = "commands: screen | tap ID|TEXT | type ID TEXT | pick ID N | menu [TITLE] | back | button positive|negative|neutral | scan CODE | network on|off | quit";
+		public const string Usage = "commands: screen | tap ID|TEXT | type ID TEXT | pick ID N | menu [TITLE] | back | button positive|negative|neutral | scan CODE | camera ok|cancel | done ID | network on|off | quit";
 
 		private readonly TextWriter output;
 		private readonly DialogStack dialogs;
@@ -66,6 +66,16 @@ namespace Mellatra.Device
 						throw new CommandException("usage: scan CODE");
 					if (!StandInHost.DeliverScan(rest))
 						throw new CommandException("nothing on this screen is scanning");
+					return;
+				case "camera":
+					var answer = Single(rest, "camera ok|cancel").ToLowerInvariant();
+					if (answer != "ok" && answer != "cancel")
+						throw new CommandException("usage: camera ok|cancel");
+					if (!StandInHost.AnswerImageRequest(answer == "ok"))
+						throw new CommandException("no camera or gallery request is pending");
+					return;
+				case "done":
+					Done(Single(rest, "done ID"));
 					return;
 				case "network":
 					switch (rest.ToLowerInvariant())
@@ -149,6 +159,20 @@ namespace Mellatra.Device
 			if (!edit.Enabled)
 				throw new CommandException(id + " is disabled");
 			TypeInto(edit, text);
+		}
+
+		/// <summary>The keyboard's action key (Done, or the field's own IME action) pressed while typing in a text field.</summary>
+		private void Done(string id)
+		{
+			var view = FindView(id);
+			if (!(view is EditText edit))
+				throw new CommandException(id + " is a " + ScreenPrinter.ShortType(view.GetType()) + ", not a text field");
+			StandInHost.Run(() =>
+			{
+				edit.RequestFocus();
+				var action = edit.ImeOptions == global::Android.Views.InputMethods.ImeAction.Unspecified ? global::Android.Views.InputMethods.ImeAction.Done : edit.ImeOptions;
+				edit.OnEditorAction(action);
+			});
 		}
 
 		private static void TypeInto(EditText field, string text) => StandInHost.Run(() =>

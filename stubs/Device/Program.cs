@@ -136,6 +136,7 @@ namespace Mellatra.Device
 		{
 			try
 			{
+				StandInHost.DrawFrame();
 				screen.Print();
 			}
 			catch (Exception ex)

@@ -14,7 +14,8 @@ namespace Mellatra.Device
 {
 	/// <summary>
 	/// Prints the screen: "== Activity", the visible views in layout order (indented by depth), lists with their rows,
-	/// the open dialogs (last is on top), then toasts, outside intents, notifications and crashes that are new.
+	/// the open dialogs (last is on top), then toasts, outside intents, mails handed to the mail app, notifications
+	/// and crashes that are new.
 	/// </summary>
 	internal sealed class ScreenPrinter
 	{
@@ -30,6 +31,7 @@ namespace Mellatra.Device
 		private readonly Dictionary<int, string> notificationsShown = new Dictionary<int, string>();
 		private int toastsShown;
 		private int intentsShown;
+		private int mailsShown;
 		private int crashesShown;
 		private int warningsLogged;
 
@@ -247,6 +249,10 @@ namespace Mellatra.Device
 			for (; intentsShown < intents.Count; intentsShown++)
 				Line(0, "-- intent: " + DescribeIntent(intents[intentsShown]));
 
+			var mails = (Plugin.Messaging.CrossMessaging.Current?.EmailMessenger as Plugin.Messaging.EmailTask)?.Sent;
+			for (; mails != null && mailsShown < mails.Count; mailsShown++)
+				Line(0, "-- mail: " + DescribeMail(mails[mailsShown]));
+
 			var posted = StandInHost.Notifications;
 			foreach (var gone in notificationsShown.Keys.Where(k => !posted.ContainsKey(k)).ToList())
 				notificationsShown.Remove(gone);
@@ -292,6 +298,18 @@ namespace Mellatra.Device
 				parts.Add("{" + string.Join(", ", extras.KeySet().OrderBy(k => k, StringComparer.Ordinal).Select(k => k + "=" + ExtraValue(extras, k))) + "}");
 			if (outside.WantsResult && !outside.Answered)
 				parts.Add("(waiting for result)");
+			return OneLine(string.Join(" ", parts));
+		}
+
+		/// <summary>A mail the app handed to the mail app (Plugin.Messaging): its composer would open with it.</summary>
+		private static string DescribeMail(Plugin.Messaging.IEmailMessage mail)
+		{
+			var parts = new List<string> { "to " + string.Join(", ", mail.To) };
+			if (mail.Cc.Count > 0)
+				parts.Add("cc " + string.Join(", ", mail.Cc));
+			parts.Add("\"" + mail.Subject + "\"");
+			if (mail.Attachments.Count > 0)
+				parts.Add("attachments [" + string.Join(", ", mail.Attachments.Select(a => a.FileName)) + "]");
 			return OneLine(string.Join(" ", parts));
 		}
 

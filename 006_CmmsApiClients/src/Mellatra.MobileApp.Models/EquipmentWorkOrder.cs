@@ -16,7 +16,7 @@ namespace Mellatra.Employees.Api.Models
         public int AssignedToEmployeeId { get; set; }
         public string AssignedToFirstName { get; set; }
         public string AssignedToLastName { get; set; }
-        public string Frequency { get; set; }
+        public Frequency Frequency { get; set; }
         public int Period { get; set; }
         public IList<WorkOrderTask> Tasks { get; set; }
     }

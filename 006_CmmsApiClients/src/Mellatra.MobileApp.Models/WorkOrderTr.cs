@@ -31,7 +31,13 @@ namespace Mellatra.Employees.Api.Models
         public int ContactID { get; set; }
         public string ContactName { get; set; }
         public string ContactPhoneNumber { get; set; }
-        public string CustomField { get; set; }
+        /// <summary>The custom fields as the local database keeps them: <see cref="CustomFields"/> as JSON.</summary>
+        [Newtonsoft.Json.JsonIgnore]
+        public string CustomField
+        {
+            get { return CustomFields == null ? null : Newtonsoft.Json.JsonConvert.SerializeObject(CustomFields); }
+            set { CustomFields = string.IsNullOrEmpty(value) ? new CustomFields[0] : Newtonsoft.Json.JsonConvert.DeserializeObject<CustomFields[]>(value); }
+        }
         public CustomFields[] CustomFields { get; set; }
         public DateTime DateScheduled { get; set; }
         public DateTime DateDispatched { get; set; }

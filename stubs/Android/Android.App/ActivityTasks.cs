@@ -24,6 +24,10 @@ namespace Android.App
 		/// <summary>The topmost activity that is not finishing (the one the user sees once the queue has run).</summary>
 		public static Activity Visible => Stack.LastOrDefault(a => !a.IsDestroyed && !a.IsFinishing);
 
+		/// <summary>Launches posted but not run yet: a finish followed by a launch in the same turn does not bring
+		/// the activity below back first (as on Android, where the new one simply takes the top).</summary>
+		private static int pendingLaunches;
+
 		public static void Start(Context from, Intent intent, int requestCode)
 		{
 			if (intent == null)
@@ -38,7 +42,12 @@ namespace Android.App
 			if (!typeof(Activity).IsAssignableFrom(type))
 				throw new ActivityNotFoundException("Unable to find explicit activity class " + type.FullName);
 			var copy = new Intent(intent);
-			UiQueue.Post(() => Launch(type, copy, caller, requestCode));
+			pendingLaunches++;
+			UiQueue.Post(() =>
+			{
+				pendingLaunches--;
+				Launch(type, copy, caller, requestCode);
+			});
 		}
 
 		private static ActivityAttribute Info(Type type) => type.GetCustomAttribute<ActivityAttribute>(false) ?? new ActivityAttribute();
@@ -175,7 +184,7 @@ namespace Android.App
 				return;
 			bool wasTop = activity == Top;
 			Remove(activity);
-			if (wasTop && Visible is Activity below)
+			if (wasTop && pendingLaunches == 0 && Visible is Activity below)
 				BringBack(below);
 		}
 
@@ -225,6 +234,7 @@ namespace Android.App
 		public static void Clear()
 		{
 			Stack.Clear();
+			pendingLaunches = 0;
 		}
 	}
 

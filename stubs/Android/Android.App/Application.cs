@@ -78,15 +78,26 @@ namespace Android.App
 
 		public void StopSelf() => UiQueue.Post(() => ServiceRegistry.Stop(GetType()));
 
-		/// <summary>The ongoing notification while the service runs in the foreground, or null.</summary>
+		/// <summary>The ongoing notification while the service runs in the foreground, or null. It shows among the
+		/// posted notifications until the service leaves the foreground or stops.</summary>
 		public Notification ForegroundNotification { get; private set; }
 
-		public void StartForeground(int id, Notification notification) => ForegroundNotification = notification;
+		private int foregroundId;
+
+		public void StartForeground(int id, Notification notification)
+		{
+			ForegroundNotification = notification;
+			foregroundId = id;
+			NotificationManager.Instance.Notify(id, notification);
+		}
 
 		public void StopForeground(bool removeNotification)
 		{
-			if (removeNotification)
+			if (removeNotification && ForegroundNotification != null)
+			{
 				ForegroundNotification = null;
+				NotificationManager.Instance.Cancel(foregroundId);
+			}
 		}
 	}
 
@@ -139,6 +150,7 @@ namespace Android.App
 			{
 				running.Remove(type);
 				service.OnDestroy();
+				service.StopForeground(true);
 			}
 		}
 

@@ -255,6 +255,15 @@ namespace Android.Runtime
 
 		public static bool Pump() => RunUntilIdle();
 
+		/// <summary>Draws the windows that show (the top activity, then the open dialogs), as a frame on the phone does.</summary>
+		public static void DrawFrame() => UiQueue.Run(() =>
+		{
+			var canvas = new Android.Graphics.Canvas();
+			TopActivity?.ContentRoot?.Draw(canvas);
+			foreach (var dialog in Dialogs)
+				dialog.ContentRoot?.Draw(canvas);
+		});
+
 		/// <summary>Moves the UI clock forward (delayed posts fall due); run the queue afterwards.</summary>
 		public static void AdvanceTime(TimeSpan by) => UiQueue.Advance(by);
 

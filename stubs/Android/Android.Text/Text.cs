@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
 using Android.Runtime;
@@ -28,6 +29,9 @@ namespace Android.Text
 		{
 			this.text = text ?? string.Empty;
 		}
+
+		/// <summary>The targets of the text's links (the href of each anchor of an HTML text), in order.</summary>
+		internal List<string> Urls { get; } = new List<string>();
 
 		public int Length() => text.Length;
 		public char CharAt(int index) => text[index];
@@ -155,6 +159,7 @@ namespace Android.Text
 		{
 			if (string.IsNullOrEmpty(source))
 				return new SpannableString(string.Empty);
+			var urls = Regex.Matches(source, @"<\s*a\s[^>]*href\s*=\s*[""']([^""']*)[""']", RegexOptions.IgnoreCase).Select(m => WebUtility.HtmlDecode(m.Groups[1].Value)).ToList();
 			var s = Regex.Replace(source, @"\s+", " ");
 			s = Regex.Replace(s, @"<\s*br\s*/?\s*>", "\n", RegexOptions.IgnoreCase);
 			s = Regex.Replace(s, @"<\s*li[^>]*>", "\n• ", RegexOptions.IgnoreCase);
@@ -162,7 +167,9 @@ namespace Android.Text
 			s = Regex.Replace(s, @"<[^>]*>", string.Empty);
 			s = WebUtility.HtmlDecode(s);
 			s = Regex.Replace(s, @" *\n *", "\n").Trim(' ', '\n');
-			return new SpannableString(s);
+			var spanned = new SpannableString(s);
+			spanned.Urls.AddRange(urls);
+			return spanned;
 		}
 	}
 }

@@ -133,7 +133,12 @@ namespace Android.Views
 
 		public override bool HasFocus => IsFocused || FocusedChild != null;
 
-		protected virtual bool DrawChild(Canvas canvas, View child, long drawingTime) => true;
+		protected virtual bool DrawChild(Canvas canvas, View child, long drawingTime)
+		{
+			if (child.Visibility == ViewStates.Visible)
+				child.Draw(canvas);
+			return true;
+		}
 
 		public override void Draw(Canvas canvas)
 		{

@@ -368,13 +368,16 @@ namespace Android.Widget
 		/// <summary>The row view showing an adapter position, or null.</summary>
 		public View GetRowView(int position) => GetChildAt(position);
 
-		/// <summary>A tap on the row at an adapter position.</summary>
+		/// <summary>A tap on the row at an adapter position: a row view with its own click handler takes it, as on Android.</summary>
 		public bool TapRow(int position)
 		{
 			var adapter = Adapter;
 			if (adapter == null || position < 0 || position >= adapter.Count || !adapter.IsEnabled(position))
 				return false;
-			return PerformItemClick(GetRowView(position), position, adapter.GetItemId(position));
+			var row = GetRowView(position);
+			if (row != null && row.PerformClick())
+				return true;
+			return PerformItemClick(row, position, adapter.GetItemId(position));
 		}
 	}
 

@@ -108,8 +108,14 @@ namespace Android.Widget
 		public ICharSequence TextFormatted
 		{
 			get => new Java.Lang.String(text);
-			set => SetText(value?.ToString());
+			set
+			{
+				SetText(value?.ToString());
+				htmlLinks = value as Android.Text.SpannableString;
+			}
 		}
+
+		private Android.Text.SpannableString htmlLinks;
 
 
 		public void SetText(int resid) => SetText(Resources.GetString(resid));
@@ -285,6 +291,20 @@ namespace Android.Widget
 		private static Drawable Res(int id) => id == 0 ? null : Resources.App.GetDrawable(id);
 
 		public Android.Text.Util.MatchOptions LinkifyMask { get; internal set; }
+
+		/// <summary>A tap on a text with links (Linkify, or HTML anchors shown with LinkMovementMethod) and no click handler opens its first link, as the link's span does.</summary>
+		public override bool PerformClick()
+		{
+			if (base.PerformClick())
+				return true;
+			var url = Android.Text.Util.Linkify.FirstLink(text, LinkifyMask);
+			if (MovementMethod is Android.Text.Method.LinkMovementMethod && htmlLinks != null && htmlLinks.ToString() == text && htmlLinks.Urls.Count > 0)
+				url = htmlLinks.Urls[0];
+			if (url == null)
+				return false;
+			Context.StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.Parse(url)));
+			return true;
+		}
 
 		public override string ToString() => base.ToString() + " \"" + text + "\"";
 	}

@@ -28,8 +28,8 @@ namespace LegacyBar.Library.Bar
 
 		public LegacyBar(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
-			title = new TextView(context);
-			actions = new LinearLayout(context);
+			title = new TextView(context) { Id = Android.Content.Res.ResourceTable.IdOf("Id", "actionbar_title") };
+			actions = new LinearLayout(context) { Id = Android.Content.Res.ResourceTable.IdOf("Id", "actionbar_actions") };
 			AddView(title);
 			AddView(actions);
 		}
@@ -59,7 +59,8 @@ namespace LegacyBar.Library.Bar
 		{
 			if (action == null)
 				return;
-			var button = new ImageButton(Context);
+			// The library's own ids are merged into the app's Resource.Id, as on Android.
+			var button = new ImageButton(Context) { Id = Android.Content.Res.ResourceTable.IdOf("Id", "actionbar_item") };
 			button.SetImageResource(action.Drawable);
 			button.Tag = action;
 			button.Click += (s, e) => action.PerformAction(button);

@@ -11,6 +11,9 @@ namespace Mellatra.Stubs.EmployeesApi.Data
 		public bool IsActive { get; set; } = true;
 		public string Email { get; set; }
 
+		/// <summary>False until the owner confirms the primary e-mail; the app then asks for it to be verified.</summary>
+		public bool EmailVerified { get; set; } = true;
+
 		/// <summary>The feature flags and permissions sent back on login; identity fields are filled by the server.</summary>
 		public MobileLoginResult Login { get; set; }
 

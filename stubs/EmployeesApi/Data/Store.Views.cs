@@ -190,6 +190,14 @@ namespace Mellatra.Stubs.EmployeesApi.Data
 		public PmTask Enrich(PmTask t)
 		{
 			t.TaskLines = t.TaskLines ?? new PmTaskLine[0];
+			foreach (PmTaskLine line in t.TaskLines)
+			{
+				// an unanswered line goes out as "not checked" / an empty reading, as the app stores it
+				if (line.Type != "T" && line.CheckingValue == null)
+					line.CheckingValue = 0;
+				if (line.ReadingValue == null)
+					line.ReadingValue = string.Empty;
+			}
 			t.EmployeeName = EmployeeOf(t.EmployeeID)?.FullName;
 			t.CompleteableLineCount = t.TaskLines.Count(x => x.Type != "T");
 			t.IncompleteLineCount = t.TaskLines.Count(x => x.IsMissingValue());
@@ -245,6 +253,8 @@ namespace Mellatra.Stubs.EmployeesApi.Data
 					AssignedToEmployeeId = wo.EmployeeAssignedID,
 					AssignedToFirstName = e?.Employee.FirstName,
 					AssignedToLastName = e?.Employee.LastName,
+					Frequency = FrequencyOf(wo.Reason),
+					Period = FrequencyOf(wo.Reason) == Frequency.Monthly ? MonthsOf(wo.Reason) : 1,
 					Tasks = PmTasks.Where(x => x.WorkOrderID == wo.ID)
 						.Select(x => new WorkOrderTask { Description = x.Description, MinutesEstimated = x.TimeTaken }).ToList()
 				};
@@ -269,11 +279,30 @@ namespace Mellatra.Stubs.EmployeesApi.Data
 					AssignedToEmployeeId = s.EmployeeAssignedID,
 					AssignedToFirstName = e?.Employee.FirstName,
 					AssignedToLastName = e?.Employee.LastName,
-					Frequency = s.Frequency,
-					Period = s.Period,
+					Frequency = FrequencyOf(s.Frequency),
+					Period = FrequencyOf(s.Frequency) == Frequency.Monthly && s.Period == 0 ? MonthsOf(s.Frequency) : s.Period,
 					Tasks = s.Tasks
 				};
 			}
+		}
+
+		/// <summary>A schedule's frequency word as the app counts it: days, weeks, or months (Monthly with the period in months).</summary>
+		public static Frequency FrequencyOf(string word)
+		{
+			string w = (word ?? string.Empty).Trim().ToLowerInvariant();
+			if (w.StartsWith("dai")) return Frequency.Daily;
+			if (w.StartsWith("week")) return Frequency.Weekly;
+			return MonthsOf(word) > 0 ? Frequency.Monthly : Frequency.None;
+		}
+
+		public static int MonthsOf(string word)
+		{
+			string w = (word ?? string.Empty).Trim().ToLowerInvariant();
+			if (w.StartsWith("month")) return 1;
+			if (w.StartsWith("quarter")) return 3;
+			if (w.StartsWith("semi")) return 6;
+			if (w.StartsWith("annual") || w.StartsWith("year")) return 12;
+			return 0;
 		}
 
 		/// <summary>The successful login result for an account: its seeded flags plus who it is.</summary>

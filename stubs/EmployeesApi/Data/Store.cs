@@ -163,6 +163,18 @@ namespace Mellatra.Stubs.EmployeesApi.Data
 		public Property PropertyOf(int id) => Properties.FirstOrDefault(x => x.ID == id);
 		public Building BuildingOf(int id) => Buildings.FirstOrDefault(x => x.ID == id);
 		public Area AreaOf(int id) => Areas.FirstOrDefault(x => x.ID == id);
+
+		/// <summary>Whether an area lies within a location area: itself, or the area of its floor (suite "") or of its building (floor and suite "").</summary>
+		public bool AreaWithin(int areaID, int locationID)
+		{
+			if (areaID == locationID)
+				return true;
+			Area area = AreaOf(areaID), location = AreaOf(locationID);
+			if (area == null || location == null || area.BuildingID != location.BuildingID || !string.IsNullOrEmpty(location.Suite))
+				return false;
+			return string.IsNullOrEmpty(location.Floor) || location.Floor == area.Floor;
+		}
+
 		public EmployeeRecord EmployeeOf(int id) => Employees.FirstOrDefault(x => x.ID == id);
 		public TenantRecord TenantOf(int id) => Tenants.FirstOrDefault(x => x.Tenant.ID == id);
 		public Contact ContactOf(int id) => Contacts.FirstOrDefault(x => x.ID == id);

@@ -81,7 +81,18 @@ namespace Mellatra.Stubs.EmployeesApi.Routes
 					.Where(x => propertyId <= 0 || x.PropertyIDs.Count == 0 || x.PropertyIDs.Contains(propertyId))
 					.Select(x => x.Template).OrderBy(x => x.Name).ToList();
 			});
-			r.Get(ApiRoot.V1, "communications/template/{id:int}", c => s.CommunicationTemplates.FirstOrDefault(x => x.Template.ID == c.Id())?.Template);
+			// A template's sender fields come as text, empty when unset (the app trims them).
+			r.Get(ApiRoot.V1, "communications/template/{id:int}", c =>
+			{
+				CommunicationTemplate t = s.CommunicationTemplates.FirstOrDefault(x => x.Template.ID == c.Id())?.Template;
+				if (t != null)
+				{
+					t.SenderName = t.SenderName ?? string.Empty;
+					t.SenderEmail = t.SenderEmail ?? string.Empty;
+					t.SenderPhone = t.SenderPhone ?? string.Empty;
+				}
+				return t;
+			});
 
 			// #102-105 statistics and recipients, from what was stored.
 			r.Get(ApiRoot.V1, "communications/statistics/{id:int}", c =>
@@ -119,7 +130,7 @@ namespace Mellatra.Stubs.EmployeesApi.Routes
 		{
 			Area area = s.AreaOf(areaID);
 			if (comm.AreaID > 0)
-				return areaID == comm.AreaID;
+				return s.AreaWithin(areaID, comm.AreaID);
 			if (comm.BuildingID > 0)
 				return area != null && area.BuildingID == comm.BuildingID;
 			return comm.PropertyID <= 0 || (area?.PropertyID ?? propertyID) == comm.PropertyID;

@@ -37,9 +37,9 @@ namespace Mellatra.Stubs.EmployeesApi.Routes
 					.Where(a => mine.Contains(a.PropertyID))
 					.Where(a => q.PropertyID <= 0 || a.PropertyID == q.PropertyID)
 					.Where(a => q.Int("buildingid") <= 0 || a.BuildingID == q.Int("buildingid"))
-					.Where(a => q.Int("areaid") <= 0 || a.ID == q.Int("areaid"))
-					.Where(a => module == null || !module.Equals("Pm", StringComparison.OrdinalIgnoreCase) || a.IsPm)
-					.Where(a => module == null || !module.Equals("TR", StringComparison.OrdinalIgnoreCase) || a.IsTr)
+					.Where(a => q.Int("areaid") <= 0 || s.AreaWithin(a.ID, q.Int("areaid")))
+					.Where(a => module == null || !module.Equals("Pm", StringComparison.OrdinalIgnoreCase) || s.PropertyOf(a.PropertyID)?.HasPM == true)
+					.Where(a => module == null || !module.Equals("TR", StringComparison.OrdinalIgnoreCase) || s.PropertyOf(a.PropertyID)?.HasTR == true)
 					.Select(a => a.ID));
 				return s.Tenants.Where(t => t.AreaIDs.Any(areas.Contains)).Select(t => Enrich(s, t)).OrderBy(x => x.Name).ToList();
 			});

@@ -46,6 +46,11 @@ namespace Mellatra.Stubs.EmployeesApi.Routes
 
 				switch (args.Event)
 				{
+					case HistoryEvent.Open:
+						// the app's Assign action: the inspection goes to the chosen employee, its due date kept
+						if (args.HistoryEmployeeId > 0)
+							inspection.EmployeeAssignedId = args.HistoryEmployeeId;
+						break;
 					case HistoryEvent.Assigned:
 						inspection.EmployeeAssignedId = h.HistoryEmployeeId;
 						inspection.Status = InspectionStatus.Scheduled;
@@ -218,6 +223,23 @@ namespace Mellatra.Stubs.EmployeesApi.Routes
 				return task == null ? null : TaskView(s, task);
 			});
 			r.Get(ApiRoot.V2, "inspections/tasks/{id:int}/attachments", c => s.InspectionTaskOf(c.Id())?.Attachments.ToList());
+
+			// #80 the same task (template task and area) in the latest earlier inspection of the template that was rated.
+			r.Get(ApiRoot.V2, "inspections/previousTaskResult/{id:int}", c =>
+			{
+				InspectionTaskSM task = s.InspectionTaskOf(c.Id());
+				InspectionSM inspection = task == null ? null : s.InspectionOf(task.InspectionId);
+				if (inspection == null)
+					return null;
+				InspectionTaskSM previous = s.InspectionTasks
+					.Where(x => x.ID != task.ID && x.TemplateTaskId == task.TemplateTaskId && x.AreaId == task.AreaId && x.ScaleId.HasValue)
+					.Select(x => new { Task = x, Inspection = s.InspectionOf(x.InspectionId) })
+					.Where(x => x.Inspection != null && x.Inspection.DateCreated < inspection.DateCreated)
+					.OrderByDescending(x => x.Inspection.DateCreated)
+					.Select(x => x.Task)
+					.FirstOrDefault();
+				return previous == null ? null : TaskView(s, previous);
+			});
 
 			// #82-84 task attachments (the upload's single part has disposition type "file").
 			r.Post(ApiRoot.V2, "inspections/tasks/{id:int}/attachments/upload", c =>

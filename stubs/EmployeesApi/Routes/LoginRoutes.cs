@@ -86,8 +86,20 @@ namespace Mellatra.Stubs.EmployeesApi.Routes
 				return data;
 			}, anonymous: true);
 
-			// #7 e-mail verification probe.
-			r.Get(ApiRoot.V2, "employees/email/requires-verification", c => false);
+			// #7 e-mail verification probe: true while the user's primary e-mail is not confirmed.
+			r.Get(ApiRoot.V2, "employees/email/requires-verification", c => !c.User.Account.EmailVerified);
+
+			// #8 sets the primary e-mail and sends the verification mail to it (sending is forwarded, so recorded).
+			r.Post(ApiRoot.V2, "employees/email/update-send-verification", c =>
+			{
+				string email = (c.Read<SSOEmailUpdateSendArgs>()?.Email ?? string.Empty).Trim();
+				if (!System.Net.Mail.MailAddress.TryCreate(email, out System.Net.Mail.MailAddress address) || address.Address != email)
+					return Results.Json(new { Message = "The e-mail address is not valid." }, statusCode: StatusCodes.Status400BadRequest);
+				c.User.Account.Email = email;
+				c.User.Account.EmailVerified = false;
+				store.Record("email-verification", c.UserID, c.UserID, email);
+				return new SSOEmailUpdateSendResult();
+			});
 
 			// #6 OAuth token endpoint (form-encoded): authorization_code and refresh_token grants.
 			r.Post(ApiRoot.Auth, "connect/token", c =>

@@ -131,9 +131,16 @@ namespace Mellatra.Stubs.EmployeesApi.Routes
 			// #59e readings of one gauge over past work orders.
 			r.Get(ApiRoot.V1, "gaugereadings/history", c => s.GaugeReadings
 				.Where(x => x.GaugeId == c.Query.Int("gaugeid") && x.Value.HasValue)
-				.OrderByDescending(x => x.DateReadingTaken).ToList());
+				.OrderByDescending(x => x.DateReadingTaken)
+				.Select(x =>
+				{
+					// each past reading names the work order it was taken on
+					GaugeReading reading = Infrastructure.Json.Copy(x);
+					reading.DisplayId = s.PmOf(x.WorkOrderID)?.DisplayID ?? x.DisplayId;
+					return reading;
+				}).ToList());
 
-			// #72 turn a PM schedule's virtual work order into a real one.
+			// #72 turn a PM schedule's virtual work order into a real one, dispatched to the employee who asked for it.
 			r.Post(ApiRoot.V1, "virtualworkorder/generaterealwo", c =>
 			{
 				var args = Newtonsoft.Json.Linq.JObject.Parse(string.IsNullOrWhiteSpace(c.Body) ? "{}" : c.Body);
@@ -154,9 +161,9 @@ namespace Mellatra.Stubs.EmployeesApi.Routes
 					TradeID = schedule.TradeID,
 					EquipmentID = eq.ID,
 					AreaID = eq.AreaID,
-					EmployeeAssignedID = schedule.EmployeeAssignedID,
+					EmployeeAssignedID = c.UserID,
 					DateScheduled = date,
-					DateDispatched = schedule.EmployeeAssignedID > 0 ? DateTime.Now : Store.NotDispatched,
+					DateDispatched = DateTime.Now,
 					Reason = schedule.Frequency,
 					DateUpdated = DateTime.Now
 				};

@@ -174,6 +174,9 @@ namespace Mellatra.Stubs.EmployeesApi.Routes
 					return Answers.Failed2("WorkOrderID", "The work order was not found.");
 				foreach (WorkOrderService wos in s.WorkOrderServices.Where(x => x.WorkOrderID == wo.ID))
 					wos.IsBillable = false;
+				// With no lines yet, the work order gets one empty non-billable line, so it counts as serviced.
+				if (!s.WorkOrderServices.Any(x => x.WorkOrderID == wo.ID))
+					s.WorkOrderServices.Add(new WorkOrderService { ID = s.NextId("woservice"), WorkOrderID = wo.ID, Description = "No billable services", Quantity = 1 });
 				wo.IsPendingInvoice = false;
 				s.Touch("workordertr", wo.ID);
 				return Answers.Saved2(wo.ID);

@@ -642,6 +642,14 @@ namespace Mellatra.Android {
 			public const int woservice_material_tax = 2131232325; // 0x7f080645
 			public const int login_username_et = 2131232326; // 0x7f080646
 			public const int login_password_et = 2131232327; // 0x7f080647
+			// TR1: new ids from 0x7f080700
+			// TR2: new ids from 0x7f080780
+			// PM: new ids from 0x7f080800
+			// INSP: new ids from 0x7f080900
+			public const int location_details_et = 2131233024; // 0x7f080900
+			public const int time_taken_et = 2131233025; // 0x7f080901
+			// ACCT: new ids from 0x7f080a00
+			// EMERG: new ids from 0x7f080b00
 		}
 		
 		public partial class Layout {
@@ -754,6 +762,33 @@ namespace Mellatra.Android {
 			public const int ContactRecipientDetail = 2131362016; // 0x7f0a00e0
 			public const int EmployeeRecipientDetail = 2131362017; // 0x7f0a00e1
 			public const int CommunicationFilterMenu = 2131362018; // 0x7f0a00e2
+			// TR1: new layouts from 0x7f0a0100
+			public const int overview_content = 2131362048; // 0x7f0a0100
+			// TR2: new layouts from 0x7f0a0120
+			public const int ServicePicker = 2131362080; // 0x7f0a0120
+			public const int service_picker_item = 2131362081; // 0x7f0a0121
+			public const int LeaseCodeList = 2131362082; // 0x7f0a0122
+			public const int lease_code_item = 2131362083; // 0x7f0a0123
+			public const int FilteredLease = 2131362084; // 0x7f0a0124
+			public const int filtered_lease_item = 2131362085; // 0x7f0a0125
+			public const int wo_service_item = 2131362086; // 0x7f0a0126
+			// PM: new layouts from 0x7f0a0140
+			// INSP: new layouts from 0x7f0a0180
+			public const int menu_list_item = 2131362176; // 0x7f0a0180
+			public const int inspection_wo_list_item = 2131362177; // 0x7f0a0181
+			public const int inspection_history_item = 2131362178; // 0x7f0a0182
+			public const int inspection_section_item = 2131362179; // 0x7f0a0183
+			public const int inspection_task_item = 2131362180; // 0x7f0a0184
+			public const int requires_correction_item = 2131362181; // 0x7f0a0185
+			// ACCT: new layouts from 0x7f0a01c0
+			// EMERG: new layouts from 0x7f0a0200
+			public const int MainFrame = 2131362304; // 0x7f0a0200
+			public const int MainFrameMenu = 2131362305; // 0x7f0a0201
+			public const int EmergencyListItem = 2131362306; // 0x7f0a0202
+			public const int ContactRecipientListItem = 2131362307; // 0x7f0a0203
+			public const int EmployeeRecipientListItem = 2131362308; // 0x7f0a0204
+			public const int CommunicationCallItem = 2131362309; // 0x7f0a0205
+			public const int EmployeeRoleItem = 2131362310; // 0x7f0a0206
 		}
 		
 		public partial class Mipmap {

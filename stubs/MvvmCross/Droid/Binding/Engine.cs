@@ -132,7 +132,8 @@ namespace Cirrious.MvvmCross.Binding.Droid.Binders
 
 	/// <summary>
 	/// The binder: for each description finds the target binding (the registered factories first, then the
-	/// built-in Android ones, then a public settable property of that name) and connects it to the source path.
+	/// built-in Android ones, then a public settable property of that name, two-way when a "{Name}Changed" event
+	/// stands beside it) and connects it to the source path.
 	/// </summary>
 	public class MvxAndroidBinder : IMvxBinder
 	{
@@ -169,7 +170,12 @@ namespace Cirrious.MvvmCross.Binding.Droid.Binders
 				return binding;
 			var property = MvxPropertyLookup.Find(target.GetType(), targetName);
 			if (property != null && property.CanWrite && property.GetSetMethod() != null)
-				return new MvxPropertyInfoTargetBinding(target, property);
+			{
+				var changed = MvxWithEventPropertyInfoTargetBinding.ChangedEventOf(target.GetType(), property);
+				return changed != null
+					? new MvxWithEventPropertyInfoTargetBinding(target, property, changed)
+					: new MvxPropertyInfoTargetBinding(target, property);
+			}
 			return null;
 		}
 	}

@@ -69,6 +69,61 @@ namespace Cirrious.MvvmCross.Binding.Droid.Target
 		}
 	}
 
+	/// <summary>
+	/// A public property with a "{Name}Changed" event beside it (a custom view's own property): two-way, the
+	/// event reports the property's new value back to the source.
+	/// </summary>
+	public class MvxWithEventPropertyInfoTargetBinding : MvxPropertyInfoTargetBinding
+	{
+		private readonly PropertyInfo _property;
+		private readonly EventInfo _event;
+		private readonly EventHandler _handler;
+		private bool _subscribed;
+
+		public MvxWithEventPropertyInfoTargetBinding(object target, PropertyInfo property, EventInfo changedEvent)
+			: base(target, property)
+		{
+			_property = property;
+			_event = changedEvent;
+			_handler = OnTargetChanged;
+		}
+
+		public override MvxBindingMode DefaultMode
+		{
+			get { return MvxBindingMode.TwoWay; }
+		}
+
+		/// <summary>The "{Name}Changed" event of the property, when it is a plain EventHandler.</summary>
+		public static EventInfo ChangedEventOf(Type type, PropertyInfo property)
+		{
+			var changed = type.GetEvent(property.Name + "Changed", BindingFlags.Public | BindingFlags.Instance);
+			return changed != null && changed.EventHandlerType == typeof(EventHandler) ? changed : null;
+		}
+
+		public override void SubscribeToEvents()
+		{
+			if (_subscribed || Target == null)
+				return;
+			_event.AddEventHandler(Target, _handler);
+			_subscribed = true;
+		}
+
+		private void OnTargetChanged(object sender, EventArgs e)
+		{
+			FireValueChanged(_property.GetValue(Target));
+		}
+
+		protected override void Dispose(bool isDisposing)
+		{
+			if (isDisposing && _subscribed && Target != null)
+			{
+				_event.RemoveEventHandler(Target, _handler);
+				_subscribed = false;
+			}
+			base.Dispose(isDisposing);
+		}
+	}
+
 	/// <summary>TextView.Text; two-way for an EditText (its text changes go back to the source).</summary>
 	public class MvxTextViewTextTargetBinding : MvxAndroidTargetBinding
 	{

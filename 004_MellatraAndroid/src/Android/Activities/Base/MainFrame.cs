@@ -80,6 +80,31 @@ namespace Mellatra.Android.Activities.Base
 
         #region Life Cycle Method
         /// <summary>
+        /// 레이아웃, 액션 바, 오른쪽 슬라이딩 메뉴를 설정하고 프래그먼트 호스트로 등록한 뒤 첫 프래그먼트를 표시
+        /// </summary>
+        /// <param name="bundle"></param>
+        protected override void OnCreate(Bundle bundle)
+        {
+            base.OnCreate(bundle);
+            RequestWindowFeature(WindowFeatures.NoTitle);
+            SetContentView(Resource.Layout.MainFrame);
+
+            actionBar = FindViewById<LegacyBar.Library.Bar.LegacyBar>(Resource.Id.actionbar);
+            actionBar.BackgroundColorRaw = AppGlobal.IsOnline() ? Resource.Color.header_menu_bg_blue : Resource.Color.header_menu_bg_red;
+            menuAction = new TitleBarAction(Resource.Drawable.Peltatix_global_btn_submenu_001, OnMenuPressed);
+
+            rightMenu = new SlidingMenu(this) { Mode = MenuMode.Right, TouchModeAbove = TouchMode.Fullscreen, BehindOffset = 125, ShadowWidth = 15, ShadowDrawableRes = Resource.Drawable.shadow };
+            rightMenu.AttachToActivity(this, SlideStyle.Content);
+            rightMenu.SetMenu(Resource.Layout.MainFrameMenu);
+
+            presenter = Mvx.Resolve<ICustomPresenter>();
+            RegisterViewModelHosting(presenter);
+
+            if (bundle == null)
+                ShowFragment();
+        }
+
+        /// <summary>
         /// 상태 복원 시 현재 프래그먼트의 제목과 슬라이딩 메뉴를 다시 설정
         /// </summary>
         /// <param name="savedInstanceState"></param>

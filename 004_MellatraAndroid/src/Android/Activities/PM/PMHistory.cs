@@ -43,7 +43,7 @@ namespace Mellatra.Android.Activities.PM
         protected override void OnCreate(Bundle bundle)
         {
             base.OnCreate(bundle);
-            rootView = FindViewById<LinearLayout>(Resource.Id.header);
+            rootView = (LinearLayout)((View)pm_views.Parent).Parent;
         }
 
         /// <summary>

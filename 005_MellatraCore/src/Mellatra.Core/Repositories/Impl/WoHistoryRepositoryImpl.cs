@@ -409,6 +409,10 @@ WHERE WoHistoryID = @WoHistoryID";
                 case WoHistoryEvent.Cancel:
                 case WoHistoryEvent.Other:
                 case WoHistoryEvent.Progress:
+                case WoHistoryEvent.Travelling:
+                case WoHistoryEvent.Delayed:
+                case WoHistoryEvent.TimeTaken:
+                case WoHistoryEvent.Completed:
                     return true;
             }
 

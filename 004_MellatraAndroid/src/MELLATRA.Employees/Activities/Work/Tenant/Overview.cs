@@ -45,7 +45,7 @@ namespace Mellatra.Android
         }
         protected override void OnCreate(Bundle bundle)
         {
-            contentLayout = Resource.Layout.overview;
+            contentLayout = Resource.Layout.overview_content;
             base.OnCreate(bundle);
 
             SetHeaderBackgroundColor(Resource.Color.pm_task_normalbgcolor);

@@ -67,7 +67,8 @@ namespace Mellatra.Android.Activities.PropertyManager
 		protected override View LoadView(View item, GenericListView dt, int pos)
 		{
 			item.Id = pos;
-			item.FindViewById<TextView>(global::Android.Resource.Id.Text1).Text = dt.Name;
+			// the row is simple_list_item_1's TextView itself, whose id (text1) was just replaced by the position
+			((TextView)item).Text = dt.Name;
 			return item;
 		}
 	}

@@ -17,5 +17,11 @@ namespace Mellatra.Android.Activities.TR.Lease
             get { return (FilteredLeaseViewModel)base.ViewModel; }
             set { base.ViewModel = value; }
         }
+
+        protected override void OnViewModelSet()
+        {
+            base.OnViewModelSet();
+            SetContentView(Resource.Layout.FilteredLease);
+        }
     }
 }

@@ -20,6 +20,12 @@ namespace Mellatra.Android.Activities.TR.Lease
             set { base.ViewModel = value; }
         }
 
+        protected override void OnViewModelSet()
+        {
+            base.OnViewModelSet();
+            SetContentView(Resource.Layout.LeaseCodeList);
+        }
+
         protected override void OnDestroy()
         {
             ((IVisibilityViewModel)this.ViewModel).IsDestroyed();

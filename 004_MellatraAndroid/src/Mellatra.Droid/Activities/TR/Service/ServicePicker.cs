@@ -41,6 +41,12 @@ namespace Mellatra.Android.Activities.TR.Service
             }
         }
 
+        protected override void OnViewModelSet()
+        {
+            base.OnViewModelSet();
+            SetContentView(Resource.Layout.ServicePicker);
+        }
+
         private void SetFrameTitle(string title, bool gone = true)
         {
             actionBar.Visibility = UiHelper.ToVisibility(!string.IsNullOrEmpty(title), gone);

@@ -95,7 +95,7 @@ namespace Mellatra.Android.Activities.Main
             errorText.Visibility = ViewStates.Gone;
             GlobalHelper.HideKeyboard(this);
 
-            UiHelper.DataBindAsync(this, Data.SSOEmailVerification.UpdateSendVerification(new SSOEmailUpdateSendArgs()), result =>
+            UiHelper.DataBindAsync(this, Data.SSOEmailVerification.UpdateSendVerification(new SSOEmailUpdateSendArgs { Email = email }), result =>
             {
                 primaryEmailText.Text = email;
                 SharedpreferenceHelper.StoreEmailVerificationReminder(NextReminderTime());

@@ -3,14 +3,16 @@ namespace Mellatra.Core.ViewModels.Inspection.MyWorks
     using System;
     using System.Threading.Tasks;
     using Cirrious.MvvmCross.Plugins.Messenger;
+    using Cirrious.MvvmCross.ViewModels;
     using Mellatra.Core.Infrastructure;
     using Mellatra.Core.Message.Inspection;
     using Mellatra.Core.Repositories;
 
     /// <summary>
     /// Base of the screens of one inspection: keeps its id, loads it and lets the screens finish binding.
+    /// Its menu (details, history, tasks and the actions) is the inspection menu of the screen.
     /// </summary>
-    public abstract class BaseInspectionViewModel : BaseViewModel
+    public abstract class BaseInspectionViewModel : BaseViewModel, IMenuViewModel
     {
         protected int inspectionId;
         protected Views.Inspections.Inspection inspection;
@@ -28,11 +30,18 @@ namespace Mellatra.Core.ViewModels.Inspection.MyWorks
             get { return this.inspection; }
         }
 
+        public IMvxViewModel MenuView { get; private set; }
+
         public void Init(string inspectionId)
         {
             int id;
             if (int.TryParse(inspectionId, out id))
                 this.inspectionId = id;
+            this.MenuView = new PropertyInspectionMenuViewModel(this.inspectionRepository, this._systemServices.Messenger, this.inspectionId, this);
+        }
+
+        public virtual void SetMenuSelection()
+        {
         }
 
         public override async void Start()
@@ -57,6 +66,9 @@ namespace Mellatra.Core.ViewModels.Inspection.MyWorks
         protected async Task<Views.Inspections.Inspection> FetchInspection()
         {
             this.inspection = await this.inspectionRepository.GetInspection(this.inspectionId);
+            var menu = this.MenuView as PropertyInspectionMenuViewModel;
+            if (menu != null && this.inspection != null)
+                menu.BindInspection(this.inspection);
             this.RaisePropertyChanged(() => this.Inspection);
             return this.inspection;
         }

@@ -58,7 +58,7 @@ namespace Mellatra.Core.ViewModels.Communication
 
         protected override Task<QueryResult<T>> DataBindCall()
         {
-            oq.UserDialogService.ShowLoading();
+            IsLoading = true;
             return CustomDataCall();
         }
 

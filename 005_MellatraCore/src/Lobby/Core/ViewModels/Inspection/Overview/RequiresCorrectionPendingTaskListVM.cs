@@ -56,7 +56,7 @@ namespace Mellatra.Core.ViewModels.Inspection.Overview
                 var result = await InspectionRepository.GetRequiresCorrectionTasks(new RequiresCorrectionListQuery()
                 {
                     PropertyId = PropertyID,
-                    ShowOnly = RequiresCorrectionListQuery.ShowOnlyEnum.Fixed,
+                    ShowOnly = RequiresCorrectionListQuery.ShowOnlyEnum.Pending,
                     Sorts = SortOptions,
                     MaxResults = 20,
                     Page = currentPage

@@ -1,0 +1,284 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Mellatra.Employees.Api.Models;
+using Mellatra.Stubs.EmployeesApi;
+using Xunit;
+
+namespace Mellatra.Tests.Jobs
+{
+	/// <summary>Jobs 18-25: preventive-maintenance work orders and equipment asset tags, on the phone stand-in against the server stand-in.</summary>
+	public class PmWorkTests
+	{
+		private static Phone SignedIn(EmployeesApiServer server, string user, string password)
+		{
+			var phone = new Phone(Directory.CreateTempSubdirectory("mellatra-phone-").FullName);
+			SignInTests.SetServer(phone, server);
+			Assert.StartsWith("== Home", SignInTests.SignIn(phone, user, password));
+			return phone;
+		}
+
+		/// <summary>Home MY WORK → My PM Work Orders → the PM in that row of the list (0: 20002 fire pump, 1: 20001 AHU-1).</summary>
+		private static string OpenMyPm(Phone phone, int row)
+		{
+			phone.Do("tap witget_icon_my_work");
+			string list = phone.Do("tap My PM Work Orders");
+			Assert.StartsWith("== TRListing", list);
+			string detail = phone.Do("pick wo_List " + row);
+			Assert.StartsWith("== PMDetail", detail);
+			return detail;
+		}
+
+		private static string Menu(Phone phone, string item)
+		{
+			phone.Do("tap headerButton");
+			return phone.Do("tap " + item);
+		}
+
+		/// <summary>Lets the app's sync run until the server holds what the condition asks for.</summary>
+		private static void WaitForServer(Phone phone, EmployeesApiServer server, Func<bool> condition)
+		{
+			for (int i = 0; i < 50; i++)
+			{
+				lock (server.Store)
+					if (condition())
+						return;
+				Thread.Sleep(200);
+				phone.Do("screen");
+			}
+			lock (server.Store)
+				Assert.True(condition(), "the server never got it");
+		}
+
+		[Fact]
+		public void Job18_ReviewPmDetailsReferencesHistoryAndAttachments()
+		{
+			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
+			using (var phone = SignedIn(server, "demo\\tech", "tech123"))
+			{
+				string detail = OpenMyPm(phone, 1);
+				Assert.Contains("wo_description TextView \"Replace filters, check belts and bearings\"", detail);
+				Assert.Contains("txtName TextView \"AHU-1 Air Handler\"", detail);
+				Assert.Contains("txtSerial TextView \"TR-88213\"", detail);
+				Assert.Contains("[0] O&M manual", detail);
+
+				Assert.Contains("-- intent: android.intent.action.VIEW https://docs.example/ahu-1.pdf", phone.Do("tap description"));
+
+				string history = Menu(phone, "History");
+				Assert.StartsWith("== PMHistory", history);
+				Assert.Contains("noHistory TextView \"No history\"", history);
+
+				string attachments = Menu(phone, "Attachments");
+				Assert.StartsWith("== PMAttachments", attachments);
+				Assert.Contains("[0] ahu-1-nameplate.txt", attachments);
+			}
+		}
+
+		[Fact]
+		public void Job19_ChecklistLinesAndScheduledItemsAreKeptOnThePhone()
+		{
+			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
+			using (var phone = SignedIn(server, "demo\\tech", "tech123"))
+			{
+				OpenMyPm(phone, 1);
+				string tasks = Menu(phone, "Tasks");
+				Assert.Contains("[0] Replace filters", tasks);
+				Assert.Contains("[1] Check belts and bearings", tasks);
+
+				string task = phone.Do("pick PMTasksList 0");
+				Assert.Contains("[1] [ ] | Filters replaced", task);
+				phone.Do("tap taskLineCheckbox");
+				phone.Do("type taskLineEditText 120");
+				Assert.StartsWith("== PMTaskList", phone.Do("back"));
+
+				// the lines are written to the phone's database in the background: open the task again once they are
+				string again = phone.Do("pick PMTasksList 0");
+				for (int i = 0; i < 10 && !again.Contains("| 120"); i++)
+				{
+					phone.Do("back");
+					Thread.Sleep(200);
+					again = phone.Do("pick PMTasksList 0");
+				}
+				Assert.Contains("[1] [x] | Filters replaced", again);
+				Assert.Contains("[2] Pressure drop after (Pa) | 120", again);
+
+				string items = Menu(phone, "Items");
+				Assert.Contains("[0] [ ] | 1. Filter 24x24x2 (x4) | Part | AHU-1 cabinet", items);
+				phone.Do("tap checkBtn");
+				phone.Do("back");
+				Assert.Contains("[0] [x] | 1. Filter 24x24x2 (x4)", Menu(phone, "Items"));
+
+				// nothing goes to the server before the PM is completed
+				lock (server.Store)
+					Assert.Equal(0, server.Store.PmScheduledItems.Single(x => x.ID == 7201).State);
+			}
+		}
+
+		[Fact]
+		public void Job20_GaugeReadingIsSavedAndPastReadingsAreShown()
+		{
+			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
+			using (var phone = SignedIn(server, "demo\\tech", "tech123"))
+			{
+				OpenMyPm(phone, 1);
+				string gauges = Menu(phone, "Gauges");
+				Assert.StartsWith("== PMGauges", gauges);
+				Assert.Contains("[0] Supply air temperature (C) | History", gauges);
+
+				phone.Do("tap gauge_value_text");
+				phone.Do("type gauge_value_text 14.5");
+				Assert.Contains("[0] Supply air temperature (C) | 14.5 | History", phone.Do("done gauge_value_text"));
+
+				string history = phone.Do("tap view_history_txt");
+				Assert.StartsWith("== PMGaugeHistory", history);
+				Assert.Contains("[0] 13.5 C | 19990 | 10/10/2024", history);
+
+				phone.Do("back");
+				Assert.Contains("[0] Supply air temperature (C) | 14.5 | History", Menu(phone, "Gauges"));
+			}
+		}
+
+		[Fact]
+		public void Job21_NoteGoesToTheServerAndACompletedPmLeavesMyPms()
+		{
+			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
+			using (var phone = SignedIn(server, "demo\\tech", "tech123"))
+			{
+				OpenMyPm(phone, 1);
+				string notes = Menu(phone, "Notes");
+				Assert.StartsWith("== PMActions", notes);
+				phone.Do("type note_edittext Belt worn, order a new one");
+				Assert.StartsWith("== PMHistory", phone.Do("tap actionSubmitBtn"));
+				lock (server.Store)
+					Assert.Contains(server.Store.Histories, h => h.WorkOrderID == 6001 && h.Event == WoHistoryEvent.Notes && h.Notes == "Belt worn, order a new one");
+
+				OpenMyPmFromList(phone, 0);
+				phone.Do("tap btnImpairmentTimer");
+				phone.Do("button positive");
+				phone.Do("tap btnImpairmentTimer");
+				phone.Do("button positive");
+				Menu(phone, "Complete");
+				phone.Do("type note_edittext Pump ran fine");
+				string list = phone.Do("tap actionSubmitBtn");
+				Assert.StartsWith("== TRListing", list);
+
+				WaitForServer(phone, server, () => server.Store.WorkOrdersPm.Single(x => x.ID == 6002).DateCompleted != null);
+				string after = phone.Do("screen");
+				Assert.Contains("wo_List ListView (1 row)", after);
+				Assert.DoesNotContain("20002", after);
+			}
+		}
+
+		/// <summary>Back to My PM Work Orders, then the PM in that row.</summary>
+		private static void OpenMyPmFromList(Phone phone, int row)
+		{
+			for (int i = 0; i < 6 && !phone.Screen.StartsWith("== TRListing"); i++)
+				phone.Do("back");
+			Assert.StartsWith("== PMDetail", phone.Do("pick wo_List " + row));
+		}
+
+		[Fact]
+		public void Job22_ImpairmentTimerStartsAndStopsOnTheServer()
+		{
+			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
+			using (var phone = SignedIn(server, "demo\\tech", "tech123"))
+			{
+				string detail = OpenMyPm(phone, 0);
+				Assert.Contains("txtImpairmentDesc TextView \"Run fire pump 30 minutes\"", detail);
+				Assert.Contains("btnImpairmentTimer Button \"Start\"", detail);
+
+				Assert.Contains("Are you sure you want to start the impairment timer?", phone.Do("tap btnImpairmentTimer"));
+				Assert.Contains("btnImpairmentTimer Button \"Stop\"", phone.Do("button positive"));
+				lock (server.Store)
+					Assert.Equal(ImpairmentStatus.Started, server.Store.PmTasks.Single(x => x.ID == 7003).ImpairmentStatus);
+
+				phone.Do("tap btnImpairmentTimer");
+				string stopped = phone.Do("button positive");
+				Assert.Contains("txtImpairmentDate TextView \"Completed on", stopped);
+				Assert.Contains("btnImpairmentTimer Button \"Stop\" [hidden]", stopped);
+				lock (server.Store)
+					Assert.Equal(ImpairmentStatus.Completed, server.Store.PmTasks.Single(x => x.ID == 7003).ImpairmentStatus);
+			}
+		}
+
+		[Fact]
+		public void CompletionIsRefusedWhileTheImpairmentTimerIsNotRunOrChecklistValuesAreMissing()
+		{
+			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
+			using (var phone = SignedIn(server, "demo\\tech", "tech123"))
+			{
+				OpenMyPm(phone, 0);
+				Menu(phone, "Complete");
+				Assert.Contains("\"The impairment timer has not been started.\"", phone.Do("tap actionSubmitBtn"));
+				Assert.StartsWith("== PMActions", phone.Do("button neutral"));
+
+				OpenMyPmFromList(phone, 1);
+				Menu(phone, "Complete");
+				string refused = phone.Do("tap actionSubmitBtn");
+				Assert.StartsWith("== PMActions", refused);
+				Assert.Contains("\"All tasks must be completed first.\"", refused);
+
+				phone.Do("screen");
+				lock (server.Store)
+					Assert.All(server.Store.WorkOrdersPm.Where(x => x.ID == 6001 || x.ID == 6002), x => Assert.Null(x.DateCompleted));
+			}
+		}
+
+		[Fact]
+		public void Job24_ScannedEquipmentShowsItsWorkAndAVirtualWorkOrderIsTakenByMe()
+		{
+			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
+			using (var phone = SignedIn(server, "demo\\super", "super123"))
+			{
+				Assert.StartsWith("== AssetScanActivity", phone.Do("tap witget_icon_asset_scan"));
+				string equipment = phone.Do("scan AT-1001");
+				Assert.StartsWith("== EquipmentDetailActivity", equipment);
+				Assert.Contains("equip_name TextView \"AHU-1 Air Handler\"", equipment);
+				Assert.Contains("[0] 2 | Quarterly AHU-1 service | 20001", equipment);
+				Assert.Contains("[1] 2 | Annual AHU-1 coil cleaning | Annually", equipment);
+
+				string details = phone.Do("tap page2_button");
+				Assert.Contains("serialTv TextView \"TR-88213\"", details);
+				Assert.Contains("assetCodeTv TextView \"AT-1001\"", details);
+				phone.Do("tap page1_button");
+
+				Assert.Contains("Do you want to assign it to yourself?", phone.Do("pick equipWoListView 1"));
+				string taken = phone.Do("button positive");
+
+				WorkOrderPm created;
+				lock (server.Store)
+				{
+					Assert.DoesNotContain(server.Store.EquipmentSchedules, x => x.ID == 1301);
+					created = server.Store.WorkOrdersPm.Single(x => x.EquipmentID == 1101 && x.Title == "Annual AHU-1 coil cleaning");
+					Assert.Equal(1002, created.EmployeeAssignedID);
+				}
+				Assert.Contains("Annual AHU-1 coil cleaning | " + created.DisplayID, taken);
+			}
+		}
+
+		[Fact]
+		public void Job25_UnknownTagIsRegisteredToTheChosenEquipment()
+		{
+			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
+			using (var phone = SignedIn(server, "demo\\super", "super123"))
+			{
+				phone.Do("tap witget_icon_asset_scan");
+				string assign = phone.Do("scan AT-9999");
+				Assert.StartsWith("== AssignEquipmentActivity", assign);
+				Assert.Contains("screenTitle TextView \"Asset Code AT-9999\"", assign);
+				Assert.Contains("btn_assign Button \"Assign Asset Code\" [disabled]", assign);
+
+				string found = phone.Do("tap btn_get_list");
+				Assert.Contains("[1] Domestic Water Heater WH-2", found);
+				phone.Do("pick list_view_equip 1");
+				string done = phone.Do("tap btn_assign");
+				Assert.Contains("-- dialog: \"The asset code was assigned.\"", done);
+				lock (server.Store)
+					Assert.Equal("AT-9999", server.Store.Equipment.Single(x => x.ID == 1104).AssetCode);
+
+				Assert.StartsWith("== AssetScanActivity", phone.Do("button positive"));
+			}
+		}
+	}
+}
