@@ -1,4 +1,4 @@
-// Stand-in for the phone (the Android host): the touch commands read from standard input (tap, type, pick, menu, back, button, scan, camera, done, network).
+// Stand-in for the phone (the Android host): the touch commands read from standard input (tap, type, pick, scroll, menu, back, button, scan, camera, done, network).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,7 +15,7 @@ namespace Mellatra.Device
 	/// <summary>Carries out one command line on the app, as a person at the phone would. A refused command throws <see cref="CommandException"/>.</summary>
 	internal sealed class Commands
 	{
-		public const string Usage = "commands: screen | tap ID|TEXT | type ID TEXT | pick ID N | menu [TITLE] | back | button positive|negative|neutral | scan CODE | camera ok|cancel | done ID | network on|off | quit";
+		public const string Usage = "commands: screen | tap ID|TEXT | type ID TEXT | pick ID N | scroll ID N | menu [TITLE] | back | button positive|negative|neutral | scan CODE | camera ok|cancel | done ID | network on|off | quit";
 
 		private readonly TextWriter output;
 		private readonly DialogStack dialogs;
@@ -51,6 +51,12 @@ namespace Mellatra.Device
 					if (target.Length == 0 || !int.TryParse(number, out var index))
 						throw new CommandException("usage: pick ID N");
 					Pick(target, index);
+					return;
+				case "scroll":
+					var scrolled = FirstWord(rest, out var row);
+					if (scrolled.Length == 0 || !int.TryParse(row, out var top))
+						throw new CommandException("usage: scroll ID N");
+					Scroll(scrolled, top);
 					return;
 				case "menu":
 					Menu(rest);
@@ -207,6 +213,17 @@ namespace Mellatra.Device
 			if (!(view is AdapterView list))
 				throw new CommandException(id + " is a " + ScreenPrinter.ShortType(view.GetType()) + "; pick works on lists, spinners and dialogs");
 			PickInList(id, list, index);
+		}
+
+		/// <summary>A swipe on a list until the row at that position is the top one.</summary>
+		private void Scroll(string id, int index)
+		{
+			var view = FindView(id);
+			if (!(view is AbsListView list))
+				throw new CommandException(id + " is a " + ScreenPrinter.ShortType(view.GetType()) + "; scroll works on lists");
+			if (index < 0 || index >= list.Count)
+				throw new CommandException(id + " has " + list.Count + " rows; there is no row " + index);
+			StandInHost.Run(() => list.ScrollTo(index));
 		}
 
 		private void PickInList(string id, AdapterView list, int index)
@@ -367,6 +384,12 @@ namespace Mellatra.Device
 			var root = top is Dialog dialog ? dialog.ContentRoot : activityRoot;
 			if (root == null)
 				throw new CommandException("no activity is showing");
+			// OUTER/ID: the view inside the named one, where compound views repeat their inner ids
+			for (int slash = id.IndexOf('/'); slash > 0 && FirstShown(root, id.Substring(0, slash)) is View outer; slash = id.IndexOf('/'))
+			{
+				root = outer;
+				id = id.Substring(slash + 1);
+			}
 			var matches = new List<View>();
 			Collect(root, id, matches);
 			if (matches.Count == 0)
@@ -379,6 +402,13 @@ namespace Mellatra.Device
 				throw new CommandException(behind.Count > 0 ? id + " is behind the open dialog" : "no view '" + id + "' on this screen");
 			}
 			return matches.FirstOrDefault(v => v.IsShown) ?? throw new CommandException(id + " is hidden");
+		}
+
+		private static View FirstShown(View root, string id)
+		{
+			var matches = new List<View>();
+			Collect(root, id, matches);
+			return matches.FirstOrDefault(v => v.IsShown);
 		}
 
 		private static void Collect(View view, string id, List<View> matches)

@@ -1,6 +1,7 @@
 // Stand-in for Mono.Android (Xamarin.Android): Android.Widget adapter views (ListView, Spinner): rows are built from the adapter on the UI queue.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Android.Content;
 using Android.Database;
 using Android.Graphics.Drawables;
@@ -107,7 +108,7 @@ namespace Android.Widget
 
 		public int SelectedItemPosition { get; private protected set; } = InvalidPosition;
 
-		public long SelectedItemId => GetItemIdAtPosition(SelectedItemPosition);
+		public virtual long SelectedItemId => GetItemIdAtPosition(SelectedItemPosition);
 
 		public Java.Lang.Object SelectedItem => GetItemAtPosition(SelectedItemPosition);
 
@@ -121,7 +122,8 @@ namespace Android.Widget
 		public long GetItemIdAtPosition(int position) =>
 			adapter == null || position < 0 || position >= adapter.Count ? InvalidRowId : adapter.GetItemId(position);
 
-		public int FirstVisiblePosition => 0;
+		/// <summary>The row the list is scrolled to (the first one on top).</summary>
+		public int FirstVisiblePosition { get; private protected set; }
 
 		public int LastVisiblePosition => Math.Min(Count, MaxRows) - 1;
 
@@ -305,6 +307,14 @@ namespace Android.Widget
 
 		public event EventHandler<ScrollStateChangedEventArgs> ScrollStateChanged;
 
+		/// <summary>The user scrolled the list until this row is the top one: the scroll state goes touch-scroll, then idle.</summary>
+		public void ScrollTo(int position)
+		{
+			FirstVisiblePosition = Math.Max(0, Math.Min(position, Count - 1));
+			ScrollStateChanged?.Invoke(this, new ScrollStateChangedEventArgs(this, ScrollState.TouchScroll));
+			ScrollStateChanged?.Invoke(this, new ScrollStateChangedEventArgs(this, ScrollState.Idle));
+		}
+
 		/// <summary>The user scrolled the list (to the end): the scroll state goes touch-scroll, then idle.</summary>
 		public void Scroll()
 		{
@@ -350,9 +360,11 @@ namespace Android.Widget
 
 		public void SetFooterDividersEnabled(bool footerDividersEnabled) => FooterDividersEnabled = footerDividersEnabled;
 
+		/// <summary>Selects the row and scrolls the list so that it is the top one.</summary>
 		public override void SetSelection(int position)
 		{
 			SelectedItemPosition = position >= 0 && position < Count ? position : InvalidPosition;
+			FirstVisiblePosition = Math.Max(0, Math.Min(position, Count - 1));
 		}
 
 		public void SetSelectionAfterHeaderView() => SetSelection(0);
@@ -441,13 +453,25 @@ namespace Android.Widget
 			base.DataChanged();
 		}
 
+		/// <summary>Selects the item; a position past the end selects the last item, as the next layout pass does on Android.</summary>
 		public override void SetSelection(int position)
 		{
+			if (position >= Count && Count > 0)
+				position = Count - 1;
 			SelectedItemPosition = position >= 0 && position < Count ? position : InvalidPosition;
 			RequestRows();
 		}
 
 		public void SetSelection(int position, bool animate) => SetSelection(position);
+
+		/// <summary>A tap that no listener takes opens the drop-down: a dialog of the items; choosing one selects it.</summary>
+		public override bool PerformClick()
+		{
+			if (base.PerformClick())
+				return true;
+			new Android.App.AlertDialog.Builder(Context).SetTitle(Prompt).SetItems(ItemTexts().ToArray(), (sender, e) => SetSelection(e.Which)).Show();
+			return true;
+		}
 
 		public override View SelectedView => ChildCount > 0 ? GetChildAt(0) : null;
 
@@ -456,11 +480,19 @@ namespace Android.Widget
 			var adapter = Adapter;
 			int selected = SelectedItemPosition;
 			BuildRows(selected, selected >= 0 && adapter != null ? 1 : 0, (position, convert) => adapter.GetView(position, convert, this));
-			if (selected != notifiedPosition)
+			// a spinner that is gone is not laid out, so it tells its selection only once it is shown
+			if (selected != notifiedPosition && Visibility != ViewStates.Gone)
 			{
 				notifiedPosition = selected;
 				RaiseItemSelected(SelectedView, selected);
 			}
+		}
+
+		protected override void OnVisibilityChanged(View changedView, ViewStates visibility)
+		{
+			base.OnVisibilityChanged(changedView, visibility);
+			if (visibility != ViewStates.Gone && SelectedItemPosition != notifiedPosition)
+				RequestRows();
 		}
 
 		/// <summary>The text of each item as its drop-down row shows it.</summary>

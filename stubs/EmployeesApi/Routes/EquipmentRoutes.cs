@@ -86,10 +86,15 @@ namespace Mellatra.Stubs.EmployeesApi.Routes
 			{
 				int equipmentId = c.Query.Int("equipmentId");
 				HashSet<int> wos = new HashSet<int>(s.WorkOrdersPm.Where(x => x.EquipmentID == equipmentId).Select(x => x.ID));
-				// The latest reading of each gauge of the equipment.
+				// Each gauge of the equipment (its ID is the gauge's) with its latest reading.
 				return s.GaugeReadings.Where(x => wos.Contains(x.WorkOrderID))
 					.GroupBy(x => x.GaugeId)
-					.Select(g => g.OrderByDescending(x => x.Value.HasValue).ThenByDescending(x => x.DateReadingTaken).First())
+					.Select(g =>
+					{
+						GaugeReading gauge = Infrastructure.Json.Copy(g.OrderByDescending(x => x.Value.HasValue).ThenByDescending(x => x.DateReadingTaken).First());
+						gauge.ID = g.Key;
+						return gauge;
+					})
 					.OrderBy(x => x.GaugeTitle)
 					.ToList();
 			});

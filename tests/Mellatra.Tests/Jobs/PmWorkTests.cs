@@ -75,8 +75,19 @@ namespace Mellatra.Tests.Jobs
 			}
 		}
 
+		/// <summary>On a task: Enter Time, the time picker scrolled to that many hours and minutes, Save, then Submit.</summary>
+		private static string EnterTaskTime(Phone phone, int hours, int minutes, string expected)
+		{
+			phone.Do("tap EnterTimeButton");
+			Assert.Contains("-- dialog: (TimePickerDialog)", phone.Do("tap EnteredText"));
+			phone.Do("scroll hourList " + hours);
+			phone.Do("scroll minList " + minutes);
+			Assert.Contains("EnteredText EditText \"" + expected + "\"", phone.Do("tap saveBtn"));
+			return phone.Do("tap SubmitButton");
+		}
+
 		[Fact]
-		public void Job19_ChecklistLinesAndScheduledItemsAreKeptOnThePhone()
+		public void Job19_ChecklistLinesItemsAndTaskTimesAreUploadedWhenThePmCompletes()
 		{
 			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
 			using (var phone = SignedIn(server, "demo\\tech", "tech123"))
@@ -103,15 +114,48 @@ namespace Mellatra.Tests.Jobs
 				Assert.Contains("[1] [x] | Filters replaced", again);
 				Assert.Contains("[2] Pressure drop after (Pa) | 120", again);
 
+				// the task's time: 1 hour 15 minutes, with a note; the history goes to the server at once
+				Assert.StartsWith("== PMTaskList", EnterTaskTime(phone, 1, 15, "1hr 15min"));
+				Assert.Contains("TaskTimeResult TextView \"Time spent: 1hr 15min\"", phone.Do("pick PMTasksList 0"));
+				lock (server.Store)
+					Assert.Contains(server.Store.Histories, h => h.WorkOrderID == 6001 && h.WoTaskId == 7001 && h.TimeTaken == 75);
+				phone.Do("back");
+
+				phone.Do("pick PMTasksList 1");
+				phone.Do("tap taskLineCheckbox");
+				Assert.Contains("[1] Completed", phone.Do("tap taskChecklistButton"));
+				phone.Do("pick dialog 1");
+				EnterTaskTime(phone, 0, 30, "0hr 30min");
+
 				string items = Menu(phone, "Items");
 				Assert.Contains("[0] [ ] | 1. Filter 24x24x2 (x4) | Part | AHU-1 cabinet", items);
 				phone.Do("tap checkBtn");
-				phone.Do("back");
-				Assert.Contains("[0] [x] | 1. Filter 24x24x2 (x4)", Menu(phone, "Items"));
+				Menu(phone, "Gauges");
+				phone.Do("tap gauge_value_text");
+				phone.Do("type gauge_value_text 14.5");
+				phone.Do("done gauge_value_text");
 
-				// nothing goes to the server before the PM is completed
+				// the lines and items go to the server only when the PM is completed
 				lock (server.Store)
+				{
 					Assert.Equal(0, server.Store.PmScheduledItems.Single(x => x.ID == 7201).State);
+					Assert.NotEqual("120", server.Store.PmTasks.Single(x => x.ID == 7001).TaskLines.Single(x => x.ID == 7102).ReadingValue);
+				}
+
+				Menu(phone, "Complete");
+				phone.Do("type note_edittext Filters and belts done");
+				Assert.StartsWith("== TRListing", phone.Do("tap actionSubmitBtn"));
+				WaitForServer(phone, server, () => server.Store.WorkOrdersPm.Single(x => x.ID == 6001).DateCompleted != null);
+				lock (server.Store)
+				{
+					PmTask filters = server.Store.PmTasks.Single(x => x.ID == 7001);
+					Assert.Equal(75, filters.TimeTaken);
+					Assert.Equal("120", filters.TaskLines.Single(x => x.ID == 7102).ReadingValue);
+					PmTask belts = server.Store.PmTasks.Single(x => x.ID == 7002);
+					Assert.Equal(30, belts.TimeTaken);
+					Assert.Equal(1, belts.TaskLines.Single(x => x.ID == 7105).CheckingValue);
+					Assert.Equal(1, server.Store.PmScheduledItems.Single(x => x.ID == 7201).State);
+				}
 			}
 		}
 
@@ -225,8 +269,81 @@ namespace Mellatra.Tests.Jobs
 			}
 		}
 
+		/// <summary>The create form's estimated time: its box, then the time picker scrolled to that many hours and quarter hours.</summary>
+		private static string EnterEstimatedTime(Phone phone, int hours, int quarters)
+		{
+			Assert.Contains("-- dialog: (TimePickerDialog)", phone.Do("tap wo_create_time_DropBox/textBoxText"));
+			phone.Do("scroll hourList " + hours);
+			phone.Do("scroll minList " + quarters);
+			return phone.Do("tap saveBtn");
+		}
+
 		[Fact]
-		public void Job24_ScannedEquipmentShowsItsWorkAndAVirtualWorkOrderIsTakenByMe()
+		public void Job23_OnDemandPmIsCreatedForTheChosenEquipment()
+		{
+			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
+			using (var phone = SignedIn(server, "demo\\tech", "tech123"))
+			{
+				Assert.StartsWith("== CreateList", phone.Do("tap witget_icon_create"));
+				string form = phone.Do("tap Preventive Maintenance");
+				Assert.StartsWith("== CreateOnDemandWo", form);
+				Assert.Contains("wo_create_trade_DropBox ASpinner \"\" (item 0 of 5:  | Electrical | General | HVAC | Plumbing)", form);
+
+				phone.Do("type textExitText Replace belt on AHU-1");
+				phone.Do("type wo_create_instruction_textdropbox/textExitText Belt is frayed");
+				phone.Do("pick wo_create_trade_DropBox 3");
+				phone.Do("pick wo_create_property_DropBox 1");
+				phone.Do("pick wo_create_building_DropBox 1");
+				string chosen = phone.Do("pick wo_create_equipment_DropBox 1");
+				Assert.Contains("wo_create_equipment_DropBox ASpinner \"AHU-1 Air Handler\"", chosen);
+				Assert.Contains("wo_create_equipmentinfo TextView \"FLOOR: B1\\nSUITE: Mechanical Room", chosen);
+
+				// the estimated time is required
+				Assert.Contains("-- dialog: \"Error\" / \"Estimated time is required.", phone.Do("tap wo_create_create_textview"));
+				phone.Do("button neutral");
+				Assert.Contains("textBoxText TextView \"2hr 30min\"", EnterEstimatedTime(phone, 2, 2));
+
+				string done = phone.Do("tap wo_create_create_textview");
+				Assert.StartsWith("== CreateDone", done);
+				Assert.Contains("txtTitle2 TextView \"Would you like to create another one?\"", done);
+				lock (server.Store)
+				{
+					WorkOrderPm created = server.Store.WorkOrdersPm.Single(x => x.Title == "Replace belt on AHU-1");
+					Assert.Equal(1101, created.EquipmentID);
+					Assert.Equal(701, created.TradeID);
+					Assert.Equal(150, created.MinutesEstimated);
+					Assert.Equal("Belt is frayed", created.Instructions);
+				}
+				Assert.StartsWith("== Home", phone.Do("tap btn_no"));
+			}
+		}
+
+		[Fact]
+		public void PmCreatedFromScannedEquipmentStartsAtItsLocation()
+		{
+			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
+			using (var phone = SignedIn(server, "demo\\super", "super123"))
+			{
+				phone.Do("tap witget_icon_asset_scan");
+				phone.Do("scan AT-1002");
+				string form = phone.Do("tap createBtn");
+				Assert.StartsWith("== CreateOnDemandWo", form);
+				Assert.Contains("wo_create_building_DropBox ASpinner \"Harbour Point Tower\"", form);
+				Assert.Contains("wo_create_equipment_DropBox ASpinner \"Fire Pump FP-1\"", form);
+
+				phone.Do("type textExitText Repack pump seal");
+				phone.Do("pick wo_create_trade_DropBox 4");
+				EnterEstimatedTime(phone, 1, 0);
+				string done = phone.Do("tap wo_create_create_textview");
+				Assert.Contains("btn_ok TextView \"OK\"", done);
+				Assert.Contains("btn_no TextView \"No\" [hidden]", done);
+				lock (server.Store)
+					Assert.Equal(1102, server.Store.WorkOrdersPm.Single(x => x.Title == "Repack pump seal").EquipmentID);
+			}
+		}
+
+		[Fact]
+		public void Job24_ScannedEquipmentShowsItsWorkHistoryFilesGaugesAndAVirtualWorkOrderIsTakenByMe()
 		{
 			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
 			using (var phone = SignedIn(server, "demo\\super", "super123"))
@@ -241,6 +358,12 @@ namespace Mellatra.Tests.Jobs
 				string details = phone.Do("tap page2_button");
 				Assert.Contains("serialTv TextView \"TR-88213\"", details);
 				Assert.Contains("assetCodeTv TextView \"AT-1001\"", details);
+				Assert.Contains("[0] 2 | Quarterly AHU-1 service | 19990 | Quarterly", phone.Do("tap historySelection"));
+				phone.Do("back");
+				Assert.Contains("[0] ahu-1-nameplate.txt", phone.Do("tap attachmentSelection"));
+				phone.Do("back");
+				Assert.Contains("[0] 13.5 C | 19990 | 10/10/2024", phone.Do("tap gaugeReadingSelection"));
+				phone.Do("back");
 				phone.Do("tap page1_button");
 
 				Assert.Contains("Do you want to assign it to yourself?", phone.Do("pick equipWoListView 1"));
@@ -254,6 +377,11 @@ namespace Mellatra.Tests.Jobs
 					Assert.Equal(1002, created.EmployeeAssignedID);
 				}
 				Assert.Contains("Annual AHU-1 coil cleaning | " + created.DisplayID, taken);
+
+				// a work order dispatched to me opens its PM details
+				string pm = phone.Do("pick equipWoListView 0");
+				Assert.StartsWith("== PMDetail", pm);
+				Assert.Contains("wo_schedule_date TextView \"" + created.DisplayID + " | Due", pm);
 			}
 		}
 

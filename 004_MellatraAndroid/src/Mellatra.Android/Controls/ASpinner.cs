@@ -39,7 +39,7 @@ namespace Mellatra.Android
             }
         }
 
-        public new long SelectedItemId
+        public override long SelectedItemId
         {
             get
             {

@@ -55,6 +55,7 @@ namespace Mellatra.Core.ViewModels
             {
                 case WoHistoryEvent.Rejected:
                 case WoHistoryEvent.Completed:
+                case WoHistoryEvent.TimeTaken:
                 case WoHistoryEvent.StartTravel:    return true;
                 default:                            return false;
 

@@ -313,6 +313,7 @@ namespace Mellatra.Android
 				{
 					if (x.IsValid)
 					{
+						PmTasks.UpdateTask(pmTask);
 						if (pm.TaskCount == 1)
 						{
 							ExitToDetail();

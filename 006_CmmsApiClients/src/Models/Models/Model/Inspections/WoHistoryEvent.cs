@@ -169,7 +169,7 @@ namespace Mellatra.Employees.Api.Models
 		, WorkCommence = Started
 		, Travel = Travelling
 		, StartTravel = Travelling
-		, AddNotes = Notes
+		, AddNotes = TimeTaken
 		, ChargeTime = TimeTaken
 
 		// Mobile events
