@@ -1,6 +1,7 @@
-// Stand-in for the phone (the Android host): the touch commands read from standard input (tap, type, pick, scroll, menu, back, button, scan, camera, done, network).
+// Stand-in for the phone (the Android host): the touch commands read from standard input (tap, type, pick, scroll, menu, back, button, scan, camera, done, network, location).
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Acr.UserDialogs;
@@ -15,7 +16,7 @@ namespace Mellatra.Device
 	/// <summary>Carries out one command line on the app, as a person at the phone would. A refused command throws <see cref="CommandException"/>.</summary>
 	internal sealed class Commands
 	{
-		public const string Usage = "commands: screen | tap ID|TEXT | type ID TEXT | pick ID N | scroll ID N | menu [TITLE] | back | button positive|negative|neutral | scan CODE | camera ok|cancel | done ID | network on|off | quit";
+		public const string Usage = "commands: screen | tap ID|TEXT | type ID TEXT | pick ID N | scroll ID N | menu [TITLE] | back | button positive|negative|neutral | scan CODE | camera ok|cancel | done ID | network on|off | location LAT LNG | quit";
 
 		private readonly TextWriter output;
 		private readonly DialogStack dialogs;
@@ -90,6 +91,13 @@ namespace Mellatra.Device
 						case "off": StandInHost.NetworkConnected = false; return;
 						default: throw new CommandException("usage: network on|off");
 					}
+				case "location":
+					var latitude = FirstWord(rest, out var longitude);
+					if (!double.TryParse(latitude, NumberStyles.Float, CultureInfo.InvariantCulture, out var lat) || Math.Abs(lat) > 90
+						|| !double.TryParse(longitude, NumberStyles.Float, CultureInfo.InvariantCulture, out var lng) || Math.Abs(lng) > 180)
+						throw new CommandException("usage: location LAT LNG (degrees, e.g. location 43.6532 -79.3832)");
+					StandInHost.MoveTo(lat, lng);
+					return;
 				case "quit":
 					QuitRequested = true;
 					return;
@@ -160,11 +168,31 @@ namespace Mellatra.Device
 				}
 			}
 			var view = FindView(id);
+			if (view is TimePicker || view is DatePicker)
+			{
+				SetPicker(id, view, text.Trim());
+				return;
+			}
 			if (!(view is EditText edit))
 				throw new CommandException(id + " is a " + ScreenPrinter.ShortType(view.GetType()) + ", not a text field");
 			if (!edit.Enabled)
 				throw new CommandException(id + " is disabled");
 			TypeInto(edit, text);
+		}
+
+		/// <summary>A time (HH:MM) or date (YYYY-MM-DD) keyed into a picker, as its text-input mode takes it.</summary>
+		private static void SetPicker(string id, View view, string text)
+		{
+			if (view is TimePicker time)
+			{
+				if (!TimeSpan.TryParseExact(text, "h\\:mm", CultureInfo.InvariantCulture, out var at))
+					throw new CommandException("usage: type " + id + " HH:MM (a time of day, e.g. 14:30)");
+				StandInHost.Run(() => { time.Hour = at.Hours; time.Minute = at.Minutes; });
+				return;
+			}
+			if (!DateTime.TryParseExact(text, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var date))
+				throw new CommandException("usage: type " + id + " YYYY-MM-DD (a date, e.g. 2030-01-31)");
+			StandInHost.Run(() => ((DatePicker)view).UpdateDate(date.Year, date.Month - 1, date.Day));
 		}
 
 		/// <summary>The keyboard's action key (Done, or the field's own IME action) pressed while typing in a text field.</summary>

@@ -1,13 +1,14 @@
-// Stand-in for Mono.Android (Xamarin.Android): notifications (recorded with the host) and pending intents.
+// Stand-in for Mono.Android (Xamarin.Android): notifications (recorded with the host), pending intents and alarms.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Android.Content;
+using Android.OS;
 using Android.Runtime;
 
 namespace Android.App
 {
-	public class Notification : Java.Lang.Object
+	public class Notification : Java.Lang.Object, IParcelable
 	{
 		public Notification()
 		{
@@ -106,23 +107,86 @@ namespace Android.App
 	public class PendingIntent : Java.Lang.Object
 	{
 		private readonly Context context;
+		private readonly int requestCode;
+		private readonly bool broadcast;
 
-		private PendingIntent(Context context, Intent intent)
+		private PendingIntent(Context context, Intent intent, int requestCode = 0, bool broadcast = false)
 		{
 			this.context = context;
 			Intent = intent;
+			this.requestCode = requestCode;
+			this.broadcast = broadcast;
 		}
 
 		public Intent Intent { get; }
 
 		public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(context, new Intent(intent));
 
-		/// <summary>Starts the activity, in a new task as from outside the app.</summary>
+		public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(context, new Intent(intent), requestCode, true);
+
+		/// <summary>The same operation as Android counts it: kind, request code, action, data and target class (not the extras).</summary>
+		internal bool SameAs(PendingIntent other) => broadcast == other.broadcast && requestCode == other.requestCode && Intent.Action == other.Intent.Action
+			&& Intent.DataString == other.Intent.DataString && Intent.ComponentType == other.Intent.ComponentType;
+
+		/// <summary>Sends the broadcast, or starts the activity in a new task as from outside the app.</summary>
 		public void Send()
 		{
 			var i = new Intent(Intent);
+			if (broadcast)
+			{
+				StandInHost.SendBroadcast(i);
+				return;
+			}
 			i.AddFlags(ActivityFlags.NewTask);
 			(StandInHost.Application ?? context).StartActivity(i);
+		}
+	}
+
+	public enum AlarmType
+	{
+		RtcWakeup = 0,
+		Rtc = 1,
+	}
+
+	/// <summary>Alarms wait on the UI queue and send their pending intent at their wall-clock time.</summary>
+	public class AlarmManager : Java.Lang.Object
+	{
+		internal static AlarmManager Instance { get; } = new AlarmManager();
+
+		private readonly List<(PendingIntent Operation, Action Fire)> alarms = new List<(PendingIntent, Action)>();
+
+		/// <summary>Sends the operation at triggerAtMillis (milliseconds since 1970, UTC); it replaces an alarm for the same operation.</summary>
+		public void Set(AlarmType type, long triggerAtMillis, PendingIntent operation)
+		{
+			Cancel(operation);
+			Action fire = null;
+			fire = () =>
+			{
+				lock (alarms)
+					alarms.RemoveAll(a => a.Fire == fire);
+				operation.Send();
+			};
+			lock (alarms)
+				alarms.Add((operation, fire));
+			UiQueue.Post(fire, TimeSpan.FromMilliseconds(triggerAtMillis - DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()), this);
+		}
+
+		public void Cancel(PendingIntent operation)
+		{
+			List<Action> gone;
+			lock (alarms)
+			{
+				gone = alarms.Where(a => a.Operation.SameAs(operation)).Select(a => a.Fire).ToList();
+				alarms.RemoveAll(a => gone.Contains(a.Fire));
+			}
+			foreach (var fire in gone)
+				UiQueue.Remove(this, null, fire);
+		}
+
+		internal void Clear()
+		{
+			lock (alarms)
+				alarms.Clear();
 		}
 	}
 }

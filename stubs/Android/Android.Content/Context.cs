@@ -27,6 +27,7 @@ namespace Android.Content
 		public const string LayoutInflaterService = "layout_inflater";
 		public const string LocationService = "location";
 		public const string TelephonyService = "phone";
+		public const string AlarmService = "alarm";
 
 		protected Context()
 		{

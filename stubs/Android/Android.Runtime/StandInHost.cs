@@ -58,7 +58,8 @@ namespace Android.Runtime
 	/// <c>PressKey(Keycode)</c>, <c>OptionsMenu()</c>/<c>SelectMenuItem(title)</c>.</item>
 	/// <item>Records: <c>Toasts</c>, <c>OutsideIntents</c>, <c>Notifications</c>/<c>TapNotification(id)</c>,
 	/// <c>Crashes</c>, <c>Warnings</c>, <c>LogLines</c>.</item>
-	/// <item>Device: <c>NetworkConnected</c> (a change is broadcast), <c>LocationEnabled</c>, <c>GrantPermissions</c>,
+	/// <item>Device: <c>NetworkConnected</c> (a change is broadcast), <c>LocationEnabled</c>, <c>MoveTo(lat, lng)</c>, <c>GrantPermissions</c>
+	/// (granted ones are kept in the data folder),
 	/// <c>DeliverScan(code)</c>, <c>AnswerImageRequest(ok)</c>, <c>AnswerRequest(result, data)</c>,
 	/// <c>SendBroadcast(intent)</c>, <c>DeliverPushMessage(data)</c>.</item>
 	/// </list>
@@ -132,6 +133,9 @@ namespace Android.Runtime
 			// .NET maps SpecialFolder.Personal to $HOME/Documents when it exists: the app's own files live there.
 			Directory.CreateDirectory(Path.Combine(DataDir, "Documents"));
 			System.Environment.SetEnvironmentVariable("HOME", DataDir);
+			if (File.Exists(PermissionsFile))
+				lock (granted)
+					granted.UnionWith(File.ReadAllLines(PermissionsFile));
 			if (AppAssembly == null && appType != null)
 				AppAssembly = appType.Assembly;
 			UiQueue.UiThread = Thread.CurrentThread;
@@ -177,6 +181,8 @@ namespace Android.Runtime
 			lock (receivers) receivers.Clear();
 			lock (granted) granted.Clear();
 			NotificationManager.Instance.CancelAll();
+			AlarmManager.Instance.Clear();
+			LocationManager.Instance.Clear();
 			SharedPreferencesFile.Forget();
 			ResourceTable.Reset();
 			AndroidEnvironment.ClearHandlers();
@@ -509,6 +515,12 @@ namespace Android.Runtime
 
 		public static bool LocationEnabled { get; set; } = true;
 
+		/// <summary>The phone is now at this place: the app's location listeners get a fix.</summary>
+		public static void MoveTo(double latitude, double longitude) => LocationManager.Instance.MoveTo(latitude, longitude);
+
+		/// <summary>The permissions the user granted, one a line, kept as the phone keeps them across app starts.</summary>
+		private static string PermissionsFile => Path.Combine(DataDir, "granted_permissions");
+
 		/// <summary>The user's answer to permission requests (granted by default).</summary>
 		public static bool GrantPermissions { get; set; } = true;
 
@@ -525,8 +537,11 @@ namespace Android.Runtime
 				var results = permissions.Select(p => GrantPermissions ? Permission.Granted : Permission.Denied).ToArray();
 				if (GrantPermissions)
 					lock (granted)
+					{
 						foreach (var p in permissions)
 							granted.Add(p);
+						File.WriteAllLines(PermissionsFile, granted);
+					}
 				if (!activity.IsDestroyed)
 					activity.PerformRequestPermissionsResult(requestCode, permissions, results);
 			});
@@ -541,6 +556,7 @@ namespace Android.Runtime
 				case Context.ConnectivityService: return ConnectivityManager.Instance;
 				case Context.LayoutInflaterService: return LayoutInflater.From(context);
 				case Context.LocationService: return LocationManager.Instance;
+				case Context.AlarmService: return AlarmManager.Instance;
 				case Context.TelephonyService: return new Android.Telephony.TelephonyManager();
 				default: return null;
 			}

@@ -242,12 +242,34 @@ namespace Mellatra.Tests.Jobs
 				Assert.Contains("geo_config_switch_selector CheckBox \"\" [checked]", enabled);
 				Assert.Contains("geo_working_hours_layout RelativeLayout\n", enabled);
 
+				// Working hours on Monday and an Away start, each through its dialog.
+				Assert.Contains("StartTimePicker TimePicker 09:00", phone.Do("tap geo_work_hours_monday_switch"));
+				phone.Do("type StartTimePicker 07:30");
+				phone.Do("type EndTimePicker 16:00");
+				Assert.Contains("geo_monday_label_work_hours TextView \"07:30 AM - 04:00 PM\"", phone.Do("tap ButtonOK"));
+				phone.Do("tap geo_config_away_switch_selector");
+				Assert.Contains("datePicker1 DatePicker", phone.Do("tap geo_away_start_layout"));
+				var awayFrom = DateTime.Today.AddDays(1).AddHours(8);
+				phone.Do("type datePicker1 " + awayFrom.ToString("yyyy-MM-dd"));
+				phone.Do("type TimePicker 08:00");
+				phone.Do("tap ButtonOK");
+
 				string home = phone.Do("back");
 				Assert.StartsWith("== Home", home);
 				Assert.True(Eventually(() => { lock (server.Store) return server.Store.GeoDispatch.TryGetValue(1011, out GeoDispatchConfig c) && c.Enabled; }), "config not saved");
+				lock (server.Store)
+				{
+					var saved = server.Store.GeoDispatch[1011];
+					Assert.Contains(saved.Availability, a => a.DayOfWeek == System.DayOfWeek.Monday && a.TimeFrom == new TimeSpan(7, 30, 0) && a.TimeTo == new TimeSpan(16, 0, 0));
+					Assert.Equal(awayFrom, saved.Vacation.DateFrom);
+				}
 				home += phone.Do("screen");
 				Assert.Contains("geo_dispatch_status_available_radio RadioButton \"Available\" [checked]", phone.Screen);
 				Assert.Matches(new Regex(@"-- notification #\d+: Geo Dispatch: "), home);
+
+				// While available, the phone's location is reported.
+				phone.Do("location 43.6532 -79.3832");
+				Assert.True(Eventually(() => { lock (server.Store) return server.Store.Locations.Any(l => l.Key == 1011 && l.Value.Latitude == 43.6532 && l.Value.Longitude == -79.3832); }), "location not reported");
 
 				Assert.Contains("geo_dispatch_status_break_radio RadioButton \"On Break\" [checked]", phone.Do("tap geo_dispatch_status_break_radio"));
 				Assert.True(Eventually(() => { lock (server.Store) return server.Store.GeoDispatch[1011].Status == EmployeeStatus.Break; }), "status not saved");

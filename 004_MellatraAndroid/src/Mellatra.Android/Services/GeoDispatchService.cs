@@ -10,6 +10,7 @@ using Android.Content.PM;
 using Android.Locations;
 using Android.OS;
 using AndroidX.Core.App;
+using Mellatra.Android.BroadcastReceivers;
 using Mellatra.Core;
 using Mellatra.Core.Infrastructure;
 using Mellatra.Core.Services;
@@ -35,9 +36,9 @@ namespace Mellatra.Android.Services
         private const string LocationRoute = "geodispatch/location";
         private const string ConfigSettingKey = "GeoDispatchConfig";
         private const string ActionLocationSourceSettings = "android.settings.LOCATION_SOURCE_SETTINGS";
-        private const string ShiftChannelId = "MellatraService";
         private const int LocationPermissionRequestCode = 4711;
         private const int ShiftNotificationIdBase = 7000;
+        private const int ShiftNotificationCount = 14; // a start and an end for each day of the week
         private static readonly TimeSpan LocationPostTimeout = TimeSpan.FromSeconds(8);
         private static readonly string[] LocationPermissions =
         {
@@ -48,8 +49,7 @@ namespace Mellatra.Android.Services
         private readonly Context context;
         private readonly IHttpService httpService;
         private readonly ISettingsProvider settingsProvider;
-        private readonly Handler shiftHandler = new Handler();
-        private readonly List<Action> scheduledShiftNotifications = new List<Action>();
+        private readonly LocationListener locationListener;
         private GeoDispatchConfig config;
         private GeoLocation lastLocation;
 
@@ -61,6 +61,7 @@ namespace Mellatra.Android.Services
             this.httpService = httpService;
             this.settingsProvider = settingsProvider;
             this.config = LoadSavedConfig();
+            this.locationListener = new LocationListener(OnLocationChanged);
         }
 
         #region Settings
@@ -126,6 +127,10 @@ namespace Mellatra.Android.Services
         {
             EmployeeStatus = status;
             SaveConfig();
+            if (status == EmployeeStatus.Available || status == EmployeeStatus.Break)
+                StartLocationUpdates();
+            else
+                StopLocationUpdates();
 
             var answer = await httpService.Post<ApiSaveResult>(StatusRoute, (int)status).ConfigureAwait(false);
             return ToSaveResult(answer);
@@ -200,6 +205,11 @@ namespace Mellatra.Android.Services
         private LocationManager LocationManager
         {
             get { return context.GetSystemService(Context.LocationService) as LocationManager; }
+        }
+
+        private AlarmManager AlarmManager
+        {
+            get { return context.GetSystemService(Context.AlarmService) as AlarmManager; }
         }
 
         /// <summary>
@@ -283,10 +293,18 @@ namespace Mellatra.Android.Services
             Start();
         }
 
+        /// <summary>
+        /// Asks for the phone's location: from the GPS in high-accuracy mode, from Wi-Fi and cell networks in battery-saving mode.
+        /// </summary>
         public void StartLocationUpdates()
         {
             if (TrackingLocation || !PermissionGranted)
                 return;
+            bool gps = GpsMode != GPSMode.BatterySaving;
+            var interval = gps ? Constants.GeoDispatch.GpsInterval : Constants.GeoDispatch.WifiGpsInterval;
+            var filter = gps ? Constants.GeoDispatch.GpsFilter : Constants.GeoDispatch.WifiGpsFilter;
+            LocationManager.RequestLocationUpdates(gps ? LocationManager.GpsProvider : LocationManager.NetworkProvider,
+                (long)interval.TotalMilliseconds, (float)filter, locationListener, Looper.MainLooper);
             TrackingLocation = true;
             Log.Information("GeoDispatch: location tracking started ({GpsMode})", GpsMode);
         }
@@ -295,8 +313,38 @@ namespace Mellatra.Android.Services
         {
             if (!TrackingLocation)
                 return;
+            LocationManager.RemoveUpdates(locationListener);
             TrackingLocation = false;
             Log.Information("GeoDispatch: location tracking stopped");
+        }
+
+        /// <summary>
+        /// A fix from the provider becomes the last location, unless it is coarser than the mode's accuracy.
+        /// </summary>
+        private void OnLocationChanged(Location location)
+        {
+            int accuracy = GpsMode != GPSMode.BatterySaving ? Constants.GeoDispatch.GpsAccuracy : Constants.GeoDispatch.WifiGpsAccuracy;
+            if (location.Accuracy > accuracy)
+                return;
+            LastLocation = new GeoLocation(DateTimeOffset.FromUnixTimeMilliseconds(location.Time), location.Latitude, location.Longitude)
+            {
+                Accuracy = location.Accuracy
+            };
+        }
+
+        private sealed class LocationListener : Java.Lang.Object, ILocationListener
+        {
+            private readonly Action<Location> onLocationChanged;
+
+            public LocationListener(Action<Location> onLocationChanged)
+            {
+                this.onLocationChanged = onLocationChanged;
+            }
+
+            public void OnLocationChanged(Location location)
+            {
+                onLocationChanged(location);
+            }
         }
 
         private void PostLocation(GeoLocation location)
@@ -338,45 +386,29 @@ namespace Mellatra.Android.Services
 
         public void CancelAllShiftNotifications()
         {
-            lock (scheduledShiftNotifications)
-            {
-                foreach (var notify in scheduledShiftNotifications)
-                    shiftHandler.RemoveCallbacks(notify);
-                scheduledShiftNotifications.Clear();
-            }
+            for (int id = ShiftNotificationIdBase; id < ShiftNotificationIdBase + ShiftNotificationCount; id++)
+                AlarmManager.Cancel(ShiftAlarm(id, null));
         }
 
         private void ScheduleShiftNotification(int id, DateTime at, string label, TimeSpan time)
         {
-            Action notify = null;
-            notify = () =>
-            {
-                lock (scheduledShiftNotifications)
-                    scheduledShiftNotifications.Remove(notify);
-                NotifyShift(id, label, time);
-            };
-            lock (scheduledShiftNotifications)
-                scheduledShiftNotifications.Add(notify);
-            shiftHandler.PostDelayed(notify, (long)(at - DateTime.Now).TotalMilliseconds);
-        }
-
-        private void NotifyShift(int id, string label, TimeSpan time)
-        {
-            var notificationManager = (NotificationManager)context.GetSystemService(Context.NotificationService);
-            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
-            {
-                notificationManager.CreateNotificationChannel(new NotificationChannel(ShiftChannelId, "Field Staff Mobile", NotificationImportance.High)
-                {
-                    LockscreenVisibility = NotificationVisibility.Public
-                });
-            }
-
-            var notification = new AndroidNotificationCompat.Builder(context, ShiftChannelId)
+            var notification = new AndroidNotificationCompat.Builder(context, NotificationPublisher.NOTIFICATION_CHANNEL_ID)
                 .SetContentTitle(AppGlobal.Resources.GetString("geo_working_hours_label"))
                 .SetContentText(string.Format("{0} {1:hh\\:mm}", label, time))
                 .SetSmallIcon(Resource.Drawable.icon_notification_small)
                 .Build();
-            notificationManager.Notify(id, notification);
+            AlarmManager.Set(AlarmType.RtcWakeup, new DateTimeOffset(at).ToUnixTimeMilliseconds(), ShiftAlarm(id, notification));
+        }
+
+        /// <summary>
+        /// The broadcast that has NotificationPublisher post the shift notification; alarms know it by its id alone.
+        /// </summary>
+        private PendingIntent ShiftAlarm(int id, Notification notification)
+        {
+            var intent = new Intent(context, typeof(NotificationPublisher));
+            intent.PutExtra(NotificationPublisher.NOTIFICATION_ID, id);
+            intent.PutExtra(NotificationPublisher.NOTIFICATION, notification);
+            return PendingIntent.GetBroadcast(context, id, intent, PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Immutable);
         }
 
         private static DateTime NextTime(DateTime now, System.DayOfWeek day, TimeSpan time)
