@@ -244,7 +244,7 @@ namespace Mellatra.Stubs.EmployeesApi.Data
 				{
 					Id = wo.ID,
 					DisplayId = wo.DisplayID,
-					WorkOrderType = WorkOrderType.Real,
+					WorkOrderType = FrequencyOf(wo.Reason) == Frequency.None ? WorkOrderType.OnDemand : WorkOrderType.Real,
 					WorkOrderTitle = wo.Title,
 					WorkOrderStatus = wo.DateCompleted != null ? WoHistoryEvent.Completed : wo.EmployeeAssignedID > 0 ? WoHistoryEvent.Assigned : WoHistoryEvent.Open,
 					Priority = wo.Priority,
@@ -256,7 +256,7 @@ namespace Mellatra.Stubs.EmployeesApi.Data
 					Frequency = FrequencyOf(wo.Reason),
 					Period = FrequencyOf(wo.Reason) == Frequency.Monthly ? MonthsOf(wo.Reason) : 1,
 					Tasks = PmTasks.Where(x => x.WorkOrderID == wo.ID)
-						.Select(x => new WorkOrderTask { Description = x.Description, MinutesEstimated = x.TimeTaken }).ToList()
+						.Select(x => new WorkOrderTask { Description = x.Description, MinutesEstimated = PmTaskMinutes.TryGetValue(x.ID, out int minutes) ? minutes : x.TimeTaken }).ToList()
 				};
 			}
 

@@ -36,6 +36,8 @@ namespace Mellatra.Stubs.EmployeesApi.Data
 		public List<FileAttachment> FileAttachments { get; set; } = new List<FileAttachment>();
 		public List<WorkOrderService> WorkOrderServices { get; set; } = new List<WorkOrderService>();
 		public List<PmTask> PmTasks { get; set; } = new List<PmTask>();
+		/// <summary>Estimated minutes of PM tasks by task id (the app's PmTask does not carry them).</summary>
+		public Dictionary<int, int> PmTaskMinutes { get; set; } = new Dictionary<int, int>();
 		public List<PmScheduledItem> PmScheduledItems { get; set; } = new List<PmScheduledItem>();
 		public List<GaugeReading> GaugeReadings { get; set; } = new List<GaugeReading>();
 		public List<Equipment> Equipment { get; set; } = new List<Equipment>();

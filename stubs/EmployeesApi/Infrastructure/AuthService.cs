@@ -14,9 +14,9 @@ namespace Mellatra.Stubs.EmployeesApi.Infrastructure
 		/// <summary>No Authorization header.</summary>
 		None,
 		Ok,
-		/// <summary>Basic credentials that do not match an account (answered 403, never 401).</summary>
+		/// <summary>Basic credentials that do not match an account (401 on v1, 403 on v2).</summary>
 		BadCredentials,
-		/// <summary>The account exists but is inactive (403).</summary>
+		/// <summary>The account exists but is inactive (401 on v1, 403 on v2).</summary>
 		Inactive,
 		/// <summary>A Bearer token this server did not issue or that has expired (401).</summary>
 		BadToken

@@ -82,7 +82,11 @@ namespace Mellatra.Stubs.EmployeesApi.Infrastructure
 							http.Response.Headers["WWW-Authenticate"] = "Bearer error=\"invalid_token\"";
 							return Results.StatusCode(StatusCodes.Status401Unauthorized);
 						default:
-							return Results.StatusCode(StatusCodes.Status403Forbidden);
+							// refused credentials: the v1 client signs out on 401, the v2 client on 403
+							if (v2)
+								return Results.StatusCode(StatusCodes.Status403Forbidden);
+							http.Response.Headers["WWW-Authenticate"] = "Basic realm=\"employeeapi\"";
+							return Results.StatusCode(StatusCodes.Status401Unauthorized);
 					}
 				}
 

@@ -180,6 +180,7 @@ namespace Mellatra.Stubs.EmployeesApi.Routes
 						TaskLines = new[] { new PmTaskLine { ID = s.NextId("pmtaskline"), TaskID = taskId, Detail = t.Description, Type = "C" } },
 						DateUpdated = DateTime.Now
 					});
+					s.PmTaskMinutes[taskId] = t.MinutesEstimated;
 					s.Touch("pmtask", taskId);
 				}
 				s.EquipmentSchedules.Remove(schedule);
@@ -272,6 +273,7 @@ namespace Mellatra.Stubs.EmployeesApi.Routes
 			else
 			{
 				task.ImpairmentStatus = ImpairmentStatus.Completed;
+				task.DateToCompleteImpairment = DateTime.Now;
 			}
 			task.DateUpdated = DateTime.Now;
 			s.Touch("pmtask", task.ID);

@@ -183,12 +183,9 @@ namespace Mellatra.Stubs.EmployeesApi.Routes
 			});
 			r.Post(ApiRoot.V2, "tr/services/search", c =>
 			{
+				// The whole catalogue that matches the text: the app splits it into the request type's and all others.
 				var q = c.Read<ServiceQuery>() ?? new ServiceQuery();
-				int requestType = q.RequestTypeID;
-				if (requestType <= 0 && q.WorkOrderID > 0)
-					requestType = s.TrOf(q.WorkOrderID)?.RequestTypeID ?? 0;
 				return s.Services
-					.Where(x => requestType <= 0 || x.RequestTypeID <= 0 || x.RequestTypeID == requestType)
 					.Where(x => QueryArgs.Like(x.Description, q.SearchText))
 					.OrderBy(x => x.Description)
 					.ToList();
@@ -245,17 +242,19 @@ namespace Mellatra.Stubs.EmployeesApi.Routes
 			wos.ServiceMarkupTaxRate = service.MarkupTaxRate;
 			wos.IsAdminFixed = service.AdminFixed;
 			wos.IsMarkupFixed = service.MarkupFixed;
+			// The app computes the amounts and their taxes (billing workflow, tax-exempt tenants): kept as sent; a line
+			// sent without amounts gets the catalogue's.
 			if (wos.LabourAmount == 0 && wos.MaterialAmount == 0)
 			{
 				wos.LabourAmount = Math.Round(service.LabourAmount * qty, 2);
 				wos.MaterialAmount = Math.Round(service.MaterialAmount * qty, 2);
 				wos.AdminAmount = service.AdminFixed ? service.AdminAmount : Math.Round(service.AdminAmount * qty, 2);
 				wos.MarkupAmount = service.MarkupFixed ? service.MarkupAmount : Math.Round(service.MarkupAmount * qty, 2);
+				wos.LabourTaxAmount = Math.Round(wos.LabourAmount * service.LabourTaxRate / 100, 2);
+				wos.MaterialTaxAmount = Math.Round(wos.MaterialAmount * service.MaterialTaxRate / 100, 2);
+				wos.AdminTaxAmount = Math.Round(wos.AdminAmount * service.AdminTaxRate / 100, 2);
+				wos.MarkupTaxAmount = Math.Round(wos.MarkupAmount * service.MarkupTaxRate / 100, 2);
 			}
-			wos.LabourTaxAmount = Math.Round(wos.LabourAmount * service.LabourTaxRate / 100, 2);
-			wos.MaterialTaxAmount = Math.Round(wos.MaterialAmount * service.MaterialTaxRate / 100, 2);
-			wos.AdminTaxAmount = Math.Round(wos.AdminAmount * service.AdminTaxRate / 100, 2);
-			wos.MarkupTaxAmount = Math.Round(wos.MarkupAmount * service.MarkupTaxRate / 100, 2);
 
 			WorkOrderService existing = wos.ID > 0 ? s.WorkOrderServices.FirstOrDefault(x => x.ID == wos.ID) : null;
 			if (existing != null)

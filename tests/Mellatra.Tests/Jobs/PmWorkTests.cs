@@ -184,7 +184,7 @@ namespace Mellatra.Tests.Jobs
 		}
 
 		[Fact]
-		public void Job21_NoteGoesToTheServerAndACompletedPmLeavesMyPms()
+		public void Job21_NoteGoesToTheServerACompletedPmLeavesMyPmsAndThePoolsPmIsAccepted()
 		{
 			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
 			using (var phone = SignedIn(server, "demo\\tech", "tech123"))
@@ -209,8 +209,16 @@ namespace Mellatra.Tests.Jobs
 
 				WaitForServer(phone, server, () => server.Store.WorkOrdersPm.Single(x => x.ID == 6002).DateCompleted != null);
 				string after = phone.Do("screen");
-				Assert.Contains("wo_List ListView (1 row)", after);
+				Assert.Contains("wo_List ListView (2 rows)", after);
 				Assert.DoesNotContain("20002", after);
+
+				// 20005 is the Night Crew pool's, which tech is in: it offers Accept and Reject
+				Assert.Contains("20005", phone.Do("pick wo_List 1"));
+				string menu = phone.Do("tap headerButton");
+				Assert.Contains("menu_item_text TextView \"Reject\"", menu);
+				Assert.StartsWith("== PMActions", phone.Do("tap Accept"));
+				phone.Do("tap actionSubmitBtn");
+				WaitForServer(phone, server, () => server.Store.WorkOrdersPm.Single(x => x.ID == 6005).EmployeeAssignedID == 1001);
 			}
 		}
 

@@ -31,10 +31,11 @@ namespace Mellatra.Tests.Jobs
 			string data = Directory.CreateTempSubdirectory("mellatra-phone-").FullName;
 			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
 			{
+				// tech's own work and that of the Night Crew pool (1009) tech is in
 				int myWork;
 				lock (server.Store)
-					myWork = server.Store.WorkOrdersTr.Count(w => w.EmployeeAssignedID == 1001 && w.Status < WorkOrderStatus.Completed && w.Status != WorkOrderStatus.Cancelled)
-						+ server.Store.WorkOrdersPm.Count(w => w.EmployeeAssignedID == 1001 && w.DateCompleted == default);
+					myWork = server.Store.WorkOrdersTr.Count(w => (w.EmployeeAssignedID == 1001 || w.EmployeeAssignedID == 1009) && w.Status < WorkOrderStatus.Completed && w.Status != WorkOrderStatus.Cancelled)
+						+ server.Store.WorkOrdersPm.Count(w => (w.EmployeeAssignedID == 1001 || w.EmployeeAssignedID == 1009) && w.DateCompleted == default);
 
 				using (var phone = new Phone(data))
 				{

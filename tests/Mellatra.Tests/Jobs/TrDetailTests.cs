@@ -53,9 +53,12 @@ namespace Mellatra.Tests.Jobs
 		}
 
 		[Fact]
-		public void Job13_ServiceLineFromTheCatalogueIsSavedAndTotalled()
+		public void Job13_ServiceLinesFromTheCatalogueAreSavedAsTheAppBillsThem()
 		{
-			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
+			// the Equity company: its external labour is tax-free
+			string seed = Path.Combine(Directory.CreateTempSubdirectory("mellatra-seed-").FullName, "seed.json");
+			File.WriteAllText(seed, File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "seed.json")).Replace("\"ShortName\": \"DEMO\"", "\"ShortName\": \"Equity\""));
+			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0", seed))
 			using (var phone = SignedIn(server, "demo\\super", "super123"))
 			{
 				OpenOpenTr(phone);
@@ -81,14 +84,26 @@ namespace Mellatra.Tests.Jobs
 				Assert.Contains("[0] Drain clearing | Qty: 1.00 | Total: $123.00 (Billable)", saved);
 				Assert.Contains("services_total TextView \"Total: $123.00\"", saved);
 
+				// all other services (Breaker reset is Electrical); one with external labour
+				phone.Do("tap add_service");
+				phone.Do("tap service_picker");
+				string all = phone.Do("tap All Services");
+				Assert.Contains("[1] Breaker reset", all);
+				Assert.Contains("[0] After-hours call-out", all);
+				phone.Do("pick search_listView 0");
+				Assert.Contains("woservice_labour_tax EditText \"0.00\"", phone.Do("tap woservice_external"));
+				Assert.Contains("[1] After-hours call-out | Qty: 1.00 | Total: $150.00 (Billable) (External)", phone.Do("tap submit"));
+
 				lock (server.Store)
 				{
-					var line = server.Store.WorkOrderServices.Single(x => x.WorkOrderID == 5001);
-					Assert.Equal(801, line.ServiceID);
+					var line = server.Store.WorkOrderServices.Single(x => x.WorkOrderID == 5001 && x.ServiceID == 801);
 					Assert.True(line.IsBillable);
 					Assert.Equal(85, line.LabourAmount);
 					Assert.Equal(11.05, line.LabourTaxAmount);
 					Assert.Equal(10, line.AdminAmount);
+					var external = server.Store.WorkOrderServices.Single(x => x.WorkOrderID == 5001 && x.ServiceID == 805);
+					Assert.Equal(150, external.LabourAmount);
+					Assert.Equal(0, external.LabourTaxAmount);
 				}
 			}
 		}

@@ -49,8 +49,8 @@ namespace Mellatra.Tests.Jobs
 				int trs, pms;
 				lock (server.Store)
 				{
-					trs = server.Store.WorkOrdersTr.Count(w => w.EmployeeAssignedID == 1001 && Store.IsOpen(w.Status));
-					pms = server.Store.WorkOrdersPm.Count(w => w.EmployeeAssignedID == 1001 && w.DateCompleted == null);
+					trs = server.Store.WorkOrdersTr.Count(w => (w.EmployeeAssignedID == 1001 || w.EmployeeAssignedID == 1009) && Store.IsOpen(w.Status));
+					pms = server.Store.WorkOrdersPm.Count(w => (w.EmployeeAssignedID == 1001 || w.EmployeeAssignedID == 1009) && w.DateCompleted == null);
 				}
 
 				string overview = phone.Do("tap witget_icon_my_work");
