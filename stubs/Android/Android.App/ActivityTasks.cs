@@ -12,8 +12,8 @@ namespace Android.App
 {
 	/// <summary>
 	/// The one task of the app. Launches and finishes run on the UI queue. Lifecycle order: the caller is paused,
-	/// the new activity is created, started and resumed, then the caller is stopped. Finishing pauses, stops and
-	/// destroys; the activity below then gets any result and is restarted and resumed.
+	/// the new activity is created, started and resumed, then the caller is stopped. Finishing pauses; the activity
+	/// below then gets any result and is restarted and resumed; then the finishing one is stopped and destroyed.
 	/// </summary>
 	internal static class ActivityTasks
 	{
@@ -177,18 +177,17 @@ namespace Android.App
 				Resume(activity);
 		}
 
-		/// <summary>Runs a finish: pause, stop, destroy; the result goes to the caller; the one below comes back.</summary>
+		/// <summary>Runs a finish: pause; the result goes to the caller; the one below comes back; then stop, destroy.</summary>
 		public static void Destroy(Activity activity)
 		{
 			if (activity.IsDestroyed)
 				return;
 			bool wasTop = activity == Top;
-			Remove(activity);
-			if (wasTop && pendingLaunches == 0 && Visible is Activity below)
-				BringBack(below);
+			activity.IsFinishing = true;
+			Remove(activity, wasTop && pendingLaunches == 0 ? Visible : null);
 		}
 
-		private static void Remove(Activity activity)
+		private static void Remove(Activity activity, Activity below = null)
 		{
 			activity.IsFinishing = true;
 			if (activity.Resumed)
@@ -196,6 +195,10 @@ namespace Android.App
 				activity.PerformPause();
 				StandInHost.LifecycleCallbacks(c => c.OnActivityPaused(activity));
 			}
+			if (activity.ResultTo != null && !activity.ResultTo.IsDestroyed)
+				activity.ResultTo.pendingResults.Add((activity.RequestCode, activity.ResultCode, activity.ResultData));
+			if (below != null)
+				BringBack(below);
 			if (activity.Started)
 			{
 				activity.PerformStop();
@@ -206,8 +209,6 @@ namespace Android.App
 			StandInHost.LifecycleCallbacks(c => c.OnActivityDestroyed(activity));
 			activity.Decor.DispatchDetachedFromWindow();
 			Stack.Remove(activity);
-			if (activity.ResultTo != null && !activity.ResultTo.IsDestroyed)
-				activity.ResultTo.pendingResults.Add((activity.RequestCode, activity.ResultCode, activity.ResultData));
 		}
 
 		/// <summary>Delivers an answer from an outside app (camera, gallery) to the activity that asked.</summary>

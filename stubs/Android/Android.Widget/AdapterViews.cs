@@ -13,7 +13,7 @@ using Android.Views;
 namespace Android.Widget
 {
 	/// <summary>
-	/// A view whose children are rows made by its adapter. Setting the adapter or a data change queues a layout
+	/// A view whose children are rows made by its adapter. Setting the adapter (which clears the rows) or a data change queues a layout
 	/// pass on the UI queue (as Android does); <see cref="RefreshRows"/> runs it at once.
 	/// </summary>
 	public abstract class AdapterView : ViewGroup
@@ -72,6 +72,7 @@ namespace Android.Widget
 				adapter?.UnregisterDataSetObserver(observer);
 				adapter = value;
 				adapter?.RegisterDataSetObserver(observer);
+				RemoveAllViews();
 				AdapterChanged();
 				RequestRows();
 			}

@@ -43,6 +43,7 @@ namespace Mellatra.Android
         {
             Log.Information("MellatraService: StopService called");
             context.StopService(new Intent(context, typeof(MellatraService)));
+            instance = null; // stopped: a Start that follows (Restart) starts it again
         }
 
         public override void OnCreate()
