@@ -15,7 +15,7 @@ namespace Mellatra.Device
 	/// <summary>Carries out one command line on the app, as a person at the phone would. A refused command throws <see cref="CommandException"/>.</summary>
 	internal sealed class Commands
 	{
-		public const string Usage = "commands: screen | tap ID|TEXT | type ID TEXT | pick ID N | scroll ID N | menu [TITLE] | back | button positive|negative|neutral | scan CODE | camera ok|cancel | done ID | network on|off | quit";
+		public const string Usage = "commands: screen | tap ID|TEXT | type ID TEXT | pick ID N | scroll ID N | menu [TITLE] | back | button positive|negative|neutral | scan CODE | camera ok|cancel | done ID | network on|off | push KEY=VALUE ... | notification N | quit";
 
 		private readonly TextWriter output;
 		private readonly DialogStack dialogs;
@@ -90,6 +90,15 @@ namespace Mellatra.Device
 						case "off": StandInHost.NetworkConnected = false; return;
 						default: throw new CommandException("usage: network on|off");
 					}
+				case "push":
+					Push(rest);
+					return;
+				case "notification":
+					if (!int.TryParse(rest.Trim(), out var shown))
+						throw new CommandException("usage: notification N");
+					if (!StandInHost.TapNotification(shown))
+						throw new CommandException("no notification #" + shown + " is shown");
+					return;
 				case "quit":
 					QuitRequested = true;
 					return;
@@ -368,6 +377,23 @@ namespace Mellatra.Device
 				throw new CommandException("an alert has only its OK button");
 			var text = dialogs.TypedText(request);
 			StandInHost.Run(() => request.Answer(ok, text));
+		}
+
+		/// <summary>A push message with data KEY=VALUE ... reaches the app (and shows as a notification).</summary>
+		private static void Push(string rest)
+		{
+			var data = new Dictionary<string, string>();
+			foreach (var pair in rest.Split(' ', StringSplitOptions.RemoveEmptyEntries))
+			{
+				int eq = pair.IndexOf('=');
+				if (eq <= 0)
+					throw new CommandException("usage: push KEY=VALUE ...");
+				data[pair.Substring(0, eq)] = pair.Substring(eq + 1);
+			}
+			if (data.Count == 0)
+				throw new CommandException("usage: push KEY=VALUE ...");
+			if (!StandInHost.DeliverPushMessage(data))
+				throw new CommandException("the app has no messaging service");
 		}
 
 		// --- finding views ---

@@ -76,6 +76,8 @@ namespace Android.Runtime
 		private static SynchronizationContext previousContext;
 		private static bool networkConnected = true;
 		private static int imageCount;
+		private static Type launcher;
+		private static int pushNotifications;
 
 		// --- set-up ---
 
@@ -142,7 +144,9 @@ namespace Android.Runtime
 		private static void Launch(Application application, Type launcherActivity)
 		{
 			Application = application;
+			launcher = launcherActivity;
 			UiQueue.Run(application.OnCreate);
+			IssuePushToken();
 			if (launcherActivity != null)
 			{
 				var intent = new Intent(application, launcherActivity).SetAction(Intent.ActionMain).AddCategory(Intent.CategoryLauncher).AddFlags(ActivityFlags.NewTask);
@@ -582,7 +586,10 @@ namespace Android.Runtime
 			});
 		}
 
-		/// <summary>A push message with the given data reaches the app's messaging service(s). False if it has none.</summary>
+		/// <summary>
+		/// A push message with the given data reaches the app's messaging service(s) and shows as a notification, as
+		/// Firebase shows one: its tap starts the launcher activity with the data as extras. False if the app has no service.
+		/// </summary>
 		public static bool DeliverPushMessage(IDictionary<string, string> data)
 		{
 			var types = AppServiceTypes(typeof(Firebase.Messaging.FirebaseMessagingService));
@@ -593,7 +600,29 @@ namespace Android.Runtime
 					intent.PutExtra(kv.Key, kv.Value);
 				UiQueue.Post(() => ((Firebase.Messaging.FirebaseMessagingService)ServiceRegistry.Get(type)).HandleIntent(intent));
 			}
+			if (types.Count > 0 && launcher != null)
+			{
+				var tap = new Intent(Application, launcher).SetAction(Intent.ActionMain).AddCategory(Intent.CategoryLauncher);
+				foreach (var kv in data)
+					tap.PutExtra(kv.Key, kv.Value);
+				var notification = new Notification { Flags = NotificationFlags.AutoCancel };
+				notification.SetLatestEventInfo(Application, "Push message", string.Join(" ", data.Select(kv => kv.Key + "=" + kv.Value)),
+					PendingIntent.GetActivity(Application, 0, tap, PendingIntentFlags.OneShot));
+				NotificationManager.Instance.Notify(++pushNotifications, notification);
+			}
 			return types.Count > 0;
+		}
+
+		/// <summary>On the app's first start Firebase issues a registration token (kept in the app's data) and hands it to the messaging service(s).</summary>
+		private static void IssuePushToken()
+		{
+			var prefs = Application.GetSharedPreferences("com.google.firebase.messaging", FileCreationMode.Private);
+			if (prefs.GetString("token", null) != null)
+				return;
+			string token = Guid.NewGuid().ToString("N");
+			prefs.Edit().PutString("token", token).Commit();
+			foreach (var type in AppServiceTypes(typeof(Firebase.Messaging.FirebaseMessagingService)))
+				UiQueue.Post(() => ((Firebase.Messaging.FirebaseMessagingService)ServiceRegistry.Get(type)).OnNewToken(token));
 		}
 
 		private static List<Type> AppServiceTypes(Type baseType)

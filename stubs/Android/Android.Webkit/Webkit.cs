@@ -1,6 +1,8 @@
-// Stand-in for Mono.Android (Xamarin.Android): Android.Webkit (WebView records the pages it is asked to load).
+// Stand-in for Mono.Android (Xamarin.Android): Android.Webkit (WebView loads pages over HTTP and asks its client about redirects).
 using System;
 using System.Collections.Generic;
+using System.Net.Http;
+using System.Threading.Tasks;
 using Android.Content;
 using Android.OS;
 using Android.Runtime;
@@ -36,9 +38,13 @@ namespace Android.Webkit
 
 	}
 
-	/// <summary>Nothing is rendered. A load goes through the client (override, intercept, resource) and is recorded.</summary>
+	/// <summary>
+	/// Nothing is rendered. A load goes through the client (intercept, resource), is recorded and fetched over HTTP; a
+	/// redirect is offered to the client's ShouldOverrideUrlLoading first and followed unless the client takes it over.
+	/// </summary>
 	public class WebView : ViewGroup
 	{
+		private static readonly HttpClient http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { Timeout = TimeSpan.FromSeconds(30) };
 		private readonly List<string> history = new List<string>();
 
 		public WebView(Context context) : base(context)
@@ -67,15 +73,43 @@ namespace Android.Webkit
 			UiQueue.Post(() => Navigate(url, false), TimeSpan.Zero, this);
 		}
 
-		/// <summary>Follows a link in the shown page (the client may take over).</summary>
+		/// <summary>Follows a link in the shown page or a redirect (the client may take over), else loads the URL.</summary>
 		public void Navigate(string url, bool fromPage = true)
 		{
-			if (fromPage && Client.ShouldOverrideUrlLoading(this, url))
-				return;
-			Client.ShouldInterceptRequest(this, url);
+			if (fromPage)
+			{
+				bool taken = Client.ShouldOverrideUrlLoading(this, url);
+				Log.Info("WebView", Client.GetType().Name + ".ShouldOverrideUrlLoading(" + url + ") = " + (taken ? "true" : "false"));
+				if (taken)
+					return;
+			}
+			var intercepted = Client.ShouldInterceptRequest(this, url);
 			Client.OnLoadResource(this, url);
 			Url = url;
 			history.Add(url);
+			if (intercepted != null)
+				return;
+			if (!url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) && !url.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
+			{
+				Log.Info("WebView", "cannot load " + url + ": net::ERR_UNKNOWN_URL_SCHEME");
+				return;
+			}
+			try
+			{
+				using (var response = http.Send(new HttpRequestMessage(HttpMethod.Get, url)))
+				{
+					var location = response.Headers.Location;
+					if ((int)response.StatusCode / 100 != 3 || location == null)
+						return;
+					string next = location.IsAbsoluteUri ? location.OriginalString : new Uri(new Uri(url), location).AbsoluteUri;
+					Log.Info("WebView", (int)response.StatusCode + " redirect from " + url + " to " + next);
+					UiQueue.Post(() => Navigate(next), TimeSpan.Zero, this);
+				}
+			}
+			catch (Exception ex) when (ex is HttpRequestException || ex is TaskCanceledException)
+			{
+				Log.Info("WebView", "cannot load " + url + ": " + ex.Message);
+			}
 		}
 	}
 }

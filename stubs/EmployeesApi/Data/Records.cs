@@ -10,6 +10,8 @@ namespace Mellatra.Stubs.EmployeesApi.Data
 		public int ID { get; set; }
 		public string Name { get; set; }
 		public string ShortName { get; set; }
+		/// <summary>The company signs in through its identity provider (the login screen offers SSO).</summary>
+		public bool SsoEnabled { get; set; }
 	}
 
 	/// <summary>A tenant and the areas it occupies (which properties/buildings/floors it is found at).</summary>

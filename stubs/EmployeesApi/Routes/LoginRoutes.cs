@@ -67,23 +67,25 @@ namespace Mellatra.Stubs.EmployeesApi.Routes
 				return true;
 			});
 
-			// #4 feature flags shown on the login screen.
-			r.Get(ApiRoot.V2, "anonymous/features", c => new SSOFeatureFlagResult(), anonymous: true);
+			// #4 feature flags shown on the login screen: the company's SSO flag (no answer, and so no flag, when it is off).
+			r.Get(ApiRoot.V2, "anonymous/features", c => store.Company.SsoEnabled ? new SSOFeatureFlagResult() : null, anonymous: true);
 
-			// #5 SSO by e-mail. With no identity provider here, the code the provider would return is issued at once.
-			r.Get(ApiRoot.V2, "users/samltoken", c =>
+			// #5 SSO by e-mail: what the app needs to open the identity provider; the code comes from the provider.
+			r.Get(ApiRoot.V2, "users/samltoken", c => new SingleSignOnData
 			{
-				EmployeeRecord e = store.Auth.FindByEmail(c.Query.Get("email"));
-				var data = new SingleSignOnData
-				{
-					CodeVerifier = Guid.NewGuid().ToString("N"),
-					redirect_uri = REDIRECT,
-					scope = SCOPE,
-					client_id = "mellatra-mobile"
-				};
-				if (e != null && e.Account.IsActive)
-					data.Code = store.Auth.IssueCode(e.ID);
-				return data;
+				CodeVerifier = Guid.NewGuid().ToString("N"),
+				redirect_uri = REDIRECT,
+				scope = SCOPE,
+				client_id = "mellatra-mobile"
+			}, anonymous: true);
+
+			// The identity provider's sign-in page. Its user counts as signed in already, so it redirects at once to the
+			// app's redirect_uri: with a code for the user of the e-mail (login_hint), or with an error for an unknown one.
+			r.Get(ApiRoot.Auth, "connect/authorize", c =>
+			{
+				EmployeeRecord e = store.Auth.FindByEmail(c.Query.Get("login_hint"));
+				string answer = e != null && e.Account.IsActive ? "code=" + Uri.EscapeDataString(store.Auth.IssueCode(e.ID)) : "error=access_denied";
+				return Results.Redirect(c.Query.Get("redirect_uri") + "?" + answer);
 			}, anonymous: true);
 
 			// #7 e-mail verification probe: true while the user's primary e-mail is not confirmed.

@@ -44,20 +44,24 @@ namespace Mellatra.Tests.Jobs
 			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
 			{
 				using (var phone = new Phone(data))
-					SignInTests.SetServer(phone, server);
-
-				using (var phone = new Phone(data))
 				{
-					// Login asks the chosen server whether it offers SSO, then shows the button.
+					// Login asks the server just chosen whether it offers SSO, then shows the button.
+					SignInTests.SetServer(phone, server);
 					Assert.True(Eventually(() => phone.Do("screen").Contains("login_okta_btn Button \"Sign in with SSO\"\n")), phone.Screen);
 					phone.Do("tap login_okta_btn");
+					phone.Do("type sso_email_et nobody@demo.example");
+					string refused = phone.Do("tap sso_login");
+					Assert.StartsWith("== Login", refused);
+					Assert.Contains("login_okta_error_tv TextView \"Login failed.", refused);
+
 					phone.Do("type sso_email_et tech@demo.example");
 					string home = phone.Do("tap sso_login");
-
 					Assert.StartsWith("== Home", home);
 					Assert.Contains("screenTitle TextView \"Terry Tech\"", home);
 				}
 
+				// the identity provider's redirect with the code reached the app's own web view client
+				Assert.Contains("MellatraWebViewClient.ShouldOverrideUrlLoading(example-scheme://access_token?code=", File.ReadAllText(Path.Combine(data, "device.log")));
 				lock (server.Store)
 					Assert.NotNull(server.Store.EmployeeOf(1001).Account.UserAgent);
 			}

@@ -1,6 +1,8 @@
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
+using Mellatra.Employees.Api.Client;
 using Mellatra.Employees.Api.Models;
 using Mellatra.Stubs.EmployeesApi;
 using Mellatra.Stubs.EmployeesApi.Data;
@@ -236,6 +238,38 @@ namespace Mellatra.Tests.Jobs
 					Assert.Equal(1001, server.Store.WorkOrdersTr.Single(w => w.ID == 5006).EmployeeAssignedID);
 					Assert.Contains(server.Store.Histories, h => h.WorkOrderID == 5006 && h.Event == WoHistoryEvent.Dispatched && h.EmployeeID == 1001 && h.Notes == "Please check today");
 				}
+			}
+		}
+
+		[Fact]
+		public void PushedWorkOrderComesInAtTheNextSyncTickAndItsNotificationsOpenIt()
+		{
+			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
+			using (var phone = SignedIn(server, "demo\\tech", "tech123"))
+			{
+				// the token the phone handed the app on its first start went to the server with the sign-in
+				lock (server.Store)
+					Assert.False(string.IsNullOrEmpty(server.Store.EmployeeOf(1001).Account.FcmDeviceId));
+				// the supervisor dispatches TR 10006 to the technician through the app's own client
+				System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.GetCultureInfo("en-US");
+				var supervisor = new WorkOrderTrService { RootUrl = server.BaseUrl + "/employeeapi/v1", UserName = "demo\\super", Password = "super123" };
+				Assert.True(supervisor.AssignAndDispatch(new DispatchArgs { WorkOrderID = 5006, EmployeeID = 1001 }).Result.Success);
+
+				Assert.Contains("-- notification #1: Push message: id=5006 type=Tr", phone.Do("push id=5006 type=Tr"));
+				// the push makes the next 30 s sync tick pull the TRs, which are otherwise due every 90 s
+				string synced = phone.Screen;
+				for (int i = 0; i < 45 && !synced.Contains("-- notification #5006: New work order 10006"); i++)
+				{
+					Thread.Sleep(1000);
+					synced = phone.Do("screen");
+				}
+				Assert.Contains("-- notification #5006: New work order 10006", synced);
+
+				string pushed = phone.Do("notification 1");
+				Assert.StartsWith("== WoDetailActivity", pushed);
+				Assert.Contains("wo_schedule_date TextView \"10006 | Due", pushed);
+				phone.Do("back");
+				Assert.Contains("wo_schedule_date TextView \"10006 | Due", phone.Do("notification 5006"));
 			}
 		}
 

@@ -87,6 +87,7 @@ namespace Mellatra.Android.Activities
             loginButton.Click += OnLoginClick;
             ssoButton.Click += OnSsoClick;
             ssoLoginButton.Click += OnSsoLoginClick;
+            AppGlobal.BaseUrlChanged += OnBaseUrlChanged;
             FetchSsoFeatureFlag();
         }
 
@@ -97,6 +98,7 @@ namespace Mellatra.Android.Activities
             loginButton.Click -= OnLoginClick;
             ssoButton.Click -= OnSsoClick;
             ssoLoginButton.Click -= OnSsoLoginClick;
+            AppGlobal.BaseUrlChanged -= OnBaseUrlChanged;
         }
 
         public override void OnBackPressed()
@@ -112,6 +114,12 @@ namespace Mellatra.Android.Activities
         private void OnLogoClick(object sender, EventArgs e)
         {
             AppGlobal.ChangeBaseUrlDialog();
+        }
+
+        private void OnBaseUrlChanged(object sender, EventArgs e)
+        {
+            // the SSO flag belongs to the server the user has just chosen
+            FetchSsoFeatureFlag();
         }
 
         private void OnLoginClick(object sender, EventArgs e)
@@ -174,13 +182,6 @@ namespace Mellatra.Android.Activities
                 }
 
                 ssoData = x.Result;
-                if (!string.IsNullOrEmpty(ssoData.Code))
-                {
-                    // the server already holds the identity provider's answer
-                    ExchangeSsoCode(ssoData);
-                    return;
-                }
-
                 EndLogin();
                 ssoContentLayout.Visibility = ViewStates.Gone;
                 ssoWebView.Visibility = ViewStates.Visible;

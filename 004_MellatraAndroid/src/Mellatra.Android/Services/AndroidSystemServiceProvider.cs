@@ -141,11 +141,12 @@ namespace Mellatra.Android
             var identifier = GetNotificationIdentifier(entity);
             var intent = new Intent(Application.Context, typeof(Splash));
 
-            string workOrderType = entity is WorkOrderTr ? WO_TR_TYPE : WO_PM_TYPE;
+            // the keys and values of a work-order push, which Splash reads (FirebaseNotificationService.HandleNotificationTap)
+            string workOrderType = entity is WorkOrderTr ? "Tr" : "Pm";
 
             return
-                intent.PutExtra("WorkOrderType", workOrderType)
-                      .PutExtra("WorkOrderID", identifier);
+                intent.PutExtra("type", workOrderType)
+                      .PutExtra("id", identifier.ToString());
         }
 
         #endregion Private Stuffs

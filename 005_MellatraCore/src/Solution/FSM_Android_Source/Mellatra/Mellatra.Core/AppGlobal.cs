@@ -102,6 +102,9 @@ namespace Mellatra.Core
 
         private static string _baseUrl;
 
+        /// <summary>Raised when the user points the app at another server.</summary>
+        public static event EventHandler BaseUrlChanged;
+
         public static string BaseUrl
         {
             get
@@ -120,6 +123,7 @@ namespace Mellatra.Core
             }
             set
             {
+                bool changed = value != _baseUrl;
                 _baseUrl = value;
 
                 if (SettingsProvider != null)
@@ -131,6 +135,8 @@ namespace Mellatra.Core
 
                     SettingsProvider.Flush();
                 }
+                if (changed)
+                    BaseUrlChanged?.Invoke(null, EventArgs.Empty);
             }
         }
 
