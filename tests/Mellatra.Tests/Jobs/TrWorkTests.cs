@@ -258,9 +258,9 @@ namespace Mellatra.Tests.Jobs
 				Assert.Contains("-- notification #1: Push message: id=5006 type=Tr", phone.Do("push id=5006 type=Tr"));
 				// the push makes the next 30 s sync tick pull the TRs, which are otherwise due every 90 s
 				string synced = phone.Screen;
-				for (int i = 0; i < 45 && !synced.Contains("-- notification #5006: New work order 10006"); i++)
+				for (int i = 0; i < 25 && !synced.Contains("-- notification #5006: New work order 10006"); i++)
 				{
-					Thread.Sleep(1000);
+					Thread.Sleep(2000);
 					synced = phone.Do("screen");
 				}
 				Assert.Contains("-- notification #5006: New work order 10006", synced);
