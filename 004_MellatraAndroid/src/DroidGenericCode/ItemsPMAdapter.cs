@@ -11,8 +11,8 @@ using Mellatra.Employees.Api.Models;
 namespace Mellatra.Android
 {
     /// <summary>
-    /// The scheduled items of a PM work order (parts, forms...): description, type and location, with a check
-    /// that marks the item done (State 1) and saves it; read-only while the work order is assigned to a pool.
+    /// The scheduled items of a PM work order (parts, forms...): description, type and location, with pass and fail
+    /// that mark the item (State 1 pass, 2 fail, 0 not done) and save it; read-only while the work order is assigned to a pool.
     /// </summary>
     public class ItemsPMAdapter : GeneralAdapter<PmScheduledItem>
     {
@@ -36,19 +36,19 @@ namespace Mellatra.Android
             item.FindViewById<TextView>(Resource.Id.type_txt).Text = dt.Type;
             item.FindViewById<TextView>(Resource.Id.location_name).Text = dt.Location;
 
-            var check = item.FindViewById<CheckBox>(Resource.Id.checkBtn);
-            check.CheckedChange -= OnCheckedChange;
-            check.Tag = pos;
-            check.Checked = dt.State != 0;
-            check.Enabled = pm == null || !pm.IsAssignedToPool;
-            check.CheckedChange += OnCheckedChange;
+            var group = item.FindViewById<RadioGroup>(Resource.Id.passFailGroup);
+            group.CheckedChange -= OnCheckedChange;
+            group.Tag = pos;
+            group.Check(dt.State == 1 ? Resource.Id.passBtn : dt.State == 2 ? Resource.Id.failBtn : -1);
+            item.FindViewById(Resource.Id.passBtn).Enabled = item.FindViewById(Resource.Id.failBtn).Enabled = pm == null || !pm.IsAssignedToPool;
+            group.CheckedChange += OnCheckedChange;
             return item;
         }
 
-        private void OnCheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e)
+        private void OnCheckedChange(object sender, RadioGroup.CheckedChangeEventArgs e)
         {
             var scheduledItem = jobs[(int)((View)sender).Tag];
-            var state = e.IsChecked ? 1 : 0;
+            var state = e.CheckedId == Resource.Id.passBtn ? 1 : e.CheckedId == Resource.Id.failBtn ? 2 : 0;
             if (scheduledItem.State == state)
                 return;
 

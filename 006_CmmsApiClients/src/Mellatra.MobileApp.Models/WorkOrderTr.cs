@@ -8,7 +8,9 @@ namespace Mellatra.Employees.Api.Models
         public int RequestID { get; set; }
         public string DisplayID { get; set; }
         public string SortID { get; set; }
-        public string Number { get; set; }
+        /// <summary>The work order's number as the screens name it: <see cref="DisplayID"/>.</summary>
+        [Newtonsoft.Json.JsonIgnore]
+        public string Number { get { return DisplayID; } set { DisplayID = value; } }
         public string Instructions { get; set; }
         public WorkOrderStatus Status { get; set; }
         public int Priority { get; set; }

@@ -70,12 +70,14 @@ namespace Mellatra.Tests.Jobs
 				Assert.Contains("[1] 2. Life safety | 2 tasks | Completed | 0", sections);
 
 				Assert.Contains("[0] 1.1 Floors clean and dry", phone.Do("pick section_list 0"));
-				Assert.StartsWith("== MyWorksInspectionTaskDetail", phone.Do("pick TRListView 0"));
-				Assert.Contains("rating TextView \"Pass\"", phone.Do("tap 1"));
+				string detail = phone.Do("pick TRListView 0");
+				Assert.StartsWith("== MyWorksInspectionTaskDetail", detail);
+				Assert.Contains("ratingContainer RatingView\n  - Button \"Pass\"\n  - Button \"Fail\"\n  - Button \"N/A\"\nrating TextView \"\"", detail);
+				Assert.Contains("rating TextView \"Pass\"", phone.Do("tap Pass"));
 				phone.Do("type notes Mopped by the door");
 				Assert.Contains("-- intent: android.media.action.IMAGE_CAPTURE", phone.Do("tap new_attachment_button"));
 				phone.Do("camera ok");
-				Assert.StartsWith("== MyWorksInspectionTaskList", phone.Do("tap button_submit"));
+				Assert.Contains("[0] 1.1 Floors clean and dry | Pass | Fail | N/A | Pass", phone.Do("tap button_submit"));
 				lock (server.Store)
 				{
 					var task = server.Store.InspectionTaskOf(1911);
@@ -88,13 +90,15 @@ namespace Mellatra.Tests.Jobs
 				phone.Do("back");
 				Assert.StartsWith("== MyWorksInspectionTaskList", phone.Do("pick section_list 1"));
 				Assert.StartsWith("== MyWorksInspectionTaskApplyAll", phone.Do("tap apply_all_button"));
-				phone.Do("tap 1");
+				phone.Do("tap Pass");
 				string tasks = phone.Do("tap ApplyButton");
 				Assert.StartsWith("== MyWorksInspectionTaskList", tasks);
-				Assert.Contains("2.1 Exit signs lit | 0 | 1 | 2 | Pass", tasks);
-				Assert.Contains("2.2 Extinguishers tagged | 0 | 1 | 2 | Pass", tasks);
+				Assert.Contains("2.1 Exit signs lit | Pass | Fail | N/A | Pass", tasks);
+				Assert.Contains("2.2 Extinguishers tagged | Pass | Fail | N/A | Pass", tasks);
 
-				Assert.Contains("[1] 2. Life safety | 2 tasks | Completed | 2", phone.Do("back"));
+				string after = phone.Do("back");
+				Assert.Contains("[0] 1. Lobby | 2 tasks | Completed | 1", after);
+				Assert.Contains("[1] 2. Life safety | 2 tasks | Completed | 2", after);
 			}
 		}
 
@@ -119,7 +123,7 @@ namespace Mellatra.Tests.Jobs
 				phone.Do("pick MenuList 4");
 				phone.Do("pick section_list 0");
 				phone.Do("tap apply_all_button");
-				phone.Do("tap 2");
+				phone.Do("tap Good");
 				phone.Do("tap ApplyButton");
 				phone.Do("back");
 				Assert.Contains("pi_detail_tasks_completed_value TextView \"2/2\"", phone.Do("back"));

@@ -114,11 +114,13 @@ namespace Mellatra.Tests.Jobs
 				Assert.Contains("[1] [x] | Filters replaced", again);
 				Assert.Contains("[2] Pressure drop after (Pa) | 120", again);
 
-				// the task's time: 1 hour 15 minutes, with a note; the history goes to the server at once
-				Assert.StartsWith("== PMTaskList", EnterTaskTime(phone, 1, 15, "1hr 15min"));
-				Assert.Contains("TaskTimeResult TextView \"Time spent: 1hr 15min\"", phone.Do("pick PMTasksList 0"));
+				// the task's time in two entries, 2 hours 10 minutes then 20 minutes; each history goes to the server at once
+				Assert.StartsWith("== PMTaskList", EnterTaskTime(phone, 2, 10, "2hr 10min"));
+				phone.Do("pick PMTasksList 0");
+				EnterTaskTime(phone, 0, 20, "0hr 20min");
+				Assert.Contains("TaskTimeResult TextView \"Time spent: 2hr 30min\"", phone.Do("pick PMTasksList 0"));
 				lock (server.Store)
-					Assert.Contains(server.Store.Histories, h => h.WorkOrderID == 6001 && h.WoTaskId == 7001 && h.TimeTaken == 75);
+					Assert.Contains(server.Store.Histories, h => h.WorkOrderID == 6001 && h.WoTaskId == 7001 && h.TimeTaken == 20);
 				phone.Do("back");
 
 				phone.Do("pick PMTasksList 1");
@@ -128,8 +130,9 @@ namespace Mellatra.Tests.Jobs
 				EnterTaskTime(phone, 0, 30, "0hr 30min");
 
 				string items = Menu(phone, "Items");
-				Assert.Contains("[0] [ ] | 1. Filter 24x24x2 (x4) | Part | AHU-1 cabinet", items);
-				phone.Do("tap checkBtn");
+				Assert.Contains("[0] [ ] Pass | [ ] Fail | 1. Filter 24x24x2 (x4) | Part | AHU-1 cabinet", items);
+				Assert.Contains("[0] [x] Pass | [ ] Fail | 1.", phone.Do("tap passBtn"));
+				Assert.Contains("[0] [ ] Pass | [x] Fail | 1.", phone.Do("tap failBtn"));
 				Menu(phone, "Gauges");
 				phone.Do("tap gauge_value_text");
 				phone.Do("type gauge_value_text 14.5");
@@ -149,12 +152,12 @@ namespace Mellatra.Tests.Jobs
 				lock (server.Store)
 				{
 					PmTask filters = server.Store.PmTasks.Single(x => x.ID == 7001);
-					Assert.Equal(75, filters.TimeTaken);
+					Assert.Equal(150, filters.TimeTaken);
 					Assert.Equal("120", filters.TaskLines.Single(x => x.ID == 7102).ReadingValue);
 					PmTask belts = server.Store.PmTasks.Single(x => x.ID == 7002);
 					Assert.Equal(30, belts.TimeTaken);
 					Assert.Equal(1, belts.TaskLines.Single(x => x.ID == 7105).CheckingValue);
-					Assert.Equal(1, server.Store.PmScheduledItems.Single(x => x.ID == 7201).State);
+					Assert.Equal(2, server.Store.PmScheduledItems.Single(x => x.ID == 7201).State);
 				}
 			}
 		}

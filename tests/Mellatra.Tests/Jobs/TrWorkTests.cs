@@ -249,8 +249,7 @@ namespace Mellatra.Tests.Jobs
 				string complete = Action(phone, "Complete");
 				Assert.Contains("-- dialog: \"No Services Added\"", complete);
 				string serviced = phone.Do("pick dialog 0");
-				Assert.Contains("closeWoCheckbox CheckBox \"Close Work Order", serviced);
-				Assert.DoesNotContain("closeWoCheckbox CheckBox \"Close Work Order (#)\" [unchecked] [hidden]", serviced);
+				Assert.Contains("closeWoCheckbox CheckBox \"Close Work Order (#10001)\"", serviced);
 				phone.Do("tap closeWoCheckbox");
 				phone.Do("type notesText Washer replaced");
 				string list = phone.Do("tap saveBtn");

@@ -645,6 +645,8 @@ namespace Mellatra.Android {
 			// TR1: new ids from 0x7f080700
 			// TR2: new ids from 0x7f080780
 			// PM: new ids from 0x7f080800
+			public const int passBtn = 2131232768; // 0x7f080800
+			public const int failBtn = 2131232769; // 0x7f080801
 			// INSP: new ids from 0x7f080900
 			public const int location_details_et = 2131233024; // 0x7f080900
 			public const int time_taken_et = 2131233025; // 0x7f080901

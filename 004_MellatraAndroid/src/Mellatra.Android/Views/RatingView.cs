@@ -1,20 +1,24 @@
 using System;
+using System.Collections.Generic;
 using Android.Content;
 using Android.Graphics;
 using Android.Runtime;
 using Android.Util;
 using Android.Widget;
+using Mellatra.Core.ViewModels.Inspection.MyWorks;
+using Mellatra.Employees.Api.Client.v2Models.Inspections.ViewModels;
 
 namespace Mellatra.Android.Views
 {
     /// <summary>
-    /// The rating of an inspection task: one button per value from 0 to Scale. Tapping a button sets Rating
+    /// The rating of an inspection task: one button per definition of its Scale, named by its text; a definition
+    /// without a value is N/A (InspectionTaskViewModel.RatingNotApplicable). Tapping a button sets Rating
     /// (RatingChanged) and raises Click. The chosen button is shown selected, in red when the task requires correction.
     /// </summary>
     public class RatingView : LinearLayout
     {
         private int? rating;
-        private int? scale;
+        private IEnumerable<ScaleDefinitionVM> scale;
         private bool requiresCorrection;
 
         public event EventHandler RatingChanged;
@@ -37,7 +41,7 @@ namespace Mellatra.Android.Views
             }
         }
 
-        public int? Scale
+        public IEnumerable<ScaleDefinitionVM> Scale
         {
             get { return scale; }
             set
@@ -62,9 +66,9 @@ namespace Mellatra.Android.Views
         private void CreateButtons()
         {
             RemoveAllViews();
-            for (int value = 0; scale.HasValue && value <= scale.Value; value++)
+            foreach (var definition in scale ?? new ScaleDefinitionVM[0])
             {
-                var button = new Button(Context) { Text = value.ToString(), Tag = value };
+                var button = new Button(Context) { Text = definition.Text, Tag = definition.Value ?? InspectionTaskViewModel.RatingNotApplicable };
                 button.Click += OnValueClick;
                 AddView(button);
             }

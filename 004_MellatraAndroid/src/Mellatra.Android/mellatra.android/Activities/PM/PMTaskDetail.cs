@@ -298,7 +298,6 @@ namespace Mellatra.Android
 			}
 			else
 			{
-				pmTask.TimeTaken = time;
 				System.Console.WriteLine(pmTask.TimeTaken);
 				WoHistory history = new WoHistory()
 				{
@@ -313,6 +312,7 @@ namespace Mellatra.Android
 				{
 					if (x.IsValid)
 					{
+						pmTask.TimeTaken += time;
 						PmTasks.UpdateTask(pmTask);
 						if (pm.TaskCount == 1)
 						{

@@ -98,10 +98,9 @@ namespace Mellatra.Android
 				message = Core.AppGlobal.Resources.GetString("Loading");
 			}
 
-			if (currentProgressDialog != null)
-				return;
-
 			context.SyncUI(() => {
+				if (currentProgressDialog != null)
+					return;
 				currentProgressDialog = new ProgressDialog(context, Resource.Style.StyledProgressDialog);
 				currentProgressDialog.SetCancelable(false);
 				currentProgressDialog.SetIndeterminateDrawable(context.Resources.GetDrawable(Resource.Drawable.loading_spinner));

@@ -281,6 +281,8 @@ namespace Mellatra.Core.ViewModels.Inspection.MyWorks
                 if (result.IsValid)
                 {
                     await this.SavePhotos(task.InspectionTaskId, photos);
+                    if (AppServices.IsOnline)
+                        await this.inspectionTaskRepository.ForceSync();
 
                     this.IsLoading = false;
                     AppServices.Messenger.Publish(new UpdateInspectionMessage(this));
