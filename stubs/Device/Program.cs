@@ -62,6 +62,9 @@ namespace Mellatra.Device
 				StandInHost.VersionCode = package.VersionCode.Value;
 			// The app counts as busy while an Acr loading dialog shows.
 			StandInHost.BusyChecks.Add(() => UserDialogs.Open.Any(d => d.Kind == DialogKind.Loading));
+			// ... and while it waits for the server.
+			var network = NetworkActivity.Watch();
+			StandInHost.BusyChecks.Add(() => network.IsBusy);
 			log.Note("package " + StandInHost.PackageName + " " + StandInHost.VersionName + " (" + StandInHost.VersionCode + "), application " +
 				(package.ApplicationType?.FullName ?? "(none)") + ", launcher " + package.LauncherType.FullName);
 
