@@ -73,7 +73,8 @@ namespace Mellatra.Tests.Jobs
 				string detail = phone.Do("pick TRListView 0");
 				Assert.StartsWith("== MyWorksInspectionTaskDetail", detail);
 				Assert.Contains("ratingContainer RatingView\n  - Button \"Pass\"\n  - Button \"Fail\"\n  - Button \"N/A\"\nrating TextView \"\"", detail);
-				Assert.Contains("rating TextView \"Pass\"", phone.Do("tap Pass"));
+				// a task with no work order (NULL in the phone's database) lets a passing rating be marked for correction
+				Assert.Contains("rating TextView \"Pass\"\ncheckBox1 CheckBox \"Requires correction\" [unchecked]\n", phone.Do("tap Pass"));
 				phone.Do("type notes Mopped by the door");
 				Assert.Contains("-- intent: android.media.action.IMAGE_CAPTURE", phone.Do("tap new_attachment_button"));
 				phone.Do("camera ok");

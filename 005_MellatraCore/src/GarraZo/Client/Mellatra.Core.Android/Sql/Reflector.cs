@@ -57,6 +57,8 @@ namespace Mellatra.Core.Sql
                 if (property == null)
                     continue;
                 var value = reader.IsDBNull(i) ? null : reader.GetValue(i);
+                if (value == null && property.PropertyType.IsValueType && Nullable.GetUnderlyingType(property.PropertyType) == null)
+                    continue; // a NULL column leaves the object's own default (e.g. -1 for "no work order")
                 property.SetValue(obj, ConvertValue(value, property.PropertyType));
             }
             return obj;
