@@ -102,7 +102,6 @@ namespace Mellatra.Stubs.EmployeesApi.Data
 			wo.HistoryCount = Histories.Count(x => x.WorkOrderID == wo.ID);
 			wo.ServiceCount = WorkOrderServices.Count(x => x.WorkOrderID == wo.ID);
 			wo.SortID = wo.SortID ?? wo.DisplayID;
-			wo.Number = wo.Number ?? wo.DisplayID;
 			wo.CustomFields = wo.CustomFields ?? new CustomFields[0];
 			return wo;
 		}
