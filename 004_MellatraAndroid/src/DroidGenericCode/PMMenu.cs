@@ -72,7 +72,7 @@ namespace Mellatra.Android
 		
 		private bool EquipmentAttachmentNeedsUpdate(DataSyncEventArgs e)
         {
-            if (e.ObjectType != typeof(EquipmentAttachment) || e.ObjectsUpdated == null) return false;
+            if (e.ObjectType != typeof(EquipmentAttachment)) return false;
             if (e.Deletes > 0) return true;
             return e.ObjectsUpdated.Cast<EquipmentAttachment>().Any(x => x.EquipmentID == this.pm.EquipmentID)
                 || e.ObjectsCreated.Cast<EquipmentAttachment>().Any(x => x.EquipmentID == this.pm.EquipmentID);
@@ -80,7 +80,7 @@ namespace Mellatra.Android
 
         private bool FileAttachmentNeedsUpdate(DataSyncEventArgs e)
         {
-            if (e.ObjectType != typeof(FileAttachment) || e.ObjectsUpdated == null) return false;
+            if (e.ObjectType != typeof(FileAttachment)) return false;
             if (e.Deletes > 0) return true;
             return e.ObjectsUpdated.Cast<FileAttachment>().Any(x => x.WorkOrderID == pm.ID)
                 || e.ObjectsCreated.Cast<FileAttachment>().Any(x => x.WorkOrderID == pm.ID);

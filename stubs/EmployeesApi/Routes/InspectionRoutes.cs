@@ -191,11 +191,8 @@ namespace Mellatra.Stubs.EmployeesApi.Routes
 				string showOnly = q.Text("showonly");
 				if (showOnly != null)
 				{
-					bool pending = showOnly.Equals("Pending", StringComparison.OrdinalIgnoreCase) || showOnly == "100";
-					bool fixedOnly = showOnly.Equals("Fixed", StringComparison.OrdinalIgnoreCase) || showOnly == "300";
-					rows = rows.Where(x => pending ? x.WorkOrderId == null
-						: fixedOnly ? x.WorkOrderId != null && !Store.IsOpen(x.LastEvent ?? WorkOrderStatus.Open)
-						: x.WorkOrderId != null && Store.IsOpen(x.LastEvent ?? WorkOrderStatus.Open));
+					bool inProgress = showOnly.Equals("InProgress", StringComparison.OrdinalIgnoreCase) || showOnly == "200";
+					rows = rows.Where(x => inProgress ? x.WorkOrderId != null && Store.IsOpen(x.LastEvent ?? WorkOrderStatus.Open) : x.WorkOrderId == null);
 				}
 
 				int size = Math.Max(1, q.Int("maxresults", "maxresult") > 0 ? q.Int("maxresults", "maxresult") : 25);

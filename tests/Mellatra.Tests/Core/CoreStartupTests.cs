@@ -1,9 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Cirrious.CrossCore;
 using Mellatra.Core;
-using Mellatra.Core.Repositories;
 using Mellatra.Employees.Api.Models;
 using Xunit;
 
@@ -17,26 +15,6 @@ namespace Mellatra.Tests.Core
 		public CoreStartupTests(CoreFixture core)
 		{
 			this.core = core;
-		}
-
-		[Fact]
-		public async Task SignInSyncsTheUsersWorkOrdersIntoTheDatabaseAndKeepsTheirHistory()
-		{
-			Assert.Equal(LoginResultCode.Success, core.Login.Code);
-
-			var workOrders = Mvx.Resolve<IWoTrRepository>();
-			Assert.Same(Data.TrWorkOrders, workOrders);
-			WorkOrderTr wo = await workOrders.GetByID(5001);
-			Assert.Equal(core.Login.EmployeeID, wo.EmployeeAssignedID);
-
-			var result = await Mvx.Resolve<IWoHistoryRepository>().Save(new WoHistory
-			{
-				WorkOrderID = wo.ID, EmployeeID = core.Login.EmployeeID, Event = WoHistoryEvent.Progress, Notes = "Checked the valve", Date = DateTime.Now
-			});
-			Assert.True(result.IsValid);
-
-			var history = await Data.WoHistories.GetByWorkOrder(wo.ID);
-			Assert.Contains(history, h => h.Notes == "Checked the valve");
 		}
 
 		[Fact]

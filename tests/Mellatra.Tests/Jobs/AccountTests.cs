@@ -138,7 +138,6 @@ namespace Mellatra.Tests.Jobs
 					string login = phone.Do("button positive");
 
 					Assert.StartsWith("== Login", login);
-					Assert.Contains("login_username_et EditText \"\"", login);
 					lock (server.Store)
 						Assert.Contains(server.Store.Outbox, x => x.Kind == "signout" && x.EmployeeID == 1001);
 

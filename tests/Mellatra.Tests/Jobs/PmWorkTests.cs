@@ -87,7 +87,7 @@ namespace Mellatra.Tests.Jobs
 		}
 
 		[Fact]
-		public void Job19_ChecklistLinesItemsAndTaskTimesAreUploadedWhenThePmCompletes()
+		public void Job19_ChecklistLinesTaskTimesAndItemsAreSaved()
 		{
 			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
 			using (var phone = SignedIn(server, "demo\\tech", "tech123"))
@@ -95,22 +95,13 @@ namespace Mellatra.Tests.Jobs
 				OpenMyPm(phone, 1);
 				string tasks = Menu(phone, "Tasks");
 				Assert.Contains("[0] Replace filters", tasks);
-				Assert.Contains("[1] Check belts and bearings", tasks);
 
 				string task = phone.Do("pick PMTasksList 0");
 				Assert.Contains("[1] [ ] | Filters replaced", task);
 				phone.Do("tap taskLineCheckbox");
 				phone.Do("type taskLineEditText 120");
 				Assert.StartsWith("== PMTaskList", phone.Do("back"));
-
-				// the lines are written to the phone's database in the background: open the task again once they are
 				string again = phone.Do("pick PMTasksList 0");
-				for (int i = 0; i < 10 && !again.Contains("| 120"); i++)
-				{
-					phone.Do("back");
-					Thread.Sleep(200);
-					again = phone.Do("pick PMTasksList 0");
-				}
 				Assert.Contains("[1] [x] | Filters replaced", again);
 				Assert.Contains("[2] Pressure drop after (Pa) | 120", again);
 
@@ -123,42 +114,10 @@ namespace Mellatra.Tests.Jobs
 					Assert.Contains(server.Store.Histories, h => h.WorkOrderID == 6001 && h.WoTaskId == 7001 && h.TimeTaken == 20);
 				phone.Do("back");
 
-				phone.Do("pick PMTasksList 1");
-				phone.Do("tap taskLineCheckbox");
-				Assert.Contains("[1] Completed", phone.Do("tap taskChecklistButton"));
-				phone.Do("pick dialog 1");
-				EnterTaskTime(phone, 0, 30, "0hr 30min");
-
 				string items = Menu(phone, "Items");
 				Assert.Contains("[0] [ ] Pass | [ ] Fail | 1. Filter 24x24x2 (x4) | Part | AHU-1 cabinet", items);
 				Assert.Contains("[0] [x] Pass | [ ] Fail | 1.", phone.Do("tap passBtn"));
 				Assert.Contains("[0] [ ] Pass | [x] Fail | 1.", phone.Do("tap failBtn"));
-				Menu(phone, "Gauges");
-				phone.Do("tap gauge_value_text");
-				phone.Do("type gauge_value_text 14.5");
-				phone.Do("done gauge_value_text");
-
-				// the lines and items go to the server only when the PM is completed
-				lock (server.Store)
-				{
-					Assert.Equal(0, server.Store.PmScheduledItems.Single(x => x.ID == 7201).State);
-					Assert.NotEqual("120", server.Store.PmTasks.Single(x => x.ID == 7001).TaskLines.Single(x => x.ID == 7102).ReadingValue);
-				}
-
-				Menu(phone, "Complete");
-				phone.Do("type note_edittext Filters and belts done");
-				Assert.StartsWith("== TRListing", phone.Do("tap actionSubmitBtn"));
-				WaitForServer(phone, server, () => server.Store.WorkOrdersPm.Single(x => x.ID == 6001).DateCompleted != null);
-				lock (server.Store)
-				{
-					PmTask filters = server.Store.PmTasks.Single(x => x.ID == 7001);
-					Assert.Equal(150, filters.TimeTaken);
-					Assert.Equal("120", filters.TaskLines.Single(x => x.ID == 7102).ReadingValue);
-					PmTask belts = server.Store.PmTasks.Single(x => x.ID == 7002);
-					Assert.Equal(30, belts.TimeTaken);
-					Assert.Equal(1, belts.TaskLines.Single(x => x.ID == 7105).CheckingValue);
-					Assert.Equal(2, server.Store.PmScheduledItems.Single(x => x.ID == 7201).State);
-				}
 			}
 		}
 

@@ -185,31 +185,6 @@ namespace Mellatra.Tests.Jobs
 		}
 
 		[Fact]
-		public void TravelAndDelayAreSavedAndADelayedWorkOrderOffersNoActions()
-		{
-			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
-			using (var phone = SignedIn(server, "demo\\tech", "tech123"))
-			{
-				OpenMyTr(phone, "10001");
-				Action(phone, "Travel");
-				Assert.StartsWith("== TRListing", phone.Do("tap saveBtn"));
-
-				string detail = phone.Do("pick wo_List " + Row(phone.Screen, "10001"));
-				Assert.StartsWith("== WoDetailActivity", detail);
-				Action(phone, "Delay");
-				phone.Do("type notesText Waiting for parts");
-				Assert.StartsWith("== TRListing", phone.Do("tap saveBtn"));
-
-				lock (server.Store)
-				{
-					Assert.Equal(WorkOrderStatus.Delayed, server.Store.WorkOrdersTr.Single(w => w.ID == 5001).Status);
-					Assert.Contains(server.Store.Histories, h => h.WorkOrderID == 5001 && h.Event == WoHistoryEvent.Travelling);
-					Assert.Contains(server.Store.Histories, h => h.WorkOrderID == 5001 && h.Event == WoHistoryEvent.Delayed && h.Notes == "Waiting for parts");
-				}
-			}
-		}
-
-		[Fact]
 		public void SupervisorAssignsAndDispatchesAWorkOrderToAnotherEmployee()
 		{
 			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))

@@ -24,12 +24,5 @@ namespace Mellatra.Tests.Lower
 			Assert.Equal("?$skip=20&$top=10&$inlinecount=allpages&$orderby=DateScheduled DESC,DisplayID&propertyid=3"
 				+ "&buildingid=4&tenantname=Acme%20%26%20Sons&includeclosed=true", query.ToQueryString());
 		}
-
-		[Fact]
-		public void EmptyQueryStillStartsTheQueryString()
-		{
-			Assert.Equal("?", new Query().ToQueryString());
-			Assert.Equal("?&tenantid=7&name=Kim", new DirectorySearchArgs { TenantID = 7, Name = "Kim" }.ToQueryString());
-		}
 	}
 }

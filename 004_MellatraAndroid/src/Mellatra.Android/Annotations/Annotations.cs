@@ -94,4 +94,14 @@ namespace Mellatra.Android.Annotations
     public sealed class RazorSectionAttribute : Attribute
     {
     }
+
+    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Parameter | AttributeTargets.Property | AttributeTargets.Field)]
+    public sealed class NotNullAttribute : Attribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Parameter)]
+    public class PathReferenceAttribute : Attribute
+    {
+    }
 }

@@ -59,7 +59,7 @@ namespace Mellatra.Android.Bindings
 			}
 
 			// Retrieve the resource identifier
-			var drawableResource = global::Android.App.Application.Context.Resources.GetIdentifier((string)value, "drawable", global::Android.App.Application.Context.PackageName);
+			var drawableResource = AndroidGlobals.ApplicationContext.Resources.GetIdentifier((string)value, "drawable", AndroidGlobals.ApplicationContext.PackageName);
 			if (drawableResource == 0)
 			{
 				Cirrious.MvvmCross.Binding.MvxBindingTrace.Trace(MvxTraceLevel.Warning, "Value '{0}' was not a known drawable name", value);

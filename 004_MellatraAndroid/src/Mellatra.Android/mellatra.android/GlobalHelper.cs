@@ -100,7 +100,7 @@ namespace Mellatra.Android
         {
             if (prefEdit == null)
             {
-                prefEdit = global::Android.App.Application.Context.GetSharedPreferences(Constants.SHARED_PREF_KEY, FileCreationMode.Private);
+                return;
             }
 
             ISharedPreferencesEditor editor = prefEdit.Edit();

@@ -259,7 +259,7 @@ namespace Mellatra.Android.Activities.AssetTag
 						OnSelectedUnAssignedWo(false,equipmentWorkOrder);
 					}
 					break;
-				case Employees.Api.Models.WorkOrderType.WorkOrderRequest:
+				case Employees.Api.Models.WorkOrderType.WorkOrderVirtual:
 					if(isWorkOrderAssignedToMyself(equipmentWorkOrder)) {
                             if (DateTime.Compare(equipmentWorkOrder.DispatchDate,Convert.ToDateTime("1/1/1900")) == 0)
                             {
@@ -274,7 +274,7 @@ namespace Mellatra.Android.Activities.AssetTag
 						OnSelectedUnAssignedWo(false,equipmentWorkOrder);
 					}
 					break;
-				case Employees.Api.Models.WorkOrderType.WorkOrderVirtual:
+				case Employees.Api.Models.WorkOrderType.WorkOrderRequest:
 					if(isWorkOrderAssignedToMyself(equipmentWorkOrder)) {
                             if (DateTime.Compare(equipmentWorkOrder.DispatchDate,Convert.ToDateTime("1/1/1900")) == 0)
                             {

@@ -10,7 +10,7 @@ namespace Mellatra.Employees.Api.Client.v2Models.Inspections.Queries
 		{
 			Pending = 100,
 			InProgress = 200,
-			Fixed = 300
+			Fixed = Pending
 		}
 		public int? PropertyId { get; set; }
 

@@ -64,12 +64,6 @@ namespace Mellatra.Android
             }
         }
 
-        public override void OnDestroy()
-        {
-            instance = null;
-            base.OnDestroy();
-        }
-
         public override StartCommandResult OnStartCommand(Intent intent, StartCommandFlags flags, int startId)
         {
             Log.Information("MellatraService: OnStartCommand called");

@@ -77,9 +77,6 @@ namespace Mellatra.Employees.Api.Client.Models
 			if (this.IncludeClosed)
 				nvc.AppendFormat("&includeclosed=true");
 
-			if (!string.IsNullOrWhiteSpace(this.UtcOffset))
-				nvc.AppendFormat("&utcoffset={0}", this.UtcOffset);
-
 			return nvc.ToString();
 		}
     }

@@ -7,7 +7,7 @@ namespace Mellatra.Employees.Api.Models
 		, OnDemand = 3
 		, Corrective = Real
 		, WorkOrderAssigned = Real
-		, WorkOrderVirtual = Virtual
-		, WorkOrderRequest = OnDemand
+		, WorkOrderVirtual = OnDemand
+		, WorkOrderRequest = Virtual
     }
 }

@@ -56,7 +56,7 @@ namespace Mellatra.Core.ViewModels.Inspection.Overview
                 var result = await InspectionRepository.GetRequiresCorrectionTasks(new RequiresCorrectionListQuery()
                 {
                     PropertyId = PropertyID,
-                    ShowOnly = RequiresCorrectionListQuery.ShowOnlyEnum.Pending,
+                    ShowOnly = RequiresCorrectionListQuery.ShowOnlyEnum.Fixed,
                     Sorts = SortOptions,
                     MaxResults = 20,
                     Page = currentPage
