@@ -25,7 +25,7 @@ namespace Cirrious.MvvmCross.Droid.Views
 	/// ViewModel; setting ViewModel sets the binding context's DataContext and calls OnViewModelSet.
 	/// SetContentView(int) inflates the layout with its bindings.
 	/// </summary>
-	public class MvxActivity : Activity, IMvxAndroidView
+	public class MvxActivity : AndroidX.Fragment.App.FragmentActivity, IMvxAndroidView
 	{
 		public MvxActivity()
 		{
@@ -152,64 +152,16 @@ namespace Cirrious.MvvmCross.Droid.Views
 
 namespace Cirrious.MvvmCross.Droid.Fragging
 {
-	/// <summary>An AndroidX FragmentActivity with a view model; see MvxActivity for the life cycle.</summary>
-	public class MvxFragmentActivity : AndroidX.Fragment.App.FragmentActivity, IMvxAndroidView
+	/// <summary>An AndroidX FragmentActivity with a view model: MvxActivity (here an AndroidX FragmentActivity too) under the name the fragment screens use.</summary>
+	public class MvxFragmentActivity : Cirrious.MvvmCross.Droid.Views.MvxActivity
 	{
 		public MvxFragmentActivity()
 		{
-			BindingContext = new MvxBindingContext();
 		}
 
 		protected MvxFragmentActivity(IntPtr javaReference, JniHandleOwnership transfer)
 			: base(javaReference, transfer)
 		{
-			BindingContext = new MvxBindingContext();
-		}
-
-		public IMvxBindingContext BindingContext { get; set; }
-
-		public object DataContext
-		{
-			get { return BindingContext.DataContext; }
-			set { BindingContext.DataContext = value; }
-		}
-
-		public IMvxViewModel ViewModel
-		{
-			get { return DataContext as IMvxViewModel; }
-			set
-			{
-				DataContext = value;
-				OnViewModelSet();
-			}
-		}
-
-		protected virtual void OnViewModelSet()
-		{
-		}
-
-		protected override void OnCreate(Bundle bundle)
-		{
-			base.OnCreate(bundle);
-			MvxAndroidViewHelper.LoadViewModel(this, Intent);
-		}
-
-		protected override void OnActivityResult(int requestCode, Result resultCode, global::Android.Content.Intent data)
-		{
-			base.OnActivityResult(requestCode, resultCode, data);
-			MvxAndroidViewHelper.ReportResult(requestCode, resultCode, data);
-		}
-
-		public override void SetContentView(int layoutResID)
-		{
-			var view = this.BindingInflate(layoutResID, null);
-			SetContentView(view);
-		}
-
-		protected override void OnDestroy()
-		{
-			base.OnDestroy();
-			BindingContext.ClearAllBindings();
 		}
 	}
 }
