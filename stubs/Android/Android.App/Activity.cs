@@ -46,8 +46,6 @@ namespace Android.App
 		/// <summary>True between OnResume and OnPause.</summary>
 		public bool IsResumed => Resumed;
 
-		public Application Application => StandInHost.Application;
-
 		// --- window and content ---
 
 		/// <summary>The window's root view; the content view is its child.</summary>
@@ -89,12 +87,6 @@ namespace Android.App
 			Decor.AddView(view, new ViewGroup.MarginLayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent));
 		}
 
-		public virtual void SetContentView(View view, ViewGroup.LayoutParams @params)
-		{
-			Decor.RemoveAllViews();
-			Decor.AddView(view, @params);
-		}
-
 		public View FindViewById(int id) => Decor.FindViewById(id);
 
 		public T FindViewById<T>(int id) where T : View => Decor.FindViewById<T>(id);
@@ -113,31 +105,11 @@ namespace Android.App
 		{
 		}
 
-		protected virtual void OnPostCreate(Bundle savedInstanceState)
-		{
-		}
-
-		protected virtual void OnStart()
-		{
-		}
-
-		protected virtual void OnRestart()
-		{
-		}
-
 		protected virtual void OnResume()
 		{
 		}
 
-		protected virtual void OnPostResume()
-		{
-		}
-
 		protected virtual void OnPause()
-		{
-		}
-
-		protected virtual void OnStop()
 		{
 		}
 
@@ -170,12 +142,11 @@ namespace Android.App
 		}
 
 		// The stack calls these; each runs the app's override.
-		internal void PerformCreate(Bundle state) { OnCreate(state); Created = true; DispatchFragmentState(1); if (!IsFinishing) OnPostCreate(state); }
-		internal void PerformStart() { OnStart(); Started = true; DispatchFragmentState(3); }
-		internal void PerformRestart() => OnRestart();
-		internal void PerformResume() { OnResume(); Resumed = true; OnPostResume(); DispatchFragmentState(4); }
+		internal void PerformCreate(Bundle state) { OnCreate(state); Created = true; DispatchFragmentState(1); }
+		internal void PerformStart() { Started = true; DispatchFragmentState(3); }
+		internal void PerformResume() { OnResume(); Resumed = true; DispatchFragmentState(4); }
 		internal void PerformPause() { Resumed = false; DispatchFragmentState(3); OnPause(); }
-		internal void PerformStop() { Started = false; DispatchFragmentState(2); OnStop(); }
+		internal void PerformStop() { Started = false; DispatchFragmentState(2); }
 		internal void PerformDestroy() { IsDestroyed = true; DispatchFragmentState(0); OnDestroy(); }
 
 		/// <summary>Moves hosted fragments to a state (0 none, 1 created, 2 view created, 3 started, 4 resumed).</summary>
@@ -210,10 +181,6 @@ namespace Android.App
 		// --- navigation ---
 
 		public void StartActivityForResult(Intent intent, int requestCode) => ActivityTasks.Start(this, intent, requestCode);
-
-		public void StartActivityForResult(Type activityType, int requestCode) => StartActivityForResult(new Intent(this, activityType), requestCode);
-
-		public void SetResult(Result resultCode) => SetResult(resultCode, null);
 
 		public void SetResult(Result resultCode, Intent data)
 		{

@@ -169,7 +169,6 @@ namespace Android.App
 				return;
 			if (!activity.Started)
 			{
-				activity.PerformRestart();
 				activity.PerformStart();
 				StandInHost.LifecycleCallbacks(c => c.OnActivityStarted(activity));
 			}

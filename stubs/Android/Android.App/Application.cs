@@ -54,10 +54,6 @@ namespace Android.App
 		{
 		}
 
-		protected Service(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
 		public virtual void OnCreate()
 		{
 		}
@@ -69,10 +65,6 @@ namespace Android.App
 		public virtual bool OnUnbind(Intent intent) => false;
 
 		public virtual void OnTaskRemoved(Intent rootIntent)
-		{
-		}
-
-		public virtual void OnDestroy()
 		{
 		}
 
@@ -106,8 +98,6 @@ namespace Android.App
 	{
 		private static readonly Dictionary<Type, Service> running = new Dictionary<Type, Service>();
 		private static int startId;
-
-		public static IReadOnlyList<Service> Running => running.Values.ToList();
 
 		public static ComponentName Start(Context context, Intent intent)
 		{
@@ -149,16 +139,8 @@ namespace Android.App
 			if (running.TryGetValue(type, out var service))
 			{
 				running.Remove(type);
-				service.OnDestroy();
 				service.StopForeground(true);
 			}
-		}
-
-		/// <summary>The app's task was swiped away: each service hears of it.</summary>
-		public static void TaskRemoved(Intent rootIntent)
-		{
-			foreach (var s in running.Values.ToList())
-				s.OnTaskRemoved(rootIntent);
 		}
 
 		public static void Clear()

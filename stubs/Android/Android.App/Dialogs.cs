@@ -41,11 +41,6 @@ namespace Android.App
 			ThemeResId = themeResId;
 		}
 
-		protected Dialog(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-			Context = StandInHost.TopActivity;
-		}
-
 		public Context Context { get; }
 
 		public int ThemeResId { get; }
@@ -77,19 +72,13 @@ namespace Android.App
 
 		View IFocusOwner.FocusedView { get; set; }
 
-		public View CurrentFocus => ((IFocusOwner)this).FocusedView;
-
 		public LayoutInflater LayoutInflater => LayoutInflater.From(Context);
 
 		public virtual void SetTitle(string title) => Title = title;
 
-		public void SetTitle(int titleId) => SetTitle(Context.Resources.GetString(titleId));
-
 		public virtual void SetCancelable(bool flag) => Cancelable = flag;
 
 		public bool RequestWindowFeature(int featureId) => true;
-
-		public bool RequestWindowFeature(WindowFeatures featureId) => true;
 
 		public void SetContentView(int layoutResID)
 		{
@@ -117,14 +106,6 @@ namespace Android.App
 		{
 		}
 
-		protected virtual void OnStart()
-		{
-		}
-
-		protected virtual void OnStop()
-		{
-		}
-
 		public virtual void OnWindowFocusChanged(bool hasFocus)
 		{
 		}
@@ -144,7 +125,6 @@ namespace Android.App
 				created = true;
 				OnCreate(null);
 			}
-			OnStart();
 			IsShowing = true;
 			StandInHost.DialogShown(this);
 			Decor.DispatchAttachedToWindow();
@@ -157,7 +137,6 @@ namespace Android.App
 				return;
 			IsShowing = false;
 			Decor.DispatchDetachedFromWindow();
-			OnStop();
 			StandInHost.DialogDismissed(this);
 			dismissListener?.OnDismiss(this);
 		}
@@ -253,11 +232,9 @@ namespace Android.App
 		public class Builder : Java.Lang.Object
 		{
 			private readonly Context context;
-			private readonly int theme;
 			private string title;
 			private string message;
 			private int icon;
-			private View view;
 			private bool cancelable = true;
 			private string[] items;
 			private EventHandler<DialogClickEventArgs> itemHandler;
@@ -271,18 +248,9 @@ namespace Android.App
 				this.context = context;
 			}
 
-			public Builder(Context context, int theme)
-			{
-				this.context = context;
-				this.theme = theme;
-			}
-
-			public Context Context => context;
-
 			public Builder SetTitle(string title) { this.title = title; return this; }
 			public Builder SetMessage(string message) { this.message = message; return this; }
 			public Builder SetIcon(int iconId) { icon = iconId; return this; }
-			public Builder SetView(View view) { this.view = view; return this; }
 			public Builder SetCancelable(bool cancelable) { this.cancelable = cancelable; return this; }
 			public Builder SetOnCancelListener(IDialogInterfaceOnCancelListener listener) { cancelListener = listener; return this; }
 
@@ -299,22 +267,12 @@ namespace Android.App
 				return this;
 			}
 
-			public Builder SetSingleChoiceItems(string[] items, int checkedItem, EventHandler<DialogClickEventArgs> handler)
-			{
-				this.items = items;
-				itemHandler = handler;
-				singleChoice = true;
-				this.checkedItem = checkedItem;
-				return this;
-			}
-
 			public AlertDialog Create()
 			{
-				var dialog = theme == 0 ? new AlertDialog(context) : new AlertDialog(context, theme);
+				var dialog = new AlertDialog(context);
 				if (title != null) dialog.SetTitle(title);
 				if (message != null) dialog.SetMessage(message);
 				if (icon != 0) dialog.SetIcon(icon);
-				if (view != null) dialog.SetView(view);
 				foreach (var b in buttons)
 					dialog.SetButton(b.Key, b.Value.Item1, b.Value.Item2);
 				if (items != null)
@@ -384,8 +342,6 @@ namespace Android.App
 
 		public DatePicker DatePicker { get; }
 
-		public void UpdateDate(int year, int month, int dayOfMonth) => DatePicker.UpdateDate(year, month, dayOfMonth);
-
 		public void UpdateDate(DateTime date) => DatePicker.UpdateDate(date.Year, date.Month - 1, date.Day);
 
 		public class DateSetEventArgs : EventArgs
@@ -422,12 +378,6 @@ namespace Android.App
 		}
 
 		public TimePicker TimePicker { get; }
-
-		public void UpdateTime(int hourOfDay, int minuteOfHour)
-		{
-			TimePicker.Hour = hourOfDay;
-			TimePicker.Minute = minuteOfHour;
-		}
 
 		public class TimeSetEventArgs : EventArgs
 		{

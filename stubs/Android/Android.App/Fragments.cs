@@ -1,10 +1,7 @@
 // Stand-in for Mono.Android (Xamarin.Android): the framework fragments Android.App uses (Fragment, DialogFragment, FragmentManager).
-using System;
 using System.Collections.Generic;
-using System.Linq;
 using Android.Content;
 using Android.OS;
-using Android.Runtime;
 using Android.Views;
 
 namespace Android.App
@@ -16,15 +13,9 @@ namespace Android.App
 		{
 		}
 
-		protected Fragment(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
 		public Activity Activity { get; internal set; }
 
 		public Context Context => Activity;
-
-		public Bundle Arguments { get; set; }
 
 		public string Tag { get; internal set; }
 
@@ -32,31 +23,7 @@ namespace Android.App
 
 		public View View { get; internal set; }
 
-		public virtual void OnCreate(Bundle savedInstanceState)
-		{
-		}
-
 		public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
-
-		public virtual void OnViewCreated(View view, Bundle savedInstanceState)
-		{
-		}
-
-		public virtual void OnResume()
-		{
-		}
-
-		public virtual void OnPause()
-		{
-		}
-
-		public virtual void OnDestroyView()
-		{
-		}
-
-		public virtual void OnDestroy()
-		{
-		}
 	}
 
 	/// <summary>A fragment shown as a dialog: Show builds the dialog from OnCreateDialog and OnCreateView.</summary>
@@ -65,10 +32,6 @@ namespace Android.App
 		private bool cancelable = true;
 
 		public DialogFragment()
-		{
-		}
-
-		protected DialogFragment(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 
@@ -91,7 +54,6 @@ namespace Android.App
 			if (IsAdded)
 				return;
 			manager.Add(this, tag);
-			OnCreate(Arguments);
 			Dialog = OnCreateDialog(null);
 			Dialog.SetCancelable(cancelable);
 			Dialog.SetOnCancelListener(this);
@@ -101,10 +63,8 @@ namespace Android.App
 			if (view != null)
 			{
 				Dialog.SetContentView(view);
-				OnViewCreated(view, null);
 			}
 			Dialog.Show();
-			OnResume();
 		}
 
 		public void Dismiss()
@@ -117,10 +77,6 @@ namespace Android.App
 		{
 			if (!IsAdded)
 				return;
-			OnPause();
-			if (View != null)
-				OnDestroyView();
-			OnDestroy();
 			Activity?.FragmentManager.Removed(this);
 			View = null;
 		}
@@ -155,9 +111,5 @@ namespace Android.App
 			fragment.IsAdded = false;
 			added.Remove(fragment);
 		}
-
-		public Fragment FindFragmentByTag(string tag) => added.LastOrDefault(f => f.Tag == tag);
-
-		public IReadOnlyList<Fragment> Fragments => added.ToList();
 	}
 }

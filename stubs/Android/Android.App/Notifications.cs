@@ -51,7 +51,6 @@ namespace Android.App
 		public string Id { get; }
 		public string Name { get; }
 		public NotificationImportance Importance { get; }
-		public string Description { get; set; }
 		public NotificationVisibility LockscreenVisibility { get; set; }
 	}
 
@@ -67,8 +66,6 @@ namespace Android.App
 		{
 			get { lock (posted) return new Dictionary<int, Notification>(posted); }
 		}
-
-		public IReadOnlyList<NotificationChannel> Channels => channels.Values.ToList();
 
 		public void CreateNotificationChannel(NotificationChannel channel) => channels[channel.Id] = channel;
 

@@ -59,7 +59,6 @@ namespace Android.Content.PM
 		public string PackageName { get; internal set; }
 		public string VersionName { get; internal set; }
 		public int VersionCode { get; internal set; }
-		public long LongVersionCode => VersionCode;
 	}
 
 	public class ResolveInfo : Java.Lang.Object

@@ -36,18 +36,10 @@ namespace Android.Content.Res
 			return text ?? Missing(id, "string") ?? ResourceTable.NameOf(id) ?? string.Empty;
 		}
 
-		public string GetString(int id, params Java.Lang.Object[] formatArgs)
-		{
-			var args = Array.ConvertAll(formatArgs ?? Array.Empty<Java.Lang.Object>(), a => Java.Lang.Object.Unwrap(a));
-			return JavaFormat.Format(GetString(id), args);
-		}
-
 		public float GetDimension(int id)
 		{
 			return ResourceTable.ParseDimension(ResourceTable.ValueOf(id) ?? Missing(id, "dimen"), DisplayMetrics) ?? 0f;
 		}
-
-		public int GetDimensionPixelSize(int id) => (int)Math.Round(GetDimension(id));
 
 		public Drawable GetDrawable(int id) => Drawable.FromResource(id);
 
@@ -106,46 +98,6 @@ namespace Android.Content.Res
 
 		public void Recycle()
 		{
-		}
-	}
-
-	/// <summary>Java-style format strings (%s, %d, %1$s) with .NET arguments.</summary>
-	internal static class JavaFormat
-	{
-		public static string Format(string format, object[] args)
-		{
-			if (string.IsNullOrEmpty(format) || args.Length == 0)
-				return format;
-			var sb = new global::System.Text.StringBuilder();
-			int next = 0;
-			for (int i = 0; i < format.Length; i++)
-			{
-				char c = format[i];
-				if (c != '%' || i + 1 >= format.Length)
-				{
-					sb.Append(c);
-					continue;
-				}
-				int j = i + 1;
-				if (format[j] == '%') { sb.Append('%'); i = j; continue; }
-				if (format[j] == 'n') { sb.Append('\n'); i = j; continue; }
-				int argIndex = -1;
-				int start = j;
-				while (j < format.Length && char.IsDigit(format[j])) j++;
-				if (j < format.Length && format[j] == '$' && j > start)
-				{
-					argIndex = int.Parse(format.Substring(start, j - start), CultureInfo.InvariantCulture) - 1;
-					j++;
-				}
-				else
-					j = start;
-				while (j < format.Length && "-#+ 0,(.0123456789".IndexOf(format[j]) >= 0) j++;
-				if (j >= format.Length) { sb.Append(format, i, format.Length - i); break; }
-				var arg = argIndex >= 0 ? (argIndex < args.Length ? args[argIndex] : null) : (next < args.Length ? args[next++] : null);
-				sb.Append(Convert.ToString(arg, CultureInfo.CurrentCulture));
-				i = j;
-			}
-			return sb.ToString();
 		}
 	}
 }

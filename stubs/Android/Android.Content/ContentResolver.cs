@@ -43,8 +43,6 @@ namespace Android.Content
 
 		public Stream OpenInputStream(Android.Net.Uri uri) => File.OpenRead(Require(uri));
 
-		public Stream OpenOutputStream(Android.Net.Uri uri) => File.Create(Require(uri));
-
 		public void NotifyChange(Android.Net.Uri uri, Java.Lang.Object observer)
 		{
 		}

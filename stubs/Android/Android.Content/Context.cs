@@ -62,8 +62,6 @@ namespace Android.Content
 
 		public string GetString(int resId) => Resources.GetString(resId);
 
-		public string GetString(int resId, params Java.Lang.Object[] formatArgs) => Resources.GetString(resId, formatArgs);
-
 		public virtual void SetTheme(int resId)
 		{
 			ThemeResId = resId;
@@ -82,11 +80,7 @@ namespace Android.Content
 
 		public virtual bool StopService(Intent service) => ServiceRegistry.Stop(service);
 
-		public virtual void SendBroadcast(Intent intent) => StandInHost.SendBroadcast(intent);
-
 		public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) => StandInHost.RegisterReceiver(receiver, filter);
-
-		public virtual void UnregisterReceiver(BroadcastReceiver receiver) => StandInHost.UnregisterReceiver(receiver);
 
 		public virtual Permission CheckSelfPermission(string permission) => StandInHost.IsPermissionGranted(permission) ? Permission.Granted : Permission.Denied;
 
@@ -99,22 +93,13 @@ namespace Android.Content
 		{
 		}
 
-		public ContextWrapper(Context context)
-		{
-			BaseContext = context;
-		}
-
 		protected ContextWrapper(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
 		{
 		}
-
-		public Context BaseContext { get; private set; }
 	}
 
 	public interface IDialogInterface : IJavaObject
 	{
-		void Cancel();
-		void Dismiss();
 	}
 
 	public interface IDialogInterfaceOnCancelListener : IJavaObject
@@ -125,11 +110,6 @@ namespace Android.Content
 	public interface IDialogInterfaceOnDismissListener : IJavaObject
 	{
 		void OnDismiss(IDialogInterface dialog);
-	}
-
-	public interface IDialogInterfaceOnClickListener : IJavaObject
-	{
-		void OnClick(IDialogInterface dialog, int which);
 	}
 
 	public class DialogClickEventArgs : EventArgs
@@ -147,10 +127,6 @@ namespace Android.Content
 	public abstract class BroadcastReceiver : Java.Lang.Object
 	{
 		protected BroadcastReceiver()
-		{
-		}
-
-		protected BroadcastReceiver(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
 		{
 		}
 

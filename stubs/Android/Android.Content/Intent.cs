@@ -27,11 +27,9 @@ namespace Android.Content
 		public const string ActionMain = "android.intent.action.MAIN";
 		public const string ActionView = "android.intent.action.VIEW";
 		public const string ActionDial = "android.intent.action.DIAL";
-		public const string ActionCall = "android.intent.action.CALL";
 		public const string ActionSend = "android.intent.action.SEND";
 		public const string ActionSendto = "android.intent.action.SENDTO";
 		public const string ActionPick = "android.intent.action.PICK";
-		public const string ActionGetContent = "android.intent.action.GET_CONTENT";
 		public const string CategoryDefault = "android.intent.category.DEFAULT";
 		public const string CategoryBrowsable = "android.intent.category.BROWSABLE";
 		public const string CategoryLauncher = "android.intent.category.LAUNCHER";
@@ -39,7 +37,6 @@ namespace Android.Content
 		public const string ExtraCc = "android.intent.extra.CC";
 		public const string ExtraSubject = "android.intent.extra.SUBJECT";
 		public const string ExtraText = "android.intent.extra.TEXT";
-		public const string ExtraStream = "android.intent.extra.STREAM";
 
 		private Bundle extras;
 		private readonly List<string> categories = new List<string>();
@@ -89,8 +86,6 @@ namespace Android.Content
 		/// <summary>The activity, service or receiver class an explicit intent names.</summary>
 		public Type ComponentType { get; set; }
 
-		public ICollection<string> Categories => categories;
-
 		public Bundle Extras => extras == null ? null : new Bundle(extras);
 
 		public Intent SetAction(string action) { Action = action; return this; }
@@ -105,15 +100,9 @@ namespace Android.Content
 
 		public Intent PutExtra(string name, string value) { Store.PutValue(name, value); return this; }
 		public Intent PutExtra(string name, int value) { Store.PutValue(name, value); return this; }
-		public Intent PutExtra(string name, long value) { Store.PutValue(name, value); return this; }
 		public Intent PutExtra(string name, bool value) { Store.PutValue(name, value); return this; }
-		public Intent PutExtra(string name, double value) { Store.PutValue(name, value); return this; }
 		public Intent PutExtra(string name, string[] value) { Store.PutValue(name, value); return this; }
-		public Intent PutExtra(string name, Bundle value) { Store.PutValue(name, value); return this; }
 		public Intent PutExtra(string name, IParcelable value) { Store.PutValue(name, value); return this; }
-		public Intent PutExtras(Bundle values) { Store.PutAll(values); return this; }
-
-		public bool HasExtra(string name) => extras != null && extras.ContainsKey(name);
 
 		public void RemoveExtra(string name) => extras?.Remove(name);
 
@@ -121,11 +110,7 @@ namespace Android.Content
 
 		public string GetStringExtra(string name) => Extra<string>(name, null);
 		public int GetIntExtra(string name, int defaultValue) => Extra(name, defaultValue);
-		public long GetLongExtra(string name, long defaultValue) => Extra(name, defaultValue);
 		public bool GetBooleanExtra(string name, bool defaultValue) => Extra(name, defaultValue);
-		public double GetDoubleExtra(string name, double defaultValue) => Extra(name, defaultValue);
-		public string[] GetStringArrayExtra(string name) => Extra<string[]>(name, null);
-		public Bundle GetBundleExtra(string name) => Extra<Bundle>(name, null);
 		public IParcelable GetParcelableExtra(string name) => Extra<IParcelable>(name, null);
 
 		public override string ToString()
@@ -153,11 +138,7 @@ namespace Android.Content
 			actions.Add(action);
 		}
 
-		public void AddAction(string action) => actions.Add(action);
-
 		public bool HasAction(string action) => actions.Contains(action);
-
-		public IReadOnlyList<string> Actions => actions;
 	}
 
 	public class ComponentName : Java.Lang.Object
@@ -168,7 +149,5 @@ namespace Android.Content
 		}
 
 		public Type Type { get; }
-
-		public string ClassName => Type?.FullName;
 	}
 }

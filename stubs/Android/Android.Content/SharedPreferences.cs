@@ -11,11 +11,9 @@ namespace Android.Content
 	public interface ISharedPreferences : IJavaObject
 	{
 		bool Contains(string key);
-		IDictionary<string, object> All { get; }
 		string GetString(string key, string defValue);
 		int GetInt(string key, int defValue);
 		long GetLong(string key, long defValue);
-		float GetFloat(string key, float defValue);
 		bool GetBoolean(string key, bool defValue);
 		ISharedPreferencesEditor Edit();
 	}
@@ -25,10 +23,8 @@ namespace Android.Content
 		ISharedPreferencesEditor PutString(string key, string value);
 		ISharedPreferencesEditor PutInt(string key, int value);
 		ISharedPreferencesEditor PutLong(string key, long value);
-		ISharedPreferencesEditor PutFloat(string key, float value);
 		ISharedPreferencesEditor PutBoolean(string key, bool value);
 		ISharedPreferencesEditor Remove(string key);
-		ISharedPreferencesEditor Clear();
 		bool Commit();
 		void Apply();
 	}
@@ -102,11 +98,6 @@ namespace Android.Content
 			lock (gate) return values.ContainsKey(key);
 		}
 
-		public IDictionary<string, object> All
-		{
-			get { lock (gate) return new Dictionary<string, object>(values); }
-		}
-
 		private T Get<T>(string key, T defValue)
 		{
 			lock (gate)
@@ -123,7 +114,6 @@ namespace Android.Content
 		public string GetString(string key, string defValue) => Get(key, defValue);
 		public int GetInt(string key, int defValue) => Get(key, defValue);
 		public long GetLong(string key, long defValue) => Get(key, defValue);
-		public float GetFloat(string key, float defValue) => Get(key, defValue);
 		public bool GetBoolean(string key, bool defValue) => Get(key, defValue);
 
 		public ISharedPreferencesEditor Edit() => new Editor(this);
@@ -133,7 +123,6 @@ namespace Android.Content
 			private readonly SharedPreferencesFile file;
 			private readonly Dictionary<string, object> changes = new Dictionary<string, object>();
 			private readonly HashSet<string> removals = new HashSet<string>();
-			private bool clear;
 
 			public Editor(SharedPreferencesFile file)
 			{
@@ -152,7 +141,6 @@ namespace Android.Content
 			public ISharedPreferencesEditor PutString(string key, string value) => Put(key, value);
 			public ISharedPreferencesEditor PutInt(string key, int value) => Put(key, value);
 			public ISharedPreferencesEditor PutLong(string key, long value) => Put(key, value);
-			public ISharedPreferencesEditor PutFloat(string key, float value) => Put(key, value);
 			public ISharedPreferencesEditor PutBoolean(string key, bool value) => Put(key, value);
 
 			public ISharedPreferencesEditor Remove(string key)
@@ -162,18 +150,10 @@ namespace Android.Content
 				return this;
 			}
 
-			public ISharedPreferencesEditor Clear()
-			{
-				clear = true;
-				return this;
-			}
-
 			public bool Commit()
 			{
 				lock (file.gate)
 				{
-					if (clear)
-						file.values.Clear();
 					foreach (var key in removals)
 						file.values.Remove(key);
 					foreach (var kv in changes)
@@ -182,7 +162,6 @@ namespace Android.Content
 				}
 				changes.Clear();
 				removals.Clear();
-				clear = false;
 				return true;
 			}
 

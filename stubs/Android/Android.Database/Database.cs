@@ -7,13 +7,9 @@ namespace Android.Database
 {
 	public interface ICursor : IJavaObject
 	{
-		int Count { get; }
-		int Position { get; }
 		bool MoveToFirst();
-		bool MoveToNext();
 		int GetColumnIndex(string columnName);
 		string GetString(int columnIndex);
-		void Close();
 	}
 
 	/// <summary>A cursor over rows held in memory.</summary>
@@ -28,8 +24,6 @@ namespace Android.Database
 			this.rows = rows;
 		}
 
-		public int Count => rows.Count;
-
 		public int Position { get; private set; } = -1;
 
 		public bool MoveToFirst()
@@ -38,30 +32,15 @@ namespace Android.Database
 			return rows.Count > 0;
 		}
 
-		public bool MoveToNext()
-		{
-			if (Position < rows.Count)
-				Position++;
-			return Position < rows.Count;
-		}
-
 		public int GetColumnIndex(string columnName) => Array.IndexOf(columns, columnName);
 
 		public string GetString(int columnIndex) => rows[Position][columnIndex];
-
-		public void Close()
-		{
-		}
 	}
 
 	/// <summary>Told when an adapter's data changes.</summary>
 	public abstract class DataSetObserver : Java.Lang.Object
 	{
 		public virtual void OnChanged()
-		{
-		}
-
-		public virtual void OnInvalidated()
 		{
 		}
 	}

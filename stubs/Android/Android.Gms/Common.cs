@@ -8,7 +8,6 @@ namespace Android.Gms.Common
 	public class ConnectionResult : Java.Lang.Object
 	{
 		public const int Success = 0;
-		public const int ServiceMissing = 1;
 	}
 
 	public class GoogleApiAvailability : Java.Lang.Object

@@ -98,8 +98,6 @@ namespace Android.Graphics.Drawables
 
 		public void AddState(int[] stateSet, Drawable drawable) => states.Add(new KeyValuePair<int[], Drawable>(stateSet, drawable));
 
-		public IReadOnlyList<KeyValuePair<int[], Drawable>> States => states;
-
 		public override string Description => "state list (" + states.Count + ")";
 	}
 }

@@ -23,11 +23,6 @@ namespace Android.Graphics
 			argb = ((uint)(a & 0xff) << 24) | ((uint)(r & 0xff) << 16) | ((uint)(g & 0xff) << 8) | (uint)(b & 0xff);
 		}
 
-		public byte A => (byte)(argb >> 24);
-		public byte R => (byte)(argb >> 16);
-		public byte G => (byte)(argb >> 8);
-		public byte B => (byte)argb;
-
 		public int ToArgb() => unchecked((int)argb);
 
 		public static implicit operator int(Color color) => color.ToArgb();
@@ -67,10 +62,6 @@ namespace Android.Graphics
 		public override bool Equals(object obj) => obj is Color c && Equals(c);
 
 		public override int GetHashCode() => (int)argb;
-
-		public static bool operator ==(Color a, Color b) => a.argb == b.argb;
-
-		public static bool operator !=(Color a, Color b) => a.argb != b.argb;
 
 		public override string ToString() => "#" + argb.ToString("X8");
 	}

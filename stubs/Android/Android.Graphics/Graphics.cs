@@ -33,10 +33,6 @@ namespace Android.Graphics
 
 		public int Height { get; }
 
-		public bool IsRecycled { get; private set; }
-
-		public void Recycle() => IsRecycled = true;
-
 		public static Bitmap CreateBitmap(int width, int height, Config config) => new Bitmap(width, height);
 
 		public static Bitmap CreateBitmap(Bitmap source, int x, int y, int width, int height, Matrix m, bool filter)
@@ -57,13 +53,12 @@ namespace Android.Graphics
 	{
 		public uint Width;
 		public uint Height;
-		public uint Stride;
 	}
 
 	public static class BitmapExtensions
 	{
 		public static AndroidBitmapInfo GetBitmapInfo(this Bitmap bitmap) =>
-			new AndroidBitmapInfo { Width = (uint)bitmap.Width, Height = (uint)bitmap.Height, Stride = (uint)bitmap.Width * 4 };
+			new AndroidBitmapInfo { Width = (uint)bitmap.Width, Height = (uint)bitmap.Height };
 	}
 
 	/// <summary>Reads the size of PNG, JPEG, GIF and BMP images.</summary>
@@ -73,12 +68,9 @@ namespace Android.Graphics
 		{
 			public bool InJustDecodeBounds { get; set; }
 			public int InSampleSize { get; set; }
-			public Bitmap.Config InPreferredConfig { get; set; } = Bitmap.Config.Argb8888;
 			public int OutWidth { get; set; }
 			public int OutHeight { get; set; }
 		}
-
-		public static Bitmap DecodeFile(string pathName) => DecodeFile(pathName, null);
 
 		public static Bitmap DecodeFile(string pathName, Options opts)
 		{
@@ -87,8 +79,6 @@ namespace Android.Graphics
 			using (var stream = File.OpenRead(pathName))
 				return DecodeStream(stream, null, opts);
 		}
-
-		public static Bitmap DecodeStream(Stream input) => DecodeStream(input, null, null);
 
 		public static Bitmap DecodeStream(Stream input, Rect outPadding, Options opts)
 		{
@@ -231,8 +221,6 @@ namespace Android.Graphics
 		public int Top { get; set; }
 		public int Right { get; set; }
 		public int Bottom { get; set; }
-		public int Width() => Right - Left;
-		public int Height() => Bottom - Top;
 	}
 
 	/// <summary>Keeps the total rotation, which is all bitmap creation needs.</summary>
@@ -335,8 +323,6 @@ namespace Android.Graphics
 
 		public string Family { get; }
 		public TypefaceStyle Style { get; }
-		public bool IsBold => (Style & TypefaceStyle.Bold) != 0;
-		public bool IsItalic => (Style & TypefaceStyle.Italic) != 0;
 
 		public static Typeface Default { get; } = new Typeface("sans-serif", TypefaceStyle.Normal);
 		public static Typeface DefaultBold { get; } = new Typeface("sans-serif", TypefaceStyle.Bold);

@@ -1,7 +1,6 @@
 // Stand-in for Mono.Android (Xamarin.Android): Android.Net (Uri, connectivity, query parsing).
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Android.OS;
 using Android.Runtime;
 
@@ -48,11 +47,9 @@ namespace Android.Net
 		public string Scheme { get; }
 		public string SchemeSpecificPart { get; }
 		public string Authority { get; }
-		public string Host => Authority?.Split('@').Last().Split(':')[0];
 		public string Path { get; }
 		public string Query { get; }
 		public string Fragment { get; }
-		public string LastPathSegment => Path?.Split('/').LastOrDefault(s => s.Length > 0);
 
 
 		public override string ToString() => text;

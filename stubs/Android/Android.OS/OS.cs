@@ -37,18 +37,6 @@ namespace Android.OS
 		{
 		}
 
-		public Handler(Action<Message> handler)
-		{
-			callback = handler;
-		}
-
-		public Handler(Looper looper, Action<Message> handler)
-		{
-			callback = handler;
-		}
-
-		public Looper Looper => Looper.MainLooper;
-
 		public virtual void HandleMessage(Message msg)
 		{
 			callback?.Invoke(msg);
@@ -59,16 +47,6 @@ namespace Android.OS
 			UiQueue.Post(action, TimeSpan.Zero, this);
 			return true;
 		}
-
-		public bool PostDelayed(Action action, long delayMillis)
-		{
-			UiQueue.Post(action, TimeSpan.FromMilliseconds(delayMillis), this);
-			return true;
-		}
-
-		public void RemoveCallbacks(Action action) => UiQueue.Remove(this, null, action);
-
-		public bool SendEmptyMessage(int what) => SendEmptyMessageDelayed(what, 0);
 
 		public bool SendEmptyMessageDelayed(int what, long delayMillis)
 		{
@@ -111,8 +89,6 @@ namespace Android.OS
 				PutAll(other);
 		}
 
-		public int Size() => values.Count;
-
 		public bool IsEmpty => values.Count == 0;
 
 		public ICollection<string> KeySet() => values.Keys.ToList();
@@ -124,8 +100,6 @@ namespace Android.OS
 			if (key != null)
 				values.Remove(key);
 		}
-
-		public void Clear() => values.Clear();
 
 		public void PutAll(Bundle other)
 		{
@@ -144,31 +118,11 @@ namespace Android.OS
 
 		public void PutString(string key, string value) => values[key] = value;
 		public string GetString(string key) => Typed<string>(key, null);
-		public string GetString(string key, string defaultValue) => Typed(key, defaultValue) ?? defaultValue;
 
 		public void PutInt(string key, int value) => values[key] = value;
 		public int GetInt(string key) => Typed(key, 0);
-		public int GetInt(string key, int defaultValue) => Typed(key, defaultValue);
 
-		public void PutLong(string key, long value) => values[key] = value;
-		public long GetLong(string key) => Typed(key, 0L);
-		public long GetLong(string key, long defaultValue) => Typed(key, defaultValue);
-
-		public void PutBoolean(string key, bool value) => values[key] = value;
-		public bool GetBoolean(string key) => Typed(key, false);
-		public bool GetBoolean(string key, bool defaultValue) => Typed(key, defaultValue);
-
-		public void PutDouble(string key, double value) => values[key] = value;
-		public double GetDouble(string key) => Typed(key, 0d);
-		public double GetDouble(string key, double defaultValue) => Typed(key, defaultValue);
-
-
-		public void PutStringArray(string key, string[] value) => values[key] = value;
 		public string[] GetStringArray(string key) => Typed<string[]>(key, null);
-
-
-		public void PutBundle(string key, Bundle value) => values[key] = value;
-		public Bundle GetBundle(string key) => Typed<Bundle>(key, null);
 
 		public void PutParcelable(string key, IParcelable value) => values[key] = value;
 		public IParcelable GetParcelable(string key) => Typed<IParcelable>(key, null);
@@ -227,39 +181,16 @@ namespace Android.OS
 		}
 	}
 
-	public enum AsyncTaskStatus
-	{
-		Pending,
-		Running,
-		Finished,
-	}
-
-	/// <summary>Runs DoInBackground on a worker thread and OnPostExecute on the UI queue.</summary>
+	/// <summary>Runs DoInBackground on a worker thread.</summary>
 	public abstract class AsyncTask : Java.Lang.Object
 	{
 		private Task<Java.Lang.Object> task;
 
-		public AsyncTaskStatus GetStatus() => task == null ? AsyncTaskStatus.Pending : task.IsCompleted ? AsyncTaskStatus.Finished : AsyncTaskStatus.Running;
-
 		protected abstract Java.Lang.Object DoInBackground(params Java.Lang.Object[] @params);
-
-		protected virtual void OnPreExecute()
-		{
-		}
-
-		protected virtual void OnPostExecute(Java.Lang.Object result)
-		{
-		}
 
 		public AsyncTask Execute(params Java.Lang.Object[] @params)
 		{
-			OnPreExecute();
 			task = Task.Run(() => DoInBackground(@params));
-			task.ContinueWith(t =>
-			{
-				if (t.Status == TaskStatus.RanToCompletion)
-					UiQueue.Post(() => OnPostExecute(t.Result));
-			});
 			return this;
 		}
 

@@ -34,11 +34,6 @@ namespace Android.OS
 
 		public static bool IsUiThread => UiThread == null || Thread.CurrentThread == UiThread;
 
-		public static TimeSpan Now
-		{
-			get { lock (gate) return clock.Elapsed + offset; }
-		}
-
 		/// <summary>Async-void methods started on the UI thread that have not finished yet.</summary>
 		public static int PendingOperations => Volatile.Read(ref pendingOperations);
 

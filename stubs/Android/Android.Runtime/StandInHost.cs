@@ -71,7 +71,6 @@ namespace Android.Runtime
 		private static readonly List<OutsideIntent> outside = new List<OutsideIntent>();
 		private static readonly List<Exception> crashes = new List<Exception>();
 		private static readonly List<string> warnings = new List<string>();
-		private static readonly List<string> logLines = new List<string>();
 		private static readonly List<(BroadcastReceiver Receiver, IntentFilter Filter)> receivers = new List<(BroadcastReceiver, IntentFilter)>();
 		private static readonly HashSet<string> granted = new HashSet<string>();
 		private static SynchronizationContext previousContext;
@@ -102,12 +101,6 @@ namespace Android.Runtime
 			Application app = null;
 			UiQueue.Run(() => app = CreateApplication(applicationType));
 			Launch(app ?? new Application(), launcherActivity);
-		}
-
-		public static void Start(Application application, Type launcherActivity, string dataDir)
-		{
-			Prepare(application.GetType() == typeof(Application) ? launcherActivity : application.GetType(), dataDir);
-			Launch(application, launcherActivity);
 		}
 
 		private static Application CreateApplication(Type type)
@@ -181,7 +174,6 @@ namespace Android.Runtime
 			lock (outside) outside.Clear();
 			lock (crashes) crashes.Clear();
 			lock (warnings) warnings.Clear();
-			lock (logLines) logLines.Clear();
 			lock (receivers) receivers.Clear();
 			lock (granted) granted.Clear();
 			NotificationManager.Instance.CancelAll();
@@ -263,8 +255,6 @@ namespace Android.Runtime
 			}
 		}
 
-		public static bool Pump() => RunUntilIdle();
-
 		/// <summary>Draws the windows that show (the top activity, then the open dialogs), as a frame on the phone does.</summary>
 		public static void DrawFrame() => UiQueue.Run(() =>
 		{
@@ -273,12 +263,6 @@ namespace Android.Runtime
 			foreach (var dialog in Dialogs)
 				dialog.ContentRoot?.Draw(canvas);
 		});
-
-		/// <summary>Moves the UI clock forward (delayed posts fall due); run the queue afterwards.</summary>
-		public static void AdvanceTime(TimeSpan by) => UiQueue.Advance(by);
-
-		/// <summary>Queues work for the UI thread (as the app's own posts are).</summary>
-		public static void Post(Action action) => UiQueue.Post(action);
 
 		/// <summary>Runs host work on the UI thread now; an exception is recorded as a crash, as for the app's own work.</summary>
 		public static void Run(Action action) => UiQueue.Run(action);
@@ -437,12 +421,6 @@ namespace Android.Runtime
 			get { lock (warnings) return warnings.ToList(); }
 		}
 
-		/// <summary>Lines the app wrote with Android.Util.Log ("I/tag: message").</summary>
-		public static IReadOnlyList<string> LogLines
-		{
-			get { lock (logLines) return logLines.ToList(); }
-		}
-
 		/// <summary>Also write Android.Util.Log lines to standard error.</summary>
 		public static bool EchoLogcat { get; set; }
 
@@ -453,14 +431,6 @@ namespace Android.Runtime
 			bool tapped = false;
 			UiQueue.Run(() => tapped = NotificationManager.Instance.Tap(id));
 			return tapped;
-		}
-
-		public static void ClearRecords()
-		{
-			lock (toasts) toasts.Clear();
-			lock (outside) outside.RemoveAll(o => !o.WantsResult || o.Answered);
-			lock (warnings) warnings.Clear();
-			lock (crashes) crashes.Clear();
 		}
 
 		internal static void RecordToast(string text)
@@ -492,12 +462,6 @@ namespace Android.Runtime
 		internal static void Logcat(Android.Util.LogPriority priority, string tag, string message)
 		{
 			var line = "VDIWEA"[Math.Max(0, Math.Min(5, (int)priority - 2))] + "/" + tag + ": " + message;
-			lock (logLines)
-			{
-				logLines.Add(line);
-				if (logLines.Count > 2000)
-					logLines.RemoveAt(0);
-			}
 			if (EchoLogcat)
 				Console.Error.WriteLine(line);
 		}
@@ -571,15 +535,6 @@ namespace Android.Runtime
 			lock (receivers)
 				receivers.Add((receiver, filter));
 			return null;
-		}
-
-		internal static void UnregisterReceiver(BroadcastReceiver receiver)
-		{
-			lock (receivers)
-			{
-				if (receivers.RemoveAll(r => r.Receiver == receiver) == 0)
-					throw new ArgumentException("Receiver not registered: " + receiver);
-			}
 		}
 
 		/// <summary>Sends a broadcast to the registered receivers whose filter has its action (on the UI queue).</summary>

@@ -3,6 +3,5 @@ namespace Android.Telephony
 {
 	public class TelephonyManager : Java.Lang.Object
 	{
-		public string Line1Number => null;
 	}
 }

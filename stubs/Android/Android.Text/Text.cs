@@ -16,8 +16,6 @@ namespace Android.Text
 
 	public interface IEditable : ICharSequence
 	{
-		IEditable Append(string text);
-		void Clear();
 	}
 
 	/// <summary>Text with (ignored) styling: holds plain characters.</summary>
@@ -34,7 +32,6 @@ namespace Android.Text
 		internal List<string> Urls { get; } = new List<string>();
 
 		public int Length() => text.Length;
-		public char CharAt(int index) => text[index];
 		public override string ToString() => text;
 		public IEnumerator<char> GetEnumerator() => text.GetEnumerator();
 		IEnumerator IEnumerable.GetEnumerator() => text.GetEnumerator();
@@ -45,14 +42,6 @@ namespace Android.Text
 		public SpannableStringBuilder(string text = "") : base(text)
 		{
 		}
-
-		public IEditable Append(string value)
-		{
-			text += value;
-			return this;
-		}
-
-		public void Clear() => text = string.Empty;
 	}
 
 	public interface ITextWatcher : IJavaObject
@@ -140,8 +129,6 @@ namespace Android.Text
 			End,
 			Marquee,
 		}
-
-		public static bool IsEmpty(string str) => string.IsNullOrEmpty(str);
 	}
 
 	public enum FromHtmlOptions

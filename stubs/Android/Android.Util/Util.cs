@@ -10,11 +10,9 @@ namespace Android.Util
 	{
 		public float Density { get; set; } = 2f;
 		public float ScaledDensity { get; set; } = 2f;
-		public int DensityDpi { get; set; } = 320;
 		public int WidthPixels { get; set; } = 720;
 		public int HeightPixels { get; set; } = 1280;
 		public float Xdpi { get; set; } = 320f;
-		public float Ydpi { get; set; } = 320f;
 	}
 
 	public enum ComplexUnitType
@@ -46,15 +44,9 @@ namespace Android.Util
 	/// <summary>The attributes of one layout element.</summary>
 	public interface IAttributeSet : IJavaObject
 	{
-		int AttributeCount { get; }
-		string GetAttributeName(int index);
-		string GetAttributeValue(int index);
 		/// <summary>Value by namespace URI (null: any namespace) and local name, or null.</summary>
 		string GetAttributeValue(string namespaceUri, string name);
-		bool GetAttributeBooleanValue(string namespaceUri, string attribute, bool defaultValue);
-		int GetAttributeIntValue(string namespaceUri, string attribute, int defaultValue);
 		int GetAttributeResourceValue(string namespaceUri, string attribute, int defaultValue);
-		string IdAttribute { get; }
 	}
 
 	/// <summary>One attribute of a layout element, with its XML prefix ("android", "local", ...) and namespace URI.</summary>
@@ -92,29 +84,8 @@ namespace Android.Util
 		/// <summary>The layout element's name (e.g. "TextView" or "Mvx.MvxListView").</summary>
 		public string ElementName { get; }
 
-		/// <summary>All attributes in document order, with their prefixes.</summary>
-		public IReadOnlyList<LayoutAttribute> Attributes => attributes;
-
-		/// <summary>Value by prefix ("local", "android") and local name, or null.</summary>
-		public string GetAttributeValueByPrefix(string prefix, string name) =>
-			attributes.FirstOrDefault(a => a.Prefix == prefix && a.Name == name)?.Value;
-
-		public int AttributeCount => attributes.Count;
-
-		public string GetAttributeName(int index) => attributes[index].Name;
-
-		public string GetAttributeValue(int index) => attributes[index].Value;
-
-		public string GetAttributeNamespace(int index) => attributes[index].NamespaceUri;
-
 		public string GetAttributeValue(string namespaceUri, string name) =>
 			attributes.FirstOrDefault(a => a.Name == name && (namespaceUri == null || a.NamespaceUri == namespaceUri))?.Value;
-
-		public bool GetAttributeBooleanValue(string namespaceUri, string attribute, bool defaultValue) =>
-			bool.TryParse(GetAttributeValue(namespaceUri, attribute), out var b) ? b : defaultValue;
-
-		public int GetAttributeIntValue(string namespaceUri, string attribute, int defaultValue) =>
-			int.TryParse(GetAttributeValue(namespaceUri, attribute), out var n) ? n : defaultValue;
 
 		public int GetAttributeResourceValue(string namespaceUri, string attribute, int defaultValue)
 		{
@@ -125,8 +96,6 @@ namespace Android.Util
 			var id = Android.Content.Res.ResourceTable.IdOf(kind, name);
 			return id == 0 ? defaultValue : id;
 		}
-
-		public string IdAttribute => GetAttributeValue(AndroidNamespace, "id");
 
 		public override string ToString() => ElementName + " " + string.Join(" ", attributes);
 	}

@@ -95,7 +95,6 @@ namespace Android.Views
 			var lp = root != null ? root.GenerateLayoutParams(Size(attrs, "layout_width"), Size(attrs, "layout_height"), attrs) : null;
 			if (view is ViewGroup group)
 				InflateChildren(rootElement, group, resource);
-			view.FinishInflate();
 			return Finish(view, attrs, root, attachToRoot, lp, resource);
 		}
 
@@ -160,7 +159,6 @@ namespace Android.Views
 				else if (child.HasElements)
 					StandInHost.Warn($"Layout {ResourceTable.NameOf(layoutId)}: <{name}> is not a view group; its child elements were left out");
 				parent.AddView(view, lp);
-				view.FinishInflate();
 				Raise(view, attrs, parent, layoutId);
 			}
 		}

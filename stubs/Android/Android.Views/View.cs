@@ -27,9 +27,7 @@ namespace Android.Views
 
 	public interface IViewParent : IJavaObject
 	{
-		IViewParent Parent { get; }
 		void RequestDisallowInterceptTouchEvent(bool disallowIntercept);
-		void RequestLayout();
 	}
 
 	/// <summary>A view: plain state, no drawing. Layout sizes are rough (see <see cref="OnMeasure"/>).</summary>
@@ -57,10 +55,6 @@ namespace Android.Views
 			Context = context;
 			if (attrs != null)
 				ApplyAttributes(attrs);
-		}
-
-		public View(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : this(context, attrs, defStyleAttr)
-		{
 		}
 
 		protected View(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
@@ -193,10 +187,6 @@ namespace Android.Views
 
 		public void SetBackgroundResource(int resid) => Background = resid == 0 ? null : Drawable.FromResource(resid);
 
-		public void SetBackgroundDrawable(Drawable d) => Background = d;
-
-		public Drawable BackgroundDrawable => Background;
-
 		// --- padding ---
 
 		public int PaddingLeft { get; private set; }
@@ -250,9 +240,6 @@ namespace Android.Views
 
 		public void SetOnTouchListener(IOnTouchListener l) => touchListener = l;
 
-		/// <summary>True when something listens for clicks on this view.</summary>
-		public bool HasOnClickListeners => click != null || clickListener != null;
-
 		/// <summary>Calls the click listeners, as a tap does. Returns true when one was called.</summary>
 		public virtual bool PerformClick()
 		{
@@ -269,9 +256,6 @@ namespace Android.Views
 			}
 			return handled;
 		}
-
-		/// <summary>Sends a touch to the touch listener (the host's taps use <see cref="PerformClick"/>).</summary>
-		public bool DispatchTouchEvent(MotionEvent e) => touchListener != null && touchListener.OnTouch(this, e);
 
 		// --- focus ---
 
@@ -310,12 +294,7 @@ namespace Android.Views
 		private void SetFocused(bool focused)
 		{
 			IsFocused = focused;
-			OnFocusChanged(focused);
 			FocusChange?.Invoke(this, new FocusChangeEventArgs(focused));
-		}
-
-		internal virtual void OnFocusChanged(bool gainFocus)
-		{
 		}
 
 		/// <summary>The window whose focus this view takes part in (activity or dialog).</summary>
@@ -377,20 +356,12 @@ namespace Android.Views
 		{
 		}
 
-		protected virtual void OnFinishInflate()
-		{
-		}
-
-		internal void FinishInflate() => OnFinishInflate();
-
 		// --- layout and drawing (sizes only) ---
 
 		public int MeasuredWidth { get; private set; }
 		public int MeasuredHeight { get; private set; }
 		public int Left { get; private set; }
 		public int Top { get; private set; }
-		public int Right => Left + Width;
-		public int Bottom => Top + Height;
 
 		public int Width => MeasuredWidth > 0 ? MeasuredWidth : ExplicitSize(layoutParameters?.Width, Resources.DisplayMetrics.WidthPixels);
 
@@ -408,8 +379,6 @@ namespace Android.Views
 			SetMeasuredDimension(DefaultSize(Resources.DisplayMetrics.WidthPixels, widthMeasureSpec), DefaultSize(DefaultHeight, heightMeasureSpec));
 		}
 
-		public static int GetDefaultSize(int size, int measureSpec) => DefaultSize(size, measureSpec);
-
 		private static int DefaultSize(int size, int spec)
 		{
 			var mode = MeasureSpec.GetMode(spec);
@@ -423,16 +392,6 @@ namespace Android.Views
 		{
 			MeasuredWidth = measuredWidth;
 			MeasuredHeight = measuredHeight;
-		}
-
-		public void Layout(int l, int t, int r, int b)
-		{
-			bool changed = l != Left || t != Top || r - l != MeasuredWidth || b - t != MeasuredHeight;
-			Left = l;
-			Top = t;
-			MeasuredWidth = r - l;
-			MeasuredHeight = b - t;
-			OnLayout(changed, l, t, r, b);
 		}
 
 		protected virtual void OnLayout(bool changed, int left, int top, int right, int bottom)
@@ -469,12 +428,6 @@ namespace Android.Views
 
 		public virtual void OnRestoreInstanceState(IParcelable state)
 		{
-		}
-
-		public bool Post(Action action)
-		{
-			UiQueue.Post(action, TimeSpan.Zero, this);
-			return true;
 		}
 
 		public bool PostDelayed(Action action, long delayMillis)

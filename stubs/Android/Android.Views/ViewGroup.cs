@@ -39,8 +39,6 @@ namespace Android.Views
 		/// <summary>Set on the root view of an activity or dialog window.</summary>
 		internal IFocusOwner WindowOwner { get; set; }
 
-		IViewParent IViewParent.Parent => Parent;
-
 		public DescendantFocusability DescendantFocusability { get; set; } = DescendantFocusability.BeforeDescendants;
 
 		public int ChildCount => children.Count;
@@ -54,11 +52,7 @@ namespace Android.Views
 
 		public virtual void AddView(View child) => AddView(child, -1, child.LayoutParameters ?? GenerateDefaultLayoutParams());
 
-		public virtual void AddView(View child, int index) => AddView(child, index, child.LayoutParameters ?? GenerateDefaultLayoutParams());
-
 		public virtual void AddView(View child, LayoutParams @params) => AddView(child, -1, @params);
-
-		public virtual void AddView(View child, int width, int height) => AddView(child, -1, new LayoutParams(width, height));
 
 		public virtual void AddView(View child, int index, LayoutParams @params)
 		{
@@ -190,7 +184,6 @@ namespace Android.Views
 
 		public class LayoutParams : Java.Lang.Object
 		{
-			public const int FillParent = -1;
 			public const int MatchParent = -1;
 			public const int WrapContent = -2;
 
@@ -198,12 +191,6 @@ namespace Android.Views
 			{
 				Width = width;
 				Height = height;
-			}
-
-			public LayoutParams(LayoutParams source)
-			{
-				Width = source.Width;
-				Height = source.Height;
 			}
 
 			public int Width { get; set; }
@@ -215,12 +202,6 @@ namespace Android.Views
 		{
 			public MarginLayoutParams(int width, int height) : base(width, height)
 			{
-			}
-
-			public MarginLayoutParams(LayoutParams source) : base(source)
-			{
-				if (source is MarginLayoutParams m)
-					SetMargins(m.LeftMargin, m.TopMargin, m.RightMargin, m.BottomMargin);
 			}
 
 			public int LeftMargin { get; set; }

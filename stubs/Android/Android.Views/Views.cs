@@ -1,7 +1,6 @@
 // Stand-in for Mono.Android (Xamarin.Android): Android.Views (keys, motion, windows, menus, enums).
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Android.Content;
 using Android.Runtime;
 
@@ -102,19 +101,7 @@ namespace Android.Views
 
 	public class MotionEvent : Java.Lang.Object
 	{
-		public MotionEvent(MotionEventActions action, float x, float y)
-		{
-			Action = action;
-			RawX = x;
-			RawY = y;
-		}
-
 		public MotionEventActions Action { get; }
-		public MotionEventActions ActionMasked => Action & MotionEventActions.Mask;
-		public float RawX { get; }
-		public float RawY { get; }
-		public float GetX() => RawX;
-		public float GetY() => RawY;
 	}
 
 	public class InflateException : Exception
@@ -140,11 +127,7 @@ namespace Android.Views
 
 		public int LayoutHeight { get; private set; } = ViewGroup.LayoutParams.MatchParent;
 
-		public View DecorView => decor();
-
 		public void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask) => Flags = (Flags & ~mask) | (flags & mask);
-
-		public void AddFlags(WindowManagerFlags flags) => Flags |= flags;
 
 		public void SetLayout(int width, int height)
 		{
@@ -160,49 +143,22 @@ namespace Android.Views
 		{
 		}
 
-		public ContextThemeWrapper(Context context, int themeResId) : base(context)
-		{
-			SetTheme(themeResId);
-		}
-
 		protected ContextThemeWrapper(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
 		{
 		}
 	}
 
-	[Flags]
-	public enum ShowAsAction
-	{
-		Never = 0,
-		IfRoom = 1,
-		Always = 2,
-		WithText = 4,
-		CollapseActionView = 8,
-	}
-
 	public interface IMenuItem : IJavaObject
 	{
-		int ItemId { get; }
-		int GroupId { get; }
 		Java.Lang.ICharSequence TitleFormatted { get; }
 		bool IsVisible { get; }
 		bool IsEnabled { get; }
-		IMenuItem SetTitle(string title);
-		IMenuItem SetIcon(int iconRes);
-		IMenuItem SetVisible(bool visible);
-		IMenuItem SetEnabled(bool enabled);
-		void SetShowAsAction(ShowAsAction actionEnum);
 	}
 
 	public interface IMenu : IJavaObject
 	{
 		int Size();
 		IMenuItem GetItem(int index);
-		IMenuItem FindItem(int id);
-		IMenuItem Add(string title);
-		IMenuItem Add(int groupId, int itemId, int order, string title);
-		void RemoveItem(int id);
-		void Clear();
 	}
 
 	/// <summary>An options menu: the items an activity adds in OnCreateOptionsMenu.</summary>
@@ -214,36 +170,12 @@ namespace Android.Views
 
 		public IMenuItem GetItem(int index) => items[index];
 
-		public IMenuItem FindItem(int id) => items.FirstOrDefault(i => i.ItemId == id);
-
-		public IMenuItem Add(string title) => Add(0, 0, 0, title);
-
-		public IMenuItem Add(int groupId, int itemId, int order, string title)
-		{
-			var item = new Item { GroupId = groupId, ItemId = itemId, Title = title };
-			items.Add(item);
-			return item;
-		}
-
-		public void RemoveItem(int id) => items.RemoveAll(i => i.ItemId == id);
-
-		public void Clear() => items.Clear();
-
 		private sealed class Item : Java.Lang.Object, IMenuItem
 		{
-			public int ItemId { get; set; }
-			public int GroupId { get; set; }
 			public string Title { get; set; }
-			public int IconRes { get; private set; }
-			public ShowAsAction ShowAs { get; private set; }
 			public Java.Lang.ICharSequence TitleFormatted => new Java.Lang.String(Title);
 			public bool IsVisible { get; private set; } = true;
 			public bool IsEnabled { get; private set; } = true;
-			public IMenuItem SetTitle(string title) { Title = title; return this; }
-			public IMenuItem SetIcon(int iconRes) { IconRes = iconRes; return this; }
-			public IMenuItem SetVisible(bool visible) { IsVisible = visible; return this; }
-			public IMenuItem SetEnabled(bool enabled) { IsEnabled = enabled; return this; }
-			public void SetShowAsAction(ShowAsAction actionEnum) => ShowAs = actionEnum;
 			public override string ToString() => Title;
 		}
 	}

@@ -1,11 +1,9 @@
 // Stand-in for Mono.Android (Xamarin.Android): Android.Webkit (WebView loads pages over HTTP and asks its client about redirects).
 using System;
-using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Android.Content;
 using Android.OS;
-using Android.Runtime;
 using Android.Util;
 using Android.Views;
 
@@ -13,16 +11,6 @@ namespace Android.Webkit
 {
 	public class WebResourceResponse : Java.Lang.Object
 	{
-		public WebResourceResponse(string mimeType, string encoding, System.IO.Stream data)
-		{
-			MimeType = mimeType;
-			Encoding = encoding;
-			Data = data;
-		}
-
-		public string MimeType { get; }
-		public string Encoding { get; }
-		public System.IO.Stream Data { get; }
 	}
 
 	/// <summary>Decides what happens to URLs a web view loads.</summary>
@@ -45,17 +33,8 @@ namespace Android.Webkit
 	public class WebView : ViewGroup
 	{
 		private static readonly HttpClient http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { Timeout = TimeSpan.FromSeconds(30) };
-		private readonly List<string> history = new List<string>();
-
-		public WebView(Context context) : base(context)
-		{
-		}
 
 		public WebView(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
-		protected WebView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 
@@ -65,8 +44,6 @@ namespace Android.Webkit
 
 		/// <summary>The URL shown now, or null.</summary>
 		public string Url { get; private set; }
-
-		public IReadOnlyList<string> History => history;
 
 		public void LoadUrl(string url)
 		{
@@ -86,7 +63,6 @@ namespace Android.Webkit
 			var intercepted = Client.ShouldInterceptRequest(this, url);
 			Client.OnLoadResource(this, url);
 			Url = url;
-			history.Add(url);
 			if (intercepted != null)
 				return;
 			if (!url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) && !url.StartsWith("https://", StringComparison.OrdinalIgnoreCase))

@@ -59,8 +59,6 @@ namespace Android.Widget
 			}
 
 			public override void OnChanged() => owner.DataChanged();
-
-			public override void OnInvalidated() => owner.DataChanged();
 		}
 
 		/// <summary>The adapter, whatever its interface.</summary>
@@ -125,8 +123,6 @@ namespace Android.Widget
 
 		/// <summary>The row the list is scrolled to (the first one on top).</summary>
 		public int FirstVisiblePosition { get; private protected set; }
-
-		public int LastVisiblePosition => Math.Min(Count, MaxRows) - 1;
 
 		// --- events ---
 
@@ -278,10 +274,6 @@ namespace Android.Widget
 
 	public abstract class AbsListView : AdapterView<IListAdapter>
 	{
-		protected AbsListView(Context context) : base(context)
-		{
-		}
-
 		protected AbsListView(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 		}
@@ -316,20 +308,9 @@ namespace Android.Widget
 			ScrollStateChanged?.Invoke(this, new ScrollStateChangedEventArgs(this, ScrollState.Idle));
 		}
 
-		/// <summary>The user scrolled the list (to the end): the scroll state goes touch-scroll, then idle.</summary>
-		public void Scroll()
-		{
-			ScrollStateChanged?.Invoke(this, new ScrollStateChangedEventArgs(this, ScrollState.TouchScroll));
-			ScrollStateChanged?.Invoke(this, new ScrollStateChangedEventArgs(this, ScrollState.Idle));
-		}
-
 		public new class LayoutParams : ViewGroup.LayoutParams
 		{
 			public LayoutParams(int width, int height) : base(width, height)
-			{
-			}
-
-			public LayoutParams(ViewGroup.LayoutParams source) : base(source)
 			{
 			}
 		}
@@ -337,10 +318,6 @@ namespace Android.Widget
 
 	public class ListView : AbsListView
 	{
-		public ListView(Context context) : base(context)
-		{
-		}
-
 		public ListView(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 		}
@@ -462,8 +439,6 @@ namespace Android.Widget
 			SelectedItemPosition = position >= 0 && position < Count ? position : InvalidPosition;
 			RequestRows();
 		}
-
-		public void SetSelection(int position, bool animate) => SetSelection(position);
 
 		/// <summary>A tap that no listener takes opens the drop-down: a dialog of the items; choosing one selects it.</summary>
 		public override bool PerformClick()

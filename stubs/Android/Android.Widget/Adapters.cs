@@ -13,9 +13,7 @@ namespace Android.Widget
 	public interface IAdapter : IJavaObject
 	{
 		int Count { get; }
-		bool HasStableIds { get; }
 		bool IsEmpty { get; }
-		int ViewTypeCount { get; }
 		Java.Lang.Object GetItem(int position);
 		long GetItemId(int position);
 		int GetItemViewType(int position);
@@ -26,7 +24,6 @@ namespace Android.Widget
 
 	public interface IListAdapter : IAdapter
 	{
-		bool AreAllItemsEnabled();
 		bool IsEnabled(int position);
 	}
 
@@ -44,10 +41,6 @@ namespace Android.Widget
 		{
 		}
 
-		protected BaseAdapter(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
 		public abstract int Count { get; }
 
 		public abstract Java.Lang.Object GetItem(int position);
@@ -55,8 +48,6 @@ namespace Android.Widget
 		public abstract long GetItemId(int position);
 
 		public abstract View GetView(int position, View convertView, ViewGroup parent);
-
-		public virtual bool HasStableIds => false;
 
 		public virtual bool IsEmpty => Count == 0;
 
@@ -83,21 +74,11 @@ namespace Android.Widget
 			foreach (var o in observers.ToArray())
 				o.OnChanged();
 		}
-
-		public virtual void NotifyDataSetInvalidated()
-		{
-			foreach (var o in observers.ToArray())
-				o.OnInvalidated();
-		}
 	}
 
 	public abstract class BaseAdapter<T> : BaseAdapter
 	{
 		protected BaseAdapter()
-		{
-		}
-
-		protected BaseAdapter(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 
@@ -113,10 +94,6 @@ namespace Android.Widget
 		private readonly int resource;
 		private readonly int textViewResourceId;
 		private int dropDownResource;
-
-		public ArrayAdapter(Context context, int resource) : this(context, resource, 0, (IList)null)
-		{
-		}
 
 		public ArrayAdapter(Context context, int resource, IList objects) : this(context, resource, 0, objects)
 		{
@@ -135,8 +112,6 @@ namespace Android.Widget
 
 		public bool NotifyOnChange { get; set; } = true;
 
-		public void SetNotifyOnChange(bool notifyOnChange) => NotifyOnChange = notifyOnChange;
-
 		public override int Count => items.Count;
 
 		internal object RawItem(int position) => items[position];
@@ -144,20 +119,6 @@ namespace Android.Widget
 		public override Java.Lang.Object GetItem(int position) => Java.Lang.Object.Wrap(items[position]);
 
 		public override long GetItemId(int position) => position;
-
-		internal void AddRaw(object item) { items.Add(item); Changed(); }
-
-		internal void InsertRaw(object item, int index) { items.Insert(index, item); Changed(); }
-
-		internal void RemoveRaw(object item) { items.Remove(item); Changed(); }
-
-		internal int PositionOfRaw(object item) => items.IndexOf(item);
-
-		public void Add(Java.Lang.Object item) => AddRaw(Java.Lang.Object.Unwrap(item));
-
-		public void Remove(Java.Lang.Object item) => RemoveRaw(Java.Lang.Object.Unwrap(item));
-
-		public int GetPosition(Java.Lang.Object item) => PositionOfRaw(Java.Lang.Object.Unwrap(item));
 
 		public void Clear()
 		{
@@ -197,15 +158,7 @@ namespace Android.Widget
 
 	public class ArrayAdapter<T> : ArrayAdapter
 	{
-		public ArrayAdapter(Context context, int resource) : base(context, resource, 0, new List<T>())
-		{
-		}
-
 		public ArrayAdapter(Context context, int resource, IList<T> objects) : base(context, resource, 0, AsList(objects))
-		{
-		}
-
-		public ArrayAdapter(Context context, int resource, T[] objects) : base(context, resource, 0, objects)
 		{
 		}
 
@@ -216,24 +169,5 @@ namespace Android.Widget
 		private static IList AsList(IList<T> objects) => objects == null ? new List<T>() : objects as IList ?? new List<T>(objects);
 
 		public new T GetItem(int position) => (T)RawItem(position);
-
-		public void Add(T item) => AddRaw(item);
-
-		public void AddAll(IEnumerable<T> collection)
-		{
-			var notify = NotifyOnChange;
-			NotifyOnChange = false;
-			foreach (var item in collection)
-				AddRaw(item);
-			NotifyOnChange = notify;
-			if (notify)
-				NotifyDataSetChanged();
-		}
-
-		public void Insert(T item, int index) => InsertRaw(item, index);
-
-		public void Remove(T item) => RemoveRaw(item);
-
-		public int GetPosition(T item) => PositionOfRaw(item);
 	}
 }

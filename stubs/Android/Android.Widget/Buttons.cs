@@ -1,7 +1,6 @@
 // Stand-in for Mono.Android (Xamarin.Android): Android.Widget buttons (Button, CompoundButton, CheckBox, RadioButton, RadioGroup).
 using System;
 using Android.Content;
-using Android.Runtime;
 using Android.Util;
 using Android.Views;
 
@@ -20,16 +19,6 @@ namespace Android.Widget
 			Clickable = true;
 			Focusable = true;
 		}
-
-		public Button(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-		{
-			Clickable = true;
-			Focusable = true;
-		}
-
-		protected Button(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
 	}
 
 	/// <summary>A two-state button; a click toggles it.</summary>
@@ -37,19 +26,7 @@ namespace Android.Widget
 	{
 		private bool isChecked;
 
-		protected CompoundButton(Context context) : base(context)
-		{
-		}
-
 		protected CompoundButton(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
-		protected CompoundButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-		{
-		}
-
-		protected CompoundButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 
@@ -102,19 +79,7 @@ namespace Android.Widget
 
 	public class CheckBox : CompoundButton
 	{
-		public CheckBox(Context context) : base(context)
-		{
-		}
-
 		public CheckBox(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
-		public CheckBox(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-		{
-		}
-
-		protected CheckBox(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 	}
@@ -122,19 +87,7 @@ namespace Android.Widget
 	/// <summary>Checked by a click, never unchecked by one; its radio group unchecks the others.</summary>
 	public class RadioButton : CompoundButton
 	{
-		public RadioButton(Context context) : base(context)
-		{
-		}
-
 		public RadioButton(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
-		public RadioButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-		{
-		}
-
-		protected RadioButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 
@@ -155,15 +108,7 @@ namespace Android.Widget
 	{
 		private int checkedId = -1;
 
-		public RadioGroup(Context context) : base(context)
-		{
-		}
-
 		public RadioGroup(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
-		protected RadioGroup(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 

@@ -57,8 +57,6 @@ namespace Android.Widget
 
 		public void SetImageBitmap(Bitmap bm) => Drawable = bm == null ? null : new BitmapDrawable(Resources, bm);
 
-		public void SetImageDrawable(Drawable drawable) => Drawable = drawable;
-
 		public Color? ColorFilter { get; private set; }
 
 		public void SetColorFilter(Color color) => ColorFilter = color;
@@ -87,16 +85,6 @@ namespace Android.Widget
 			Clickable = true;
 			Focusable = true;
 		}
-
-		public ImageButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-		{
-			Clickable = true;
-			Focusable = true;
-		}
-
-		protected ImageButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
 	}
 
 	public class ProgressBar : View
@@ -104,19 +92,7 @@ namespace Android.Widget
 		private int progress;
 		private int max = 100;
 
-		public ProgressBar(Context context) : base(context)
-		{
-		}
-
 		public ProgressBar(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
-		public ProgressBar(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-		{
-		}
-
-		protected ProgressBar(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 
@@ -165,30 +141,14 @@ namespace Android.Widget
 
 	public abstract class AbsSeekBar : ProgressBar
 	{
-		protected AbsSeekBar(Context context) : base(context)
-		{
-		}
-
 		protected AbsSeekBar(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
-		protected AbsSeekBar(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 	}
 
 	public class SeekBar : AbsSeekBar
 	{
-		public SeekBar(Context context) : base(context)
-		{
-		}
-
 		public SeekBar(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
-		protected SeekBar(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 
@@ -207,9 +167,6 @@ namespace Android.Widget
 		}
 
 		public event EventHandler<ProgressChangedEventArgs> ProgressChanged;
-
-		/// <summary>The user dragged the thumb to a value.</summary>
-		public void Drag(int progress) => SetProgress(progress, true);
 
 		internal override void OnProgressChanged(bool fromUser) => ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, Progress, fromUser));
 	}

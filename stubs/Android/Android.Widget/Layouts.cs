@@ -63,13 +63,7 @@ namespace Android.Widget
 				Weight = weight;
 			}
 
-			public LayoutParams(ViewGroup.LayoutParams source) : base(source)
-			{
-			}
-
 			public float Weight { get; set; }
-
-			public GravityFlags Gravity { get; set; }
 		}
 	}
 
@@ -128,16 +122,7 @@ namespace Android.Widget
 			{
 			}
 
-			public LayoutParams(ViewGroup.LayoutParams source) : base(source)
-			{
-			}
-
-			public void AddRule(LayoutRules verb) => rules[verb] = -1;
-
 			public void AddRule(LayoutRules verb, int subject) => rules[verb] = subject;
-
-			/// <summary>The rules set, with their anchor view ids (-1 for "true").</summary>
-			public IReadOnlyDictionary<LayoutRules, int> Rules => rules;
 		}
 	}
 
@@ -151,28 +136,12 @@ namespace Android.Widget
 		{
 		}
 
-		public FrameLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-		{
-		}
-
-		protected FrameLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
 		protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() => new MarginLayoutParams(LayoutParams.MatchParent, LayoutParams.MatchParent);
 	}
 
 	public class ScrollView : FrameLayout
 	{
-		public ScrollView(Context context) : base(context)
-		{
-		}
-
 		public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
-		protected ScrollView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 
@@ -191,26 +160,13 @@ namespace Android.Widget
 
 	public class HorizontalScrollView : FrameLayout
 	{
-		public HorizontalScrollView(Context context) : base(context)
-		{
-		}
-
 		public HorizontalScrollView(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
-		protected HorizontalScrollView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 	}
 
 	public class TableLayout : LinearLayout
 	{
-		public TableLayout(Context context) : base(context)
-		{
-			Orientation = Orientation.Vertical;
-		}
-
 		public TableLayout(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 			Orientation = Orientation.Vertical;
@@ -220,10 +176,6 @@ namespace Android.Widget
 	public class TableRow : LinearLayout
 	{
 		public TableRow(Context context) : base(context)
-		{
-		}
-
-		public TableRow(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 		}
 	}

@@ -21,10 +21,6 @@ namespace Android.Widget
 			UpdateDate(today.Year, today.Month - 1, today.Day);
 		}
 
-		protected DatePicker(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
 		public int Year { get; private set; }
 
 		public int Month { get; private set; }
@@ -63,10 +59,6 @@ namespace Android.Widget
 			var now = DateTime.Now;
 			hour = now.Hour;
 			minute = now.Minute;
-		}
-
-		protected TimePicker(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
 		}
 
 		public int Hour
@@ -116,10 +108,6 @@ namespace Android.Widget
 		public ToastLength Duration { get; set; }
 
 		public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(context, text, duration);
-
-		public static Toast MakeText(Context context, Java.Lang.ICharSequence text, ToastLength duration) => new Toast(context, text?.ToString(), duration);
-
-		public static Toast MakeText(Context context, int resId, ToastLength duration) => new Toast(context, context.Resources.GetString(resId), duration);
 
 		public void Show() => StandInHost.RecordToast(Text);
 

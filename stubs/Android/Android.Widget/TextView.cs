@@ -34,10 +34,6 @@ namespace Android.Widget
 		{
 		}
 
-		public TextView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
-		{
-		}
-
 		protected TextView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
@@ -118,8 +114,6 @@ namespace Android.Widget
 		private Android.Text.SpannableString htmlLinks;
 
 
-		public void SetText(int resid) => SetText(Resources.GetString(resid));
-
 		/// <summary>Sets the text, through the input filters, and tells the watchers as Android does.</summary>
 		public virtual void SetText(string value)
 		{
@@ -139,16 +133,11 @@ namespace Android.Widget
 			var newSeq = new Java.Lang.String(value);
 			foreach (var w in watchers.ToArray())
 				w.OnTextChanged(newSeq, 0, old.Length, value.Length);
-			OnTextChanged(newSeq, 0, old.Length, value.Length);
 			TextChanged?.Invoke(this, new TextChangedEventArgs(value, 0, old.Length, value.Length));
 			var editable = new SpannableStringBuilder(value);
 			foreach (var w in watchers.ToArray())
 				w.AfterTextChanged(editable);
 			AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs(editable));
-		}
-
-		protected virtual void OnTextChanged(ICharSequence text, int start, int lengthBefore, int lengthAfter)
-		{
 		}
 
 		public int Length() => text.Length;
@@ -167,18 +156,10 @@ namespace Android.Widget
 				watchers.Add(watcher);
 		}
 
-		public void RemoveTextChangedListener(ITextWatcher watcher) => watchers.Remove(watcher);
-
 		public void SetFilters(IInputFilter[] filters) => this.filters = filters ?? System.Array.Empty<IInputFilter>();
 
 
 		public string Hint { get; set; }
-
-		public ICharSequence HintFormatted
-		{
-			get => Hint == null ? null : new Java.Lang.String(Hint);
-			set => Hint = value?.ToString();
-		}
 
 		// --- editing ---
 
@@ -270,25 +251,16 @@ namespace Android.Widget
 
 		public void SetSingleLine(bool singleLine) => MaxLines = singleLine ? 1 : int.MaxValue;
 
-		public void SetSingleLine() => SetSingleLine(true);
-
 		public PaintFlags PaintFlags { get; set; }
 
 		public int TextAppearance { get; private set; }
 
 		public void SetTextAppearance(Context context, int resId) => TextAppearance = resId;
 
-		public void SetTextAppearance(int resId) => TextAppearance = resId;
-
 		public Drawable[] CompoundDrawables { get; private set; } = new Drawable[4];
 
 		public void SetCompoundDrawablesWithIntrinsicBounds(Drawable left, Drawable top, Drawable right, Drawable bottom) =>
 			CompoundDrawables = new[] { left, top, right, bottom };
-
-		public void SetCompoundDrawablesWithIntrinsicBounds(int left, int top, int right, int bottom) =>
-			CompoundDrawables = new[] { Res(left), Res(top), Res(right), Res(bottom) };
-
-		private static Drawable Res(int id) => id == 0 ? null : Resources.App.GetDrawable(id);
 
 		public Android.Text.Util.MatchOptions LinkifyMask { get; internal set; }
 
@@ -311,26 +283,10 @@ namespace Android.Widget
 
 	public class EditText : TextView
 	{
-		public EditText(Context context) : base(context)
-		{
-			Focusable = true;
-			FocusableInTouchMode = true;
-		}
-
 		public EditText(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 			Focusable = true;
 			FocusableInTouchMode = true;
-		}
-
-		public EditText(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-		{
-			Focusable = true;
-			FocusableInTouchMode = true;
-		}
-
-		protected EditText(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
 		}
 
 		public int SelectionStart { get; private set; }

@@ -41,12 +41,10 @@ namespace Android
 		{
 			public const string Camera = "android.permission.CAMERA";
 			public const string ReadExternalStorage = "android.permission.READ_EXTERNAL_STORAGE";
-			public const string WriteExternalStorage = "android.permission.WRITE_EXTERNAL_STORAGE";
 			public const string ReadMediaImages = "android.permission.READ_MEDIA_IMAGES";
 			public const string PostNotifications = "android.permission.POST_NOTIFICATIONS";
 			public const string AccessFineLocation = "android.permission.ACCESS_FINE_LOCATION";
 			public const string AccessCoarseLocation = "android.permission.ACCESS_COARSE_LOCATION";
-			public const string CallPhone = "android.permission.CALL_PHONE";
 		}
 	}
 }

@@ -27,10 +27,6 @@ namespace AndroidX.Fragment.App
 
 		public FragmentActivity Activity { get; internal set; }
 
-		public Context Context => Activity;
-
-		public Resources Resources => Activity?.Resources ?? Resources.App;
-
 		public Bundle Arguments { get; set; }
 
 		/// <summary>The id of the container view it was added to (0 for none).</summary>
@@ -44,27 +40,11 @@ namespace AndroidX.Fragment.App
 
 		public bool IsHidden { get; internal set; }
 
-		public bool IsResumed => State >= FragmentManager.Resumed;
-
-		public bool IsVisible => IsAdded && !IsHidden && View != null && View.IsAttachedToWindow;
-
 		public View View { get; internal set; }
 
 		internal FragmentManager Manager { get; set; }
 
 		internal bool removing;
-
-		public FragmentManager FragmentManager => Manager;
-
-		public LayoutInflater LayoutInflater => LayoutInflater.From(Activity);
-
-		public void StartActivity(Intent intent) => Activity.StartActivity(intent);
-
-		public string GetString(int resId) => Resources.GetString(resId);
-
-		public virtual void OnAttach(Context context)
-		{
-		}
 
 		public virtual void OnCreate(Bundle savedInstanceState)
 		{
@@ -72,19 +52,7 @@ namespace AndroidX.Fragment.App
 
 		public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
 
-		public virtual void OnViewCreated(View view, Bundle savedInstanceState)
-		{
-		}
-
-		public virtual void OnActivityCreated(Bundle savedInstanceState)
-		{
-		}
-
 		public virtual void OnViewStateRestored(Bundle savedInstanceState)
-		{
-		}
-
-		public virtual void OnStart()
 		{
 		}
 
@@ -96,10 +64,6 @@ namespace AndroidX.Fragment.App
 		{
 		}
 
-		public virtual void OnStop()
-		{
-		}
-
 		public virtual void OnDestroyView()
 		{
 		}
@@ -108,15 +72,7 @@ namespace AndroidX.Fragment.App
 		{
 		}
 
-		public virtual void OnDetach()
-		{
-		}
-
 		public virtual void OnSaveInstanceState(Bundle outState)
-		{
-		}
-
-		public virtual void OnHiddenChanged(bool hidden)
 		{
 		}
 
@@ -135,15 +91,13 @@ namespace AndroidX.Fragment.App
 				}
 				if (IsHidden)
 					view.Visibility = ViewStates.Gone;
-				OnViewCreated(view, null);
 			}
-			OnActivityCreated(null);
 			OnViewStateRestored(null);
 		}
 
-		internal virtual void PerformStart() => OnStart();
-
-		internal virtual void PerformStop() => OnStop();
+		internal virtual void PerformStart()
+		{
+		}
 
 		internal virtual void PerformDestroyView()
 		{
@@ -166,31 +120,11 @@ namespace AndroidX.Fragment.App
 		{
 		}
 
-		protected DialogFragment(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
 		public Dialog Dialog { get; private set; }
-
-		public bool Cancelable
-		{
-			get => cancelable;
-			set
-			{
-				cancelable = value;
-				Dialog?.SetCancelable(value);
-			}
-		}
 
 		public bool ShowsDialog { get; set; } = true;
 
 		public virtual Dialog OnCreateDialog(Bundle savedInstanceState) => new Dialog(Activity);
-
-		public void Show(FragmentManager manager, string tag)
-		{
-			dismissing = false;
-			manager.BeginTransaction().Add(this, tag).Commit();
-		}
 
 		public void Dismiss()
 		{
@@ -229,9 +163,7 @@ namespace AndroidX.Fragment.App
 			if (view != null)
 			{
 				Dialog.SetContentView(view);
-				OnViewCreated(view, null);
 			}
-			OnActivityCreated(null);
 			OnViewStateRestored(null);
 		}
 
@@ -302,14 +234,10 @@ namespace AndroidX.Fragment.App
 
 		public IList<Fragment> Fragments => added.Where(f => !f.removing).ToList();
 
-		public int BackStackEntryCount => backStack.Count;
-
 		public FragmentTransaction BeginTransaction() => new BackStackRecord(this);
 
 		public Fragment FindFragmentById(int id) =>
 			added.LastOrDefault(f => f.Id == id && !f.removing) ?? added.LastOrDefault(f => f.View != null && f.View.Id == id && !f.removing);
-
-		public Fragment FindFragmentByTag(string tag) => tag == null ? null : added.LastOrDefault(f => f.Tag == tag && !f.removing);
 
 		internal void Enqueue(BackStackRecord record)
 		{
@@ -341,8 +269,6 @@ namespace AndroidX.Fragment.App
 		}
 
 		internal void PushBackStack(BackStackRecord record) => backStack.Add(record);
-
-		public void PopBackStack() => UiQueue.Post(() => PopBackStackImmediate(), TimeSpan.Zero, this);
 
 		public bool PopBackStackImmediate()
 		{
@@ -408,7 +334,6 @@ namespace AndroidX.Fragment.App
 			f.IsHidden = hidden;
 			if (f.View != null)
 				f.View.Visibility = hidden ? ViewStates.Gone : ViewStates.Visible;
-			f.OnHiddenChanged(hidden);
 		}
 
 		internal void MoveAll(int state)
@@ -427,7 +352,6 @@ namespace AndroidX.Fragment.App
 				switch (f.State)
 				{
 					case Initializing:
-						f.OnAttach(host);
 						f.OnCreate(null);
 						break;
 					case Created:
@@ -455,15 +379,11 @@ namespace AndroidX.Fragment.App
 					case Resumed:
 						f.OnPause();
 						break;
-					case Started:
-						f.PerformStop();
-						break;
 					case ViewCreated:
 						f.PerformDestroyView();
 						break;
 					case Created:
 						f.OnDestroy();
-						f.OnDetach();
 						break;
 				}
 				f.State--;
@@ -488,17 +408,12 @@ namespace AndroidX.Fragment.App
 	{
 		public abstract FragmentTransaction Add(int containerViewId, Fragment fragment);
 		public abstract FragmentTransaction Add(int containerViewId, Fragment fragment, string tag);
-		public abstract FragmentTransaction Add(Fragment fragment, string tag);
 		public abstract FragmentTransaction Replace(int containerViewId, Fragment fragment);
 		public abstract FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag);
 		public abstract FragmentTransaction Remove(Fragment fragment);
 		public abstract FragmentTransaction Detach(Fragment fragment);
-		public abstract FragmentTransaction Attach(Fragment fragment);
-		public abstract FragmentTransaction Show(Fragment fragment);
-		public abstract FragmentTransaction Hide(Fragment fragment);
 		public abstract FragmentTransaction AddToBackStack(string name);
 		public abstract int Commit();
-		public abstract int CommitAllowingStateLoss();
 		public abstract void CommitNow();
 	}
 
@@ -539,7 +454,6 @@ namespace AndroidX.Fragment.App
 
 		public override FragmentTransaction Add(int containerViewId, Fragment fragment) => Push(Cmd.Add, fragment, containerViewId);
 		public override FragmentTransaction Add(int containerViewId, Fragment fragment, string tag) => Push(Cmd.Add, fragment, containerViewId, tag);
-		public override FragmentTransaction Add(Fragment fragment, string tag) => Push(Cmd.Add, fragment, 0, tag);
 
 		public override FragmentTransaction Replace(int containerViewId, Fragment fragment) => Replace(containerViewId, fragment, null);
 
@@ -553,9 +467,6 @@ namespace AndroidX.Fragment.App
 
 		public override FragmentTransaction Remove(Fragment fragment) => Push(Cmd.Remove, fragment);
 		public override FragmentTransaction Detach(Fragment fragment) => Push(Cmd.Detach, fragment);
-		public override FragmentTransaction Attach(Fragment fragment) => Push(Cmd.Attach, fragment);
-		public override FragmentTransaction Show(Fragment fragment) => Push(Cmd.Show, fragment);
-		public override FragmentTransaction Hide(Fragment fragment) => Push(Cmd.Hide, fragment);
 
 		public override FragmentTransaction AddToBackStack(string name)
 		{
@@ -571,8 +482,6 @@ namespace AndroidX.Fragment.App
 			manager.Enqueue(this);
 			return addToBackStack ? ++nextId : -1;
 		}
-
-		public override int CommitAllowingStateLoss() => Commit();
 
 		public override void CommitNow()
 		{
@@ -668,7 +577,5 @@ namespace AndroidX.Fragment.App
 			if (@object is Fragment fragment && fragment.IsAdded)
 				fragmentManager.BeginTransaction().Remove(fragment).CommitNow();
 		}
-
-		public override bool IsViewFromObject(View view, Java.Lang.Object @object) => (@object as Fragment)?.View == view;
 	}
 }

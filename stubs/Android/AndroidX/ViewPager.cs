@@ -23,19 +23,9 @@ namespace AndroidX.ViewPager.Widget
 
 		public virtual void DestroyItem(ViewGroup container, int position, Java.Lang.Object @object) => throw new NotSupportedException("Required method DestroyItem was not overridden");
 
-		public abstract bool IsViewFromObject(View view, Java.Lang.Object @object);
-
 		public virtual int GetItemPosition(Java.Lang.Object @object) => PositionUnchanged;
 
 		public virtual Java.Lang.ICharSequence GetPageTitleFormatted(int position) => null;
-
-		public virtual void StartUpdate(ViewGroup container)
-		{
-		}
-
-		public virtual void FinishUpdate(ViewGroup container)
-		{
-		}
 
 		public virtual void NotifyDataSetChanged()
 		{
@@ -59,17 +49,7 @@ namespace AndroidX.ViewPager.Widget
 		private Java.Lang.Object shownObject;
 		private bool populateQueued;
 
-		public ViewPager(Context context) : base(context)
-		{
-			observer = new Observer(this);
-		}
-
 		public ViewPager(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-			observer = new Observer(this);
-		}
-
-		protected ViewPager(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 			observer = new Observer(this);
 		}
@@ -163,9 +143,7 @@ namespace AndroidX.ViewPager.Widget
 		{
 			if (shownObject == null)
 				return;
-			adapter.StartUpdate(this);
 			adapter.DestroyItem(this, shownPosition, shownObject);
-			adapter.FinishUpdate(this);
 			shownObject = null;
 			shownPosition = -1;
 		}
@@ -183,10 +161,8 @@ namespace AndroidX.ViewPager.Widget
 			if (shownObject != null && shownPosition == current)
 				return;
 			DestroyShown();
-			adapter.StartUpdate(this);
 			shownObject = adapter.InstantiateItem(this, current);
 			shownPosition = current;
-			adapter.FinishUpdate(this);
 		}
 	}
 }

@@ -15,16 +15,9 @@ namespace Java.IO
 			Path = System.IO.Path.Combine(parent.Path, child);
 		}
 
-		public File(string parent, string child)
-		{
-			Path = System.IO.Path.Combine(parent, child);
-		}
-
 		public string Path { get; }
 
 		public string AbsolutePath => System.IO.Path.GetFullPath(Path);
-
-		public string Name => System.IO.Path.GetFileName(Path);
 
 		public bool Exists() => System.IO.File.Exists(Path) || Directory.Exists(Path);
 
@@ -45,13 +38,6 @@ namespace Java.IO
 				Directory.CreateDirectory(dir);
 			using (System.IO.File.Create(Path)) { }
 			return true;
-		}
-
-		public bool Delete()
-		{
-			if (System.IO.File.Exists(Path)) { System.IO.File.Delete(Path); return true; }
-			if (Directory.Exists(Path)) { Directory.Delete(Path); return true; }
-			return false;
 		}
 
 		public override string ToString() => Path;

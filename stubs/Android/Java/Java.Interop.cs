@@ -1,13 +1,7 @@
-// Stand-in for Mono.Android (Xamarin.Android): Java.Interop (casts between Android object types).
-using Android.Runtime;
-
+// Stand-in for Mono.Android (Xamarin.Android): Java.Interop (namespace the app imports).
 namespace Java.Interop
 {
 	public static class JavaObjectExtensions
 	{
-		public static TResult JavaCast<TResult>(this IJavaObject instance) where TResult : class, IJavaObject
-		{
-			return instance as TResult;
-		}
 	}
 }

@@ -53,12 +53,6 @@ namespace Java.Lang
 			return boxed != null ? boxed.GetHashCode() : base.GetHashCode();
 		}
 
-		/// <summary>The .NET value this object wraps, or the object itself.</summary>
-		public static object Unwrap(Object value)
-		{
-			return value == null ? null : value.boxed ?? value;
-		}
-
 		public static Object Wrap(object value)
 		{
 			if (value == null)
@@ -71,24 +65,16 @@ namespace Java.Lang
 		}
 
 		public static implicit operator Object(int value) => new Object { boxed = value };
-		public static implicit operator Object(long value) => new Object { boxed = value };
 		public static implicit operator Object(bool value) => new Object { boxed = value };
-		public static implicit operator Object(double value) => new Object { boxed = value };
-		public static implicit operator Object(float value) => new Object { boxed = value };
 		public static implicit operator Object(string value) => value == null ? null : new String(value);
 
 		public static explicit operator int(Object value) => Convert.ToInt32(value.boxed, CultureInfo.InvariantCulture);
-		public static explicit operator long(Object value) => Convert.ToInt64(value.boxed, CultureInfo.InvariantCulture);
 		public static explicit operator bool(Object value) => Convert.ToBoolean(value.boxed, CultureInfo.InvariantCulture);
-		public static explicit operator double(Object value) => Convert.ToDouble(value.boxed, CultureInfo.InvariantCulture);
-		public static explicit operator float(Object value) => Convert.ToSingle(value.boxed, CultureInfo.InvariantCulture);
-		public static explicit operator string(Object value) => value?.ToString();
 	}
 
 	public interface ICharSequence : IJavaObject, IDisposable, System.Collections.Generic.IEnumerable<char>
 	{
 		int Length();
-		char CharAt(int index);
 		string ToString();
 	}
 
@@ -104,8 +90,6 @@ namespace Java.Lang
 		}
 
 		public int Length() => value.Length;
-
-		public char CharAt(int index) => value[index];
 
 		public override string ToString() => value;
 

@@ -18,12 +18,6 @@ namespace AS.Google.Analytics.Droid
 
 		public int DispatchPeriodInSeconds { get; }
 
-		/// <summary>Every hit tracked, oldest first ("screen NAME" or "event CATEGORY/ACTION[/LABEL]").</summary>
-		public static IReadOnlyList<string> Hits
-		{
-			get { lock (hits) return hits.ToArray(); }
-		}
-
 		public static GoogleAnalyticsTracker GetInstance(string trackingId, int dispatchPeriodInSeconds)
 		{
 			lock (trackers)

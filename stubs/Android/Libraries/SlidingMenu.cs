@@ -53,9 +53,6 @@ namespace SlidingMenuSharp
 
 		public bool IsMenuShowing => menuFrame.Visibility == ViewStates.Visible;
 
-		/// <summary>The menu view (set with SetMenu), or null.</summary>
-		public View Menu => menuFrame.ChildCount > 0 ? menuFrame.GetChildAt(0) : null;
-
 		public void AttachToActivity(Activity activity, SlideStyle slideStyle)
 		{
 			if (Parent != null)
@@ -74,12 +71,6 @@ namespace SlidingMenuSharp
 		{
 			menuFrame.RemoveAllViews();
 			LayoutInflater.From(Context).Inflate(layoutResId, menuFrame, true);
-		}
-
-		public void SetMenu(View view)
-		{
-			menuFrame.RemoveAllViews();
-			menuFrame.AddView(view);
 		}
 
 		public void ShowMenu(bool animate)

@@ -11,7 +11,6 @@ namespace DK.Ostebaronen.Droid.ViewPagerIndicator
 	public interface IPageIndicator : ViewPager.IOnPageChangeListener
 	{
 		void SetViewPager(ViewPager view);
-		void SetViewPager(ViewPager view, int initialPosition);
 		int CurrentItem { set; }
 		void SetOnPageChangeListener(ViewPager.IOnPageChangeListener listener);
 		void NotifyDataSetChanged();
@@ -27,10 +26,6 @@ namespace DK.Ostebaronen.Droid.ViewPagerIndicator
 		private ViewPager pager;
 		private ViewPager.IOnPageChangeListener listener;
 		private int selected;
-
-		public TabPageIndicator(Context context) : this(context, null)
-		{
-		}
 
 		public TabPageIndicator(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
@@ -48,12 +43,6 @@ namespace DK.Ostebaronen.Droid.ViewPagerIndicator
 			pager = view;
 			pager.AddOnPageChangeListener(this);
 			NotifyDataSetChanged();
-		}
-
-		public void SetViewPager(ViewPager view, int initialPosition)
-		{
-			SetViewPager(view);
-			CurrentItem = initialPosition;
 		}
 
 		public int CurrentItem

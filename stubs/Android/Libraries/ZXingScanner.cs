@@ -21,10 +21,6 @@ namespace EDMTDev.ZXingXamarinAndroid
 		private IResultHandler handler;
 		private List<BarcodeFormat> formats;
 
-		public ZXingScannerView(Context context) : base(context)
-		{
-		}
-
 		public ZXingScannerView(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 		}
@@ -37,8 +33,6 @@ namespace EDMTDev.ZXingXamarinAndroid
 
 		public bool Flash { get; set; }
 
-		public IReadOnlyList<BarcodeFormat> Formats => formats;
-
 		/// <summary>True when a scanned code would reach a result handler now.</summary>
 		public bool IsScanning => CameraStarted && PreviewRunning && handler != null;
 
@@ -47,8 +41,6 @@ namespace EDMTDev.ZXingXamarinAndroid
 		public void SetAutoFocus(bool state) => AutoFocus = state;
 
 		public void ToggleFlash() => Flash = !Flash;
-
-		public void SetResultHandler(IResultHandler resultHandler) => handler = resultHandler;
 
 		public void StartCamera() => CameraStarted = true;
 

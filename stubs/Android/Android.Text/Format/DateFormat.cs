@@ -19,7 +19,5 @@ namespace Android.Text.Format
 			}
 			return inDate.Value.ToString(sb.ToString(), CultureInfo.CurrentCulture);
 		}
-
-		public static bool Is24HourFormat(Android.Content.Context context) => true;
 	}
 }
