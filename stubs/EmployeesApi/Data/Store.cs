@@ -163,7 +163,6 @@ namespace Mellatra.Stubs.EmployeesApi.Data
 		// Look-ups
 
 		public Property PropertyOf(int id) => Properties.FirstOrDefault(x => x.ID == id);
-		public Building BuildingOf(int id) => Buildings.FirstOrDefault(x => x.ID == id);
 		public Area AreaOf(int id) => Areas.FirstOrDefault(x => x.ID == id);
 
 		/// <summary>Whether an area lies within a location area: itself, or the area of its floor (suite "") or of its building (floor and suite "").</summary>

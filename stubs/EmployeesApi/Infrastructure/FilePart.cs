@@ -16,7 +16,6 @@ namespace Mellatra.Stubs.EmployeesApi.Infrastructure
 	/// </summary>
 	public class FilePart
 	{
-		public string Name { get; set; }
 		public string FileName { get; set; }
 		public string ContentType { get; set; }
 		public byte[] Content { get; set; }
@@ -41,7 +40,6 @@ namespace Mellatra.Stubs.EmployeesApi.Infrastructure
 				var part = new FilePart { ContentType = section.ContentType };
 				if (ContentDispositionHeaderValue.TryParse(section.ContentDisposition, out ContentDispositionHeaderValue cd))
 				{
-					part.Name = HeaderUtilities.RemoveQuotes(cd.Name).Value;
 					string file = HeaderUtilities.RemoveQuotes(cd.FileNameStar).Value;
 					if (string.IsNullOrEmpty(file))
 						file = HeaderUtilities.RemoveQuotes(cd.FileName).Value;

@@ -50,12 +50,5 @@ namespace Mellatra.Stubs.EmployeesApi.Infrastructure
 				return default(T);
 			return JsonConvert.DeserializeObject<T>(JsonConvert.SerializeObject(value, V2), V2);
 		}
-
-		public static TTarget Convert<TTarget>(object value)
-		{
-			if (value == null)
-				return default(TTarget);
-			return JsonConvert.DeserializeObject<TTarget>(JsonConvert.SerializeObject(value, V2), V2);
-		}
 	}
 }

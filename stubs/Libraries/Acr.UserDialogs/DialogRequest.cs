@@ -33,11 +33,6 @@ namespace Acr.UserDialogs
 		/// <summary>Texts of the options of an action sheet, in order; empty for other kinds.</summary>
 		public IReadOnlyList<string> Options { get; private set; }
 
-		public bool IsOpen
-		{
-			get { return UserDialogs.IsOpen(this); }
-		}
-
 		/// <summary>
 		/// Closes the dialog as the user would: ok true presses OK, false presses Cancel (or Back). For a prompt,
 		/// text is what was typed. An alert is acknowledged either way; an action sheet is dismissed without an option.

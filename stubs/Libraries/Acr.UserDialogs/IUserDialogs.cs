@@ -13,7 +13,5 @@ namespace Acr.UserDialogs
 		Task<PromptResult> PromptAsync(string message);
 		void ActionSheet(ActionSheetConfig config);
 		IProgressDialog Loading(string title = null);
-		void ShowLoading(string title = null);
-		void HideLoading();
 	}
 }

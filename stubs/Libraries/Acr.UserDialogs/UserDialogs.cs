@@ -12,9 +12,6 @@ namespace Acr.UserDialogs
 
 		public static IUserDialogs Instance { get; set; } = new UserDialogsImpl();
 
-		/// <summary>What the app handed to Init: gives the activity on top, over which dialogs would be drawn.</summary>
-		public static Func<object> TopActivityFactory { get; private set; }
-
 		/// <summary>Raised after a dialog was opened or closed.</summary>
 		public static event EventHandler Changed;
 
@@ -33,7 +30,6 @@ namespace Acr.UserDialogs
 		/// <summary>Called by the app as it starts: a new start has no dialogs open.</summary>
 		public static void Init(Func<object> topActivityFactory)
 		{
-			TopActivityFactory = topActivityFactory;
 			lock (_gate)
 			{
 				_open.Clear();
@@ -61,14 +57,6 @@ namespace Acr.UserDialogs
 			}
 			OnChanged();
 			return true;
-		}
-
-		internal static bool IsOpen(DialogRequest request)
-		{
-			lock (_gate)
-			{
-				return _open.Contains(request);
-			}
 		}
 
 		private static void OnChanged()

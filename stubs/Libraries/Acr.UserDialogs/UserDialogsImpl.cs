@@ -12,9 +12,6 @@ namespace Acr.UserDialogs
 		private const string DefaultOkText = "OK";
 		private const string DefaultCancelText = "Cancel";
 
-		private readonly object _loadingGate = new object();
-		private IProgressDialog _loading;
-
 		public void Alert(string message, string title = null, string okText = null)
 		{
 			ShowAlert(message, title, okText, null);
@@ -70,26 +67,6 @@ namespace Acr.UserDialogs
 			var dialog = new ProgressDialog(title);
 			dialog.Show();
 			return dialog;
-		}
-
-		public void ShowLoading(string title = null)
-		{
-			lock (_loadingGate)
-			{
-				if (_loading != null)
-					_loading.Hide();
-				_loading = Loading(title);
-			}
-		}
-
-		public void HideLoading()
-		{
-			lock (_loadingGate)
-			{
-				if (_loading != null)
-					_loading.Hide();
-				_loading = null;
-			}
 		}
 
 		private static void ShowAlert(string message, string title, string okText, Action onOk)

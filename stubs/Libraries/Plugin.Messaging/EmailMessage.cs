@@ -10,19 +10,13 @@ namespace Plugin.Messaging
 		{
 			To = new List<string>(to).AsReadOnly();
 			Cc = new List<string>(cc).AsReadOnly();
-			Bcc = new List<string>(bcc).AsReadOnly();
 			Subject = subject;
-			Message = message;
-			IsHtml = isHtml;
 			Attachments = new List<EmailAttachment>(attachments).AsReadOnly();
 		}
 
 		public IReadOnlyList<string> To { get; private set; }
 		public IReadOnlyList<string> Cc { get; private set; }
-		public IReadOnlyList<string> Bcc { get; private set; }
 		public string Subject { get; private set; }
-		public string Message { get; private set; }
-		public bool IsHtml { get; private set; }
 		public IReadOnlyList<EmailAttachment> Attachments { get; private set; }
 	}
 }

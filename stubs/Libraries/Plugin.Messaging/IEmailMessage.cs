@@ -7,10 +7,7 @@ namespace Plugin.Messaging
 	{
 		IReadOnlyList<string> To { get; }
 		IReadOnlyList<string> Cc { get; }
-		IReadOnlyList<string> Bcc { get; }
 		string Subject { get; }
-		string Message { get; }
-		bool IsHtml { get; }
 		IReadOnlyList<EmailAttachment> Attachments { get; }
 	}
 }

@@ -38,8 +38,6 @@ namespace SerilogMetrics
 			_template = template ?? "{MeterName} {CounterValue} {CounterName}, avg rate {MeanRate:0.0#}";
 		}
 
-		public long Count => _count;
-
 		public void Mark(long value = 1)
 		{
 			_count += value;

@@ -25,8 +25,6 @@ namespace SerilogTimings
 			_level = level;
 		}
 
-		public TimeSpan Elapsed => _watch.Elapsed;
-
 		public void Complete()
 		{
 			Write("completed", null, new object[0]);
@@ -66,11 +64,6 @@ namespace SerilogTimings.Extensions
 	public static class LoggerOperationExtensions
 	{
 		public static Operation BeginOperation(this ILogger logger, string messageTemplate, params object[] args)
-		{
-			return new Operation(logger, messageTemplate, args);
-		}
-
-		public static Operation TimeOperation(this ILogger logger, string messageTemplate, params object[] args)
 		{
 			return new Operation(logger, messageTemplate, args);
 		}

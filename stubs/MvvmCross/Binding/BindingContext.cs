@@ -23,11 +23,7 @@ namespace Cirrious.MvvmCross.Binding.BindingContext
 	public interface IMvxBindingContext
 	{
 		object DataContext { get; set; }
-		event EventHandler DataContextChanged;
-		void DelayBind(Action action);
 		void RegisterBinding(object target, IMvxUpdateableBinding binding);
-		void RegisterBindingsWithClearKey(object clearKey, IEnumerable<KeyValuePair<object, IMvxUpdateableBinding>> bindings);
-		void ClearBindings(object clearKey);
 		void ClearAllBindings();
 	}
 
@@ -37,12 +33,10 @@ namespace Cirrious.MvvmCross.Binding.BindingContext
 	}
 
 	/// <summary>
-	/// Holds the bindings of one view. Setting DataContext passes it to every binding, runs the
-	/// delayed bind actions once, and raises DataContextChanged.
+	/// Holds the bindings of one view. Setting DataContext passes it to every binding.
 	/// </summary>
 	public class MvxBindingContext : IMvxBindingContext
 	{
-		private readonly List<Action> _delayedActions = new List<Action>();
 		private readonly List<KeyValuePair<object, IMvxUpdateableBinding>> _bindings = new List<KeyValuePair<object, IMvxUpdateableBinding>>();
 		private readonly Dictionary<object, List<IMvxUpdateableBinding>> _keyedBindings = new Dictionary<object, List<IMvxUpdateableBinding>>();
 		private object _dataContext;
@@ -56,8 +50,6 @@ namespace Cirrious.MvvmCross.Binding.BindingContext
 			_dataContext = dataContext;
 		}
 
-		public event EventHandler DataContextChanged;
-
 		public object DataContext
 		{
 			get { return _dataContext; }
@@ -66,42 +58,12 @@ namespace Cirrious.MvvmCross.Binding.BindingContext
 				_dataContext = value;
 				foreach (var binding in AllBindings())
 					binding.DataContext = value;
-				var delayed = _delayedActions.ToArray();
-				_delayedActions.Clear();
-				foreach (var action in delayed)
-					action();
-				var handler = DataContextChanged;
-				if (handler != null)
-					handler(this, EventArgs.Empty);
 			}
-		}
-
-		public void DelayBind(Action action)
-		{
-			_delayedActions.Add(action);
 		}
 
 		public void RegisterBinding(object target, IMvxUpdateableBinding binding)
 		{
 			_bindings.Add(new KeyValuePair<object, IMvxUpdateableBinding>(target, binding));
-		}
-
-		public void RegisterBindingsWithClearKey(object clearKey, IEnumerable<KeyValuePair<object, IMvxUpdateableBinding>> bindings)
-		{
-			List<IMvxUpdateableBinding> list;
-			if (!_keyedBindings.TryGetValue(clearKey, out list))
-				_keyedBindings[clearKey] = list = new List<IMvxUpdateableBinding>();
-			list.AddRange(bindings.Select(pair => pair.Value));
-		}
-
-		public void ClearBindings(object clearKey)
-		{
-			List<IMvxUpdateableBinding> list;
-			if (!_keyedBindings.TryGetValue(clearKey, out list))
-				return;
-			_keyedBindings.Remove(clearKey);
-			foreach (var binding in list)
-				binding.Dispose();
 		}
 
 		public void ClearAllBindings()

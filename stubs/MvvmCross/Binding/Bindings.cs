@@ -14,18 +14,12 @@ namespace Cirrious.MvvmCross.Binding
 		Default,
 		TwoWay,
 		OneWay,
-		OneTime,
 		OneWayToSource
 	}
 
 	public static class MvxBindingTrace
 	{
 		public const string Tag = "MvxBind";
-
-		public static void Trace(string message, params object[] args)
-		{
-			MvxTrace.TaggedTrace(MvxTraceLevel.Diagnostic, Tag, message, args);
-		}
 
 		public static void Trace(MvxTraceLevel level, string message, params object[] args)
 		{

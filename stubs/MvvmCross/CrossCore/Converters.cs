@@ -18,19 +18,6 @@ namespace Cirrious.CrossCore.Converters
 		public static readonly object UnsetValue = new object();
 	}
 
-	public abstract class MvxValueConverter : IMvxValueConverter
-	{
-		public virtual object Convert(object value, Type targetType, object parameter, CultureInfo culture)
-		{
-			return MvxBindingConstant.UnsetValue;
-		}
-
-		public virtual object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
-		{
-			return MvxBindingConstant.UnsetValue;
-		}
-	}
-
 	/// <summary>Typed converter: the public interface methods cast and call the protected typed overrides.</summary>
 	public abstract class MvxValueConverter<TFrom, TTo> : IMvxValueConverter
 	{

@@ -1,40 +1,13 @@
 // Stand-in for MvvmCross 3 (Cirrious) CrossCore.Core: process-wide singletons and main-thread dispatch.
 using System;
-using System.Collections.Generic;
 
 namespace Cirrious.CrossCore.Core
 {
-	/// <summary>Base of the process-wide singletons; ClearAllSingletons resets them all (a fresh app boot).</summary>
+	/// <summary>Base of the process-wide singletons.</summary>
 	public abstract class MvxSingleton : IDisposable
 	{
-		private static readonly List<MvxSingleton> Singletons = new List<MvxSingleton>();
-
-		protected MvxSingleton()
-		{
-			lock (Singletons)
-			{
-				Singletons.Add(this);
-			}
-		}
-
-		public static void ClearAllSingletons()
-		{
-			MvxSingleton[] all;
-			lock (Singletons)
-			{
-				all = Singletons.ToArray();
-				Singletons.Clear();
-			}
-			foreach (var singleton in all)
-				singleton.Dispose();
-		}
-
 		public void Dispose()
 		{
-			lock (Singletons)
-			{
-				Singletons.Remove(this);
-			}
 			Dispose(true);
 			GC.SuppressFinalize(this);
 		}
@@ -72,11 +45,6 @@ namespace Cirrious.CrossCore.Core
 	/// <summary>Runs actions through the registered main-thread dispatcher, or inline when there is none.</summary>
 	public abstract class MvxMainThreadDispatchingObject
 	{
-		protected IMvxMainThreadDispatcher Dispatcher
-		{
-			get { return FindDispatcher(); }
-		}
-
 		protected void InvokeOnMainThread(Action action)
 		{
 			InvokeOnMainThreadStatic(action);

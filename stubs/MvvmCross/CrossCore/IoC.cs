@@ -10,11 +10,9 @@ namespace Cirrious.CrossCore.IoC
 {
 	public interface IMvxIoCProvider
 	{
-		bool CanResolve(Type type);
 		bool TryResolve(Type type, out object resolved);
 		object Resolve(Type type);
 		void RegisterType(Type interfaceType, Type constructType);
-		void RegisterType(Type interfaceType, Func<object> constructor);
 		void RegisterSingleton(Type interfaceType, object theObject);
 		void RegisterSingleton(Type interfaceType, Func<object> theConstructor);
 		object IoCConstruct(Type type);
@@ -108,14 +106,6 @@ namespace Cirrious.CrossCore.IoC
 			return new MvxSimpleIoCContainer();
 		}
 
-		public bool CanResolve(Type type)
-		{
-			lock (_lock)
-			{
-				return _resolvers.ContainsKey(type);
-			}
-		}
-
 		public bool TryResolve(Type type, out object resolved)
 		{
 			IResolver resolver;
@@ -142,11 +132,6 @@ namespace Cirrious.CrossCore.IoC
 		public void RegisterType(Type interfaceType, Type constructType)
 		{
 			Register(interfaceType, new FactoryResolver(() => IoCConstruct(constructType)));
-		}
-
-		public void RegisterType(Type interfaceType, Func<object> constructor)
-		{
-			Register(interfaceType, new FactoryResolver(constructor));
 		}
 
 		public void RegisterSingleton(Type interfaceType, object theObject)

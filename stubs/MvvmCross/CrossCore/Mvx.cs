@@ -10,7 +10,7 @@ namespace Cirrious.CrossCore
 	{
 		private static readonly object CreateLock = new object();
 
-		/// <summary>The current container; one is created on first use and after MvxSingleton.ClearAllSingletons().</summary>
+		/// <summary>The current container; one is created on first use.</summary>
 		private static IMvxIoCProvider Provider
 		{
 			get
@@ -30,24 +30,9 @@ namespace Cirrious.CrossCore
 			get { return Provider; }
 		}
 
-		public static bool CanResolve<T>() where T : class
-		{
-			return Provider.CanResolve(typeof(T));
-		}
-
-		public static bool CanResolve(Type type)
-		{
-			return Provider.CanResolve(type);
-		}
-
 		public static T Resolve<T>() where T : class
 		{
 			return (T)Provider.Resolve(typeof(T));
-		}
-
-		public static object Resolve(Type type)
-		{
-			return Provider.Resolve(type);
 		}
 
 		public static bool TryResolve<T>(out T resolved) where T : class
@@ -62,26 +47,11 @@ namespace Cirrious.CrossCore
 			return false;
 		}
 
-		public static bool TryResolve(Type type, out object resolved)
-		{
-			return Provider.TryResolve(type, out resolved);
-		}
-
 		public static void RegisterType<TInterface, TType>()
 			where TInterface : class
 			where TType : class, TInterface
 		{
 			Provider.RegisterType(typeof(TInterface), typeof(TType));
-		}
-
-		public static void RegisterType<TInterface>(Func<TInterface> constructor) where TInterface : class
-		{
-			Provider.RegisterType(typeof(TInterface), () => constructor());
-		}
-
-		public static void RegisterType(Type interfaceType, Type constructType)
-		{
-			Provider.RegisterType(interfaceType, constructType);
 		}
 
 		public static void RegisterSingleton<TInterface>(TInterface singleton) where TInterface : class
@@ -92,11 +62,6 @@ namespace Cirrious.CrossCore
 		public static void RegisterSingleton<TInterface>(Func<TInterface> constructor) where TInterface : class
 		{
 			Provider.RegisterSingleton(typeof(TInterface), () => constructor());
-		}
-
-		public static void RegisterSingleton(Type interfaceType, object singleton)
-		{
-			Provider.RegisterSingleton(interfaceType, singleton);
 		}
 
 		public static void ConstructAndRegisterSingleton<TInterface, TType>()
@@ -143,11 +108,6 @@ namespace Cirrious.CrossCore
 		public static void Warning(string message, params object[] args)
 		{
 			MvxTrace.TaggedTrace(MvxTraceLevel.Warning, MvxTrace.DefaultTag, message, args);
-		}
-
-		public static void Error(string message, params object[] args)
-		{
-			MvxTrace.TaggedTrace(MvxTraceLevel.Error, MvxTrace.DefaultTag, message, args);
 		}
 	}
 }

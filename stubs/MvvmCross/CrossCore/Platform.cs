@@ -13,9 +13,7 @@ namespace Cirrious.CrossCore.Platform
 
 	public interface IMvxTrace
 	{
-		void Trace(MvxTraceLevel level, string tag, Func<string> message);
 		void Trace(MvxTraceLevel level, string tag, string message);
-		void Trace(MvxTraceLevel level, string tag, string message, params object[] args);
 	}
 
 	/// <summary>A step the platform setup runs at start-up (every such type in the app's assemblies).</summary>
@@ -32,11 +30,6 @@ namespace Cirrious.CrossCore.Platform
 		public static void Trace(string message, params object[] args)
 		{
 			TaggedTrace(MvxTraceLevel.Diagnostic, DefaultTag, message, args);
-		}
-
-		public static void Trace(MvxTraceLevel level, string message, params object[] args)
-		{
-			TaggedTrace(level, DefaultTag, message, args);
 		}
 
 		public static void Warning(string message, params object[] args)

@@ -19,23 +19,13 @@ namespace Cirrious.CrossCore.Plugins
 
 	public interface IMvxPluginManager
 	{
-		bool IsPluginLoaded<TLoader>() where TLoader : IMvxPluginLoader;
 		void EnsurePluginLoaded<TLoader>() where TLoader : IMvxPluginLoader;
-		void EnsurePluginLoaded(Type loaderType);
 	}
 
 	/// <summary>Loads each plugin once: takes the loader's static Instance (or a new one) and calls EnsureLoaded().</summary>
 	public class MvxPluginManager : IMvxPluginManager
 	{
 		private readonly HashSet<Type> _loaded = new HashSet<Type>();
-
-		public bool IsPluginLoaded<TLoader>() where TLoader : IMvxPluginLoader
-		{
-			lock (_loaded)
-			{
-				return _loaded.Contains(typeof(TLoader));
-			}
-		}
 
 		public void EnsurePluginLoaded<TLoader>() where TLoader : IMvxPluginLoader
 		{
@@ -67,7 +57,7 @@ namespace Cirrious.CrossCore.Plugins
 
 	/// <summary>
 	/// Base of the plugin loaders: Load() runs once per IoC container, so a fresh boot
-	/// (after MvxSingleton.ClearAllSingletons) registers the plugin's services again.
+	/// registers the plugin's services again.
 	/// </summary>
 	public abstract class MvxPluginLoaderBase : IMvxPluginLoader
 	{

@@ -5,11 +5,6 @@ namespace Cirrious.CrossCore.UI
 {
 	public class MvxColor
 	{
-		public MvxColor(int argb)
-		{
-			ARGB = argb;
-		}
-
 		public MvxColor(int red, int green, int blue, int alpha = 255)
 		{
 			ARGB = ((alpha & 0xFF) << 24) | ((red & 0xFF) << 16) | ((green & 0xFF) << 8) | (blue & 0xFF);

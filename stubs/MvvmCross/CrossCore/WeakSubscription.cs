@@ -2,10 +2,8 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Linq.Expressions;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
-using Cirrious.CrossCore.ExtensionMethods;
 
 namespace Cirrious.CrossCore.WeakSubscription
 {
@@ -91,11 +89,6 @@ namespace Cirrious.CrossCore.WeakSubscription
 			_subscription = source.WeakSubscribe(OnPropertyChanged);
 		}
 
-		public MvxPropertyChangedListener Listen(string propertyName, Action handler)
-		{
-			return Listen(propertyName, (s, e) => handler());
-		}
-
 		public MvxPropertyChangedListener Listen(string propertyName, EventHandler<PropertyChangedEventArgs> handler)
 		{
 			List<EventHandler<PropertyChangedEventArgs>> list;
@@ -103,16 +96,6 @@ namespace Cirrious.CrossCore.WeakSubscription
 				_handlers[propertyName] = list = new List<EventHandler<PropertyChangedEventArgs>>();
 			list.Add(handler);
 			return this;
-		}
-
-		public MvxPropertyChangedListener Listen<TProperty>(Expression<Func<TProperty>> property, Action handler)
-		{
-			return Listen(property.GetPropertyNameFromExpression(), handler);
-		}
-
-		public MvxPropertyChangedListener Listen<TProperty>(Expression<Func<TProperty>> property, EventHandler<PropertyChangedEventArgs> handler)
-		{
-			return Listen(property.GetPropertyNameFromExpression(), handler);
 		}
 
 		private void OnPropertyChanged(object sender, PropertyChangedEventArgs e)

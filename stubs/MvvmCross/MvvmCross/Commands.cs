@@ -9,9 +9,6 @@ namespace Cirrious.MvvmCross.ViewModels
 {
 	public interface IMvxCommand : ICommand
 	{
-		void RaiseCanExecuteChanged();
-		void Execute();
-		bool CanExecute();
 	}
 
 	public class MvxCommand : IMvxCommand
@@ -39,27 +36,10 @@ namespace Cirrious.MvvmCross.ViewModels
 			return _canExecute == null || _canExecute();
 		}
 
-		public bool CanExecute()
-		{
-			return CanExecute(null);
-		}
-
 		public void Execute(object parameter)
 		{
 			if (CanExecute(parameter))
 				_execute();
-		}
-
-		public void Execute()
-		{
-			Execute(null);
-		}
-
-		public void RaiseCanExecuteChanged()
-		{
-			var handler = CanExecuteChanged;
-			if (handler != null)
-				handler(this, EventArgs.Empty);
 		}
 	}
 
@@ -89,27 +69,10 @@ namespace Cirrious.MvvmCross.ViewModels
 			return _canExecute == null || _canExecute(ToParameter(parameter));
 		}
 
-		public bool CanExecute()
-		{
-			return CanExecute(null);
-		}
-
 		public void Execute(object parameter)
 		{
 			if (CanExecute(parameter))
 				_execute(ToParameter(parameter));
-		}
-
-		public void Execute()
-		{
-			Execute(null);
-		}
-
-		public void RaiseCanExecuteChanged()
-		{
-			var handler = CanExecuteChanged;
-			if (handler != null)
-				handler(this, EventArgs.Empty);
 		}
 
 		private static T ToParameter(object parameter)

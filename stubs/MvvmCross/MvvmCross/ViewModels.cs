@@ -8,7 +8,6 @@ using Cirrious.CrossCore.Core;
 using Cirrious.CrossCore.ExtensionMethods;
 using Cirrious.CrossCore.Platform;
 using Cirrious.CrossCore.Plugins;
-using Cirrious.MvvmCross.Platform;
 using Cirrious.MvvmCross.Views;
 
 namespace Cirrious.MvvmCross.ViewModels
@@ -56,30 +55,6 @@ namespace Cirrious.MvvmCross.ViewModels
 			}
 		}
 
-		protected bool ShowViewModel<TViewModel>(object parameterValuesObject = null, IMvxBundle presentationBundle = null, MvxRequestedBy requestedBy = null)
-			where TViewModel : IMvxViewModel
-		{
-			return ShowViewModel(typeof(TViewModel), parameterValuesObject, presentationBundle, requestedBy);
-		}
-
-		protected bool ShowViewModel<TViewModel>(IDictionary<string, string> parameterValues, IMvxBundle presentationBundle = null, MvxRequestedBy requestedBy = null)
-			where TViewModel : IMvxViewModel
-		{
-			return ShowViewModel(typeof(TViewModel), parameterValues, presentationBundle, requestedBy);
-		}
-
-		protected bool ShowViewModel<TViewModel>(IMvxBundle parameterBundle, IMvxBundle presentationBundle = null, MvxRequestedBy requestedBy = null)
-			where TViewModel : IMvxViewModel
-		{
-			return ShowViewModel(typeof(TViewModel), parameterBundle, presentationBundle, requestedBy);
-		}
-
-		protected bool ShowViewModel(Type viewModelType, object parameterValuesObject = null, IMvxBundle presentationBundle = null, MvxRequestedBy requestedBy = null)
-		{
-			var bundle = parameterValuesObject as IMvxBundle ?? new MvxBundle(parameterValuesObject.ToSimplePropertyDictionary());
-			return ShowViewModel(viewModelType, bundle, presentationBundle, requestedBy);
-		}
-
 		protected bool ShowViewModel(Type viewModelType, IDictionary<string, string> parameterValues, IMvxBundle presentationBundle = null, MvxRequestedBy requestedBy = null)
 		{
 			return ShowViewModel(viewModelType, new MvxBundle(parameterValues), presentationBundle, requestedBy);
@@ -124,7 +99,7 @@ namespace Cirrious.MvvmCross.ViewModels
 	}
 
 	/// <summary>
-	/// Life cycle: Init(parameters) calls InitFromBundle and then every public Init method, with its
+	/// Life cycle: Init(parameters) calls every public Init method, with its
 	/// arguments read from the parameters; ReloadState(state) likewise with ReloadFromBundle and public
 	/// ReloadState methods; SaveState(state) calls SaveStateToBundle and writes what public
 	/// SaveState() methods return.
@@ -141,7 +116,6 @@ namespace Cirrious.MvvmCross.ViewModels
 		void IMvxViewModel.Init(IMvxBundle parameters)
 		{
 			parameters = parameters ?? new MvxBundle();
-			InitFromBundle(parameters);
 			this.CallBundleMethods("Init", parameters);
 		}
 
@@ -163,10 +137,6 @@ namespace Cirrious.MvvmCross.ViewModels
 			SaveStateToBundle(state);
 		}
 
-		protected virtual void InitFromBundle(IMvxBundle parameters)
-		{
-		}
-
 		protected virtual void ReloadFromBundle(IMvxBundle state)
 		{
 		}
@@ -179,15 +149,12 @@ namespace Cirrious.MvvmCross.ViewModels
 	public enum MvxRequestedByType
 	{
 		Unknown,
-		Bookmark,
 		UserAction,
-		Other
 	}
 
 	public class MvxRequestedBy
 	{
 		public static MvxRequestedBy Unknown { get { return new MvxRequestedBy(MvxRequestedByType.Unknown); } }
-		public static MvxRequestedBy Bookmark { get { return new MvxRequestedBy(MvxRequestedByType.Bookmark); } }
 		public static MvxRequestedBy UserAction { get { return new MvxRequestedBy(MvxRequestedByType.UserAction); } }
 
 		public MvxRequestedBy()
@@ -230,20 +197,6 @@ namespace Cirrious.MvvmCross.ViewModels
 		}
 	}
 
-	public class MvxViewModelRequest<TViewModel> : MvxViewModelRequest
-		where TViewModel : IMvxViewModel
-	{
-		public MvxViewModelRequest(IMvxBundle parameterBundle, IMvxBundle presentationBundle, MvxRequestedBy requestedBy)
-			: base(typeof(TViewModel), parameterBundle, presentationBundle, requestedBy)
-		{
-		}
-
-		public static MvxViewModelRequest GetDefaultRequest()
-		{
-			return GetDefaultRequest(typeof(TViewModel));
-		}
-	}
-
 	public abstract class MvxPresentationHint
 	{
 	}
@@ -262,16 +215,11 @@ namespace Cirrious.MvvmCross.ViewModels
 	public interface IMvxApplication
 	{
 		void LoadPlugins(IMvxPluginManager pluginManager);
-		void Initialize();
 	}
 
 	public class MvxApplication : IMvxApplication
 	{
 		public virtual void LoadPlugins(IMvxPluginManager pluginManager)
-		{
-		}
-
-		public virtual void Initialize()
 		{
 		}
 	}

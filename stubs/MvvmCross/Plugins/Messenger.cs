@@ -14,10 +14,7 @@ namespace Cirrious.MvvmCross.Plugins.Messenger
 		{
 			if (sender == null)
 				throw new ArgumentNullException("sender");
-			Sender = sender;
 		}
-
-		public object Sender { get; private set; }
 	}
 
 	/// <summary>Identifies a subscription; disposing it unsubscribes.</summary>
@@ -48,7 +45,6 @@ namespace Cirrious.MvvmCross.Plugins.Messenger
 		MvxSubscriptionToken SubscribeOnMainThread<TMessage>(Action<TMessage> deliveryAction) where TMessage : MvxMessage;
 		void Unsubscribe<TMessage>(MvxSubscriptionToken subscriptionToken) where TMessage : MvxMessage;
 		void Publish<TMessage>(TMessage message) where TMessage : MvxMessage;
-		bool HasSubscriptionsFor<TMessage>() where TMessage : MvxMessage;
 	}
 
 	/// <summary>
@@ -97,15 +93,6 @@ namespace Cirrious.MvvmCross.Plugins.Messenger
 			}
 			foreach (var subscription in toNotify)
 				subscription.Deliver(message);
-		}
-
-		public bool HasSubscriptionsFor<TMessage>() where TMessage : MvxMessage
-		{
-			lock (_lock)
-			{
-				List<Subscription> list;
-				return _subscriptions.TryGetValue(typeof(TMessage), out list) && list.Count > 0;
-			}
 		}
 
 		private MvxSubscriptionToken Add(Type messageType, Action<MvxMessage> deliver)

@@ -153,11 +153,6 @@ namespace Cirrious.MvvmCross.Binding.Droid.Binders
 			return bindings;
 		}
 
-		public IEnumerable<IMvxUpdateableBinding> Bind(object source, object target, string bindingText)
-		{
-			return Bind(source, target, MvxBindingDescriptionParser.Parse(bindingText));
-		}
-
 		protected virtual IMvxTargetBinding CreateTargetBinding(object target, string targetName)
 		{
 			if (target == null || string.IsNullOrEmpty(targetName))

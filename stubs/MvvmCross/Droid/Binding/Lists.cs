@@ -1,5 +1,4 @@
 // Stand-in for MvvmCross 3 (Cirrious) Droid: bound lists (MvxListView, MvxSpinner, their adapter and bound rows).
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -7,7 +6,6 @@ using System.Linq;
 using System.Windows.Input;
 using Android.Content;
 using Android.OS;
-using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
@@ -23,7 +21,6 @@ namespace Cirrious.MvvmCross.Binding.Droid.Views
 		int DropDownItemTemplateId { get; set; }
 		object GetRawItem(int position);
 		int GetPosition(object item);
-		void NotifyDataSetChanged();
 	}
 
 	/// <summary>Reads the MvxItemTemplate / MvxDropDownItemTemplate layout references of a list element.</summary>
@@ -50,11 +47,6 @@ namespace Cirrious.MvvmCross.Binding.Droid.Views
 		public MvxAdapter(Context context)
 		{
 			_context = context;
-		}
-
-		protected Context Context
-		{
-			get { return _context; }
 		}
 
 		public int ItemTemplateId { get; set; }
@@ -172,12 +164,6 @@ namespace Cirrious.MvvmCross.Binding.Droid.Views
 			get { return BindingContext.DataContext; }
 			set { BindingContext.DataContext = value; }
 		}
-
-		/// <summary>The template's root view.</summary>
-		public View Content
-		{
-			get { return ChildCount > 0 ? GetChildAt(0) : null; }
-		}
 	}
 
 	/// <summary>
@@ -197,11 +183,6 @@ namespace Cirrious.MvvmCross.Binding.Droid.Views
 			adapter.ItemTemplateId = MvxAttributeHelpers.ReadTemplateId(attrs, "MvxItemTemplate");
 			Adapter = adapter;
 			base.ItemClick += OnItemClick;
-		}
-
-		protected MvxListView(IntPtr javaReference, JniHandleOwnership transfer)
-			: base(javaReference, transfer)
-		{
 		}
 
 		public new IMvxAdapter Adapter
@@ -226,15 +207,7 @@ namespace Cirrious.MvvmCross.Binding.Droid.Views
 			set { Adapter.ItemsSource = value; }
 		}
 
-		public int ItemTemplateId
-		{
-			get { return Adapter.ItemTemplateId; }
-			set { Adapter.ItemTemplateId = value; }
-		}
-
 		public new ICommand ItemClick { get; set; }
-
-		public ICommand ItemLongClick { get; set; }
 
 		private void OnItemClick(object sender, AdapterView.ItemClickEventArgs e)
 		{
@@ -247,7 +220,7 @@ namespace Cirrious.MvvmCross.Binding.Droid.Views
 		}
 	}
 
-	/// <summary>A Spinner bound through ItemsSource (rows from MvxItemTemplate / MvxDropDownItemTemplate); selecting runs HandleItemSelected.</summary>
+	/// <summary>A Spinner bound through ItemsSource (rows from MvxItemTemplate / MvxDropDownItemTemplate).</summary>
 	public class MvxSpinner : Spinner
 	{
 		public MvxSpinner(Context context, IAttributeSet attrs)
@@ -261,12 +234,6 @@ namespace Cirrious.MvvmCross.Binding.Droid.Views
 			adapter.ItemTemplateId = MvxAttributeHelpers.ReadTemplateId(attrs, "MvxItemTemplate");
 			adapter.DropDownItemTemplateId = MvxAttributeHelpers.ReadTemplateId(attrs, "MvxDropDownItemTemplate");
 			Adapter = adapter;
-			ItemSelected += OnItemSelected;
-		}
-
-		protected MvxSpinner(IntPtr javaReference, JniHandleOwnership transfer)
-			: base(javaReference, transfer)
-		{
 		}
 
 		public new IMvxAdapter Adapter
@@ -279,18 +246,6 @@ namespace Cirrious.MvvmCross.Binding.Droid.Views
 		{
 			get { return Adapter == null ? null : Adapter.ItemsSource; }
 			set { Adapter.ItemsSource = value; }
-		}
-
-		public ICommand HandleItemSelected { get; set; }
-
-		private void OnItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
-		{
-			var command = HandleItemSelected;
-			if (command == null || Adapter == null)
-				return;
-			var item = Adapter.GetRawItem(e.Position);
-			if (command.CanExecute(item))
-				command.Execute(item);
 		}
 	}
 }

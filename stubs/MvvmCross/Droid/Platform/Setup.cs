@@ -25,11 +25,9 @@ using Cirrious.MvvmCross.Views;
 
 namespace Cirrious.CrossCore.Droid
 {
-	/// <summary>What Android code needs from the setup: the application context and the app's assembly.</summary>
+	/// <summary>What Android code needs from the setup: the application context.</summary>
 	public interface IMvxAndroidGlobals
 	{
-		string ExecutableNamespace { get; }
-		Assembly ExecutableAssembly { get; }
 		Context ApplicationContext { get; }
 	}
 }
@@ -85,7 +83,7 @@ namespace Cirrious.MvvmCross.Droid.Platform
 	/// <summary>
 	/// Holds the app's one setup. EnsureSingletonAvailable creates it for the application context (the app's
 	/// non-abstract MvxAndroidSetup subclass with a (Context) constructor); EnsureInitialized runs its
-	/// Initialize once. MvxSingleton.ClearAllSingletons() forgets it, so the next boot sets up afresh.
+	/// Initialize once.
 	/// </summary>
 	public class MvxAndroidSetupSingleton : MvxSingleton<MvxAndroidSetupSingleton>
 	{
@@ -153,9 +151,9 @@ namespace Cirrious.MvvmCross.Droid.Platform
 	}
 
 	/// <summary>
-	/// The app's setup. Initialize registers, in this order: the Android globals and the debug trace;
+	/// The app's setup. Initialize registers, in this order: the Android globals;
 	/// runs the bootstrap actions; registers the plugin manager (plugin bootstraps load then); creates the
-	/// app, loads its plugins and initializes it; then registers the view-model loader, the presenter and
+	/// app and loads its plugins; then registers the view-model loader, the presenter and
 	/// view dispatcher, the top activity, the views container (request translator), the target-binding
 	/// factories, the value converters and the binder.
 	/// </summary>
@@ -173,11 +171,6 @@ namespace Cirrious.MvvmCross.Droid.Platform
 			get { return _applicationContext; }
 		}
 
-		public virtual string ExecutableNamespace
-		{
-			get { return GetType().Namespace; }
-		}
-
 		public virtual Assembly ExecutableAssembly
 		{
 			get { return GetType().Assembly; }
@@ -189,9 +182,6 @@ namespace Cirrious.MvvmCross.Droid.Platform
 			var resultSink = new MvxIntentResultSink();
 			Mvx.RegisterSingleton<IMvxIntentResultSink>(resultSink);
 			Mvx.RegisterSingleton<IMvxIntentResultSource>(resultSink);
-			var trace = CreateDebugTrace();
-			if (trace != null)
-				Mvx.RegisterSingleton<IMvxTrace>(trace);
 
 			RunBootstrapActions();
 
@@ -203,7 +193,6 @@ namespace Cirrious.MvvmCross.Droid.Platform
 				throw new MvxException("{0}.CreateApp returned null", GetType().Name);
 			Mvx.RegisterSingleton<IMvxApplication>(app);
 			app.LoadPlugins(pluginManager);
-			app.Initialize();
 
 			Mvx.RegisterSingleton<IMvxViewModelLoader>(CreateViewModelLoader());
 
@@ -235,11 +224,6 @@ namespace Cirrious.MvvmCross.Droid.Platform
 		}
 
 		protected abstract IMvxApplication CreateApp();
-
-		protected virtual IMvxTrace CreateDebugTrace()
-		{
-			return null;
-		}
 
 		protected virtual IMvxPluginManager CreatePluginManager()
 		{

@@ -150,12 +150,6 @@ namespace Cirrious.MvvmCross.Droid.Views
 			}
 		}
 
-		public void AddAll(IDictionary<Type, Type> viewModelToViewLookup)
-		{
-			foreach (var pair in viewModelToViewLookup)
-				Add(pair.Key, pair.Value);
-		}
-
 		public Type GetViewType(Type viewModelType)
 		{
 			lock (_viewByViewModel)
