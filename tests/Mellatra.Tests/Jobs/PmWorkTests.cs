@@ -101,7 +101,15 @@ namespace Mellatra.Tests.Jobs
 				phone.Do("tap taskLineCheckbox");
 				phone.Do("type taskLineEditText 120");
 				Assert.StartsWith("== PMTaskList", phone.Do("back"));
+
+				// the lines are written to the phone's database in the background: open the task again once they are
 				string again = phone.Do("pick PMTasksList 0");
+				for (int i = 0; i < 10 && !again.Contains("| 120"); i++)
+				{
+					phone.Do("back");
+					Thread.Sleep(200);
+					again = phone.Do("pick PMTasksList 0");
+				}
 				Assert.Contains("[1] [x] | Filters replaced", again);
 				Assert.Contains("[2] Pressure drop after (Pa) | 120", again);
 
