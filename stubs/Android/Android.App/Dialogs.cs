@@ -168,8 +168,6 @@ namespace Android.App
 
 		public string Message { get; private set; }
 
-		public int IconId { get; private set; }
-
 		/// <summary>The custom view set with SetView, or null.</summary>
 		public View CustomView { get; private set; }
 
@@ -181,7 +179,7 @@ namespace Android.App
 
 		public virtual void SetMessage(string message) => Message = message;
 
-		public void SetIcon(int resId) => IconId = resId;
+		public void SetIcon(int resId) { }
 
 		public void SetView(View view)
 		{
@@ -316,11 +314,9 @@ namespace Android.App
 
 		public ProgressDialogStyle Style { get; private set; }
 
-		public Drawable IndeterminateDrawable { get; private set; }
-
 		public void SetProgressStyle(ProgressDialogStyle style) => Style = style;
 
-		public void SetIndeterminateDrawable(Drawable d) => IndeterminateDrawable = d;
+		public void SetIndeterminateDrawable(Drawable d) { }
 
 		public override string ToString() => base.ToString() + (Indeterminate ? " (busy)" : $" {progress}/{Max}");
 	}

@@ -22,9 +22,7 @@ namespace Android.Graphics.Drawables
 		public virtual int IntrinsicWidth => 48;
 		public virtual int IntrinsicHeight => 48;
 
-		public Rect Bounds { get; private set; } = new Rect();
-
-		public void SetBounds(int left, int top, int right, int bottom) => Bounds = new Rect(left, top, right, bottom);
+		public void SetBounds(int left, int top, int right, int bottom) { }
 
 		public Color? ColorFilter { get; private set; }
 

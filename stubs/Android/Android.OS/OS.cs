@@ -27,8 +27,6 @@ namespace Android.OS
 	/// <summary>Posts work and messages to the UI queue.</summary>
 	public class Handler : Java.Lang.Object
 	{
-		private readonly Action<Message> callback;
-
 		public Handler()
 		{
 		}
@@ -39,7 +37,6 @@ namespace Android.OS
 
 		public virtual void HandleMessage(Message msg)
 		{
-			callback?.Invoke(msg);
 		}
 
 		public bool Post(Action action)

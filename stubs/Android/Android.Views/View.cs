@@ -36,7 +36,6 @@ namespace Android.Views
 		private ViewStates visibility = ViewStates.Visible;
 		private bool enabled = true;
 		private IOnClickListener clickListener;
-		private IOnTouchListener touchListener;
 		private ViewGroup.LayoutParams layoutParameters;
 		private bool clickable;
 		private static int nextGeneratedId = 1;
@@ -238,7 +237,7 @@ namespace Android.Views
 				clickable = true;
 		}
 
-		public void SetOnTouchListener(IOnTouchListener l) => touchListener = l;
+		public void SetOnTouchListener(IOnTouchListener l) { }
 
 		/// <summary>Calls the click listeners, as a tap does. Returns true when one was called.</summary>
 		public virtual bool PerformClick()

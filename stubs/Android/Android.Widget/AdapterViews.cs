@@ -334,9 +334,7 @@ namespace Android.Widget
 
 		public int DividerHeight { get; set; } = 1;
 
-		public bool FooterDividersEnabled { get; private set; } = true;
-
-		public void SetFooterDividersEnabled(bool footerDividersEnabled) => FooterDividersEnabled = footerDividersEnabled;
+		public void SetFooterDividersEnabled(bool footerDividersEnabled) { }
 
 		/// <summary>Selects the row and scrolls the list so that it is the top one.</summary>
 		public override void SetSelection(int position)

@@ -73,9 +73,7 @@ namespace Android.Widget
 			set => SetTime(hour, value);
 		}
 
-		public bool Is24HourView { get; private set; }
-
-		public void SetIs24HourView(bool is24HourView) => Is24HourView = is24HourView;
+		public void SetIs24HourView(bool is24HourView) { }
 
 		private void SetTime(int h, int m)
 		{

@@ -253,9 +253,7 @@ namespace Android.Widget
 
 		public PaintFlags PaintFlags { get; set; }
 
-		public int TextAppearance { get; private set; }
-
-		public void SetTextAppearance(Context context, int resId) => TextAppearance = resId;
+		public void SetTextAppearance(Context context, int resId) { }
 
 		public Drawable[] CompoundDrawables { get; private set; } = new Drawable[4];
 

@@ -46,13 +46,11 @@ namespace AndroidX.Core.App
 				this.channelId = channelId;
 			}
 
-			public bool ShowWhen { get; private set; } = true;
-
 			public Builder SetContentTitle(string title) { this.title = title; return this; }
 			public Builder SetContentText(string text) { this.text = text; return this; }
 			public Builder SetSmallIcon(int icon) { smallIcon = icon; return this; }
 			public Builder SetContentIntent(PendingIntent intent) { contentIntent = intent; return this; }
-			public Builder SetShowWhen(bool show) { ShowWhen = show; return this; }
+			public Builder SetShowWhen(bool show) => this;
 			public Builder SetStyle(Style style) { this.style = style; return this; }
 
 			public Notification Build()

@@ -1,4 +1,4 @@
-// Stand-in for the Google Analytics tracker (AS.Google.Analytics.Droid): hits are recorded, nothing is sent.
+// Stand-in for the Google Analytics tracker (AS.Google.Analytics.Droid): nothing is recorded or sent.
 using System.Collections.Generic;
 
 namespace AS.Google.Analytics.Droid
@@ -6,7 +6,6 @@ namespace AS.Google.Analytics.Droid
 	public class GoogleAnalyticsTracker
 	{
 		private static readonly Dictionary<string, GoogleAnalyticsTracker> trackers = new Dictionary<string, GoogleAnalyticsTracker>();
-		private static readonly List<string> hits = new List<string>();
 
 		private GoogleAnalyticsTracker(string trackingId, int dispatchPeriodInSeconds)
 		{
@@ -28,16 +27,10 @@ namespace AS.Google.Analytics.Droid
 			}
 		}
 
-		private static void Record(string hit)
-		{
-			lock (hits)
-				hits.Add(hit);
-		}
+		public void TrackScreenView(string screenName, bool isOnline) { }
 
-		public void TrackScreenView(string screenName, bool isOnline) => Record("screen " + screenName);
+		public void TrackEvent(string category, string action, bool isOnline) { }
 
-		public void TrackEvent(string category, string action, bool isOnline) => Record("event " + category + "/" + action);
-
-		public void TrackEvent(string category, string action, string label, bool isOnline) => Record("event " + category + "/" + action + "/" + label);
+		public void TrackEvent(string category, string action, string label, bool isOnline) { }
 	}
 }

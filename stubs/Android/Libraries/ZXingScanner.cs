@@ -29,8 +29,6 @@ namespace EDMTDev.ZXingXamarinAndroid
 
 		public bool PreviewRunning { get; private set; }
 
-		public bool AutoFocus { get; private set; } = true;
-
 		public bool Flash { get; set; }
 
 		/// <summary>True when a scanned code would reach a result handler now.</summary>
@@ -38,7 +36,7 @@ namespace EDMTDev.ZXingXamarinAndroid
 
 		public void SetFormats(IList<BarcodeFormat> formats) => this.formats = new List<BarcodeFormat>(formats);
 
-		public void SetAutoFocus(bool state) => AutoFocus = state;
+		public void SetAutoFocus(bool state) { }
 
 		public void ToggleFlash() => Flash = !Flash;
 

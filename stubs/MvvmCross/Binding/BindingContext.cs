@@ -38,7 +38,6 @@ namespace Cirrious.MvvmCross.Binding.BindingContext
 	public class MvxBindingContext : IMvxBindingContext
 	{
 		private readonly List<KeyValuePair<object, IMvxUpdateableBinding>> _bindings = new List<KeyValuePair<object, IMvxUpdateableBinding>>();
-		private readonly Dictionary<object, List<IMvxUpdateableBinding>> _keyedBindings = new Dictionary<object, List<IMvxUpdateableBinding>>();
 		private object _dataContext;
 
 		public MvxBindingContext()
@@ -70,14 +69,13 @@ namespace Cirrious.MvvmCross.Binding.BindingContext
 		{
 			var all = AllBindings().ToList();
 			_bindings.Clear();
-			_keyedBindings.Clear();
 			foreach (var binding in all)
 				binding.Dispose();
 		}
 
 		private IEnumerable<IMvxUpdateableBinding> AllBindings()
 		{
-			return _bindings.Select(pair => pair.Value).Concat(_keyedBindings.Values.SelectMany(list => list)).ToList();
+			return _bindings.Select(pair => pair.Value).ToList();
 		}
 	}
 
