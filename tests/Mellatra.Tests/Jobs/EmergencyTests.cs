@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using Mellatra.Employees.Api.Models;
 using Mellatra.Stubs.EmployeesApi;
@@ -10,13 +9,7 @@ namespace Mellatra.Tests.Jobs
 	/// <summary>Jobs 33 and 34: emergency communications in MainFrame, as the supervisor demo\super, on the phone against the server.</summary>
 	public class EmergencyTests
 	{
-		private static Phone SignedInSupervisor(EmployeesApiServer server)
-		{
-			var phone = new Phone(Directory.CreateTempSubdirectory("mellatra-phone-").FullName);
-			SignInTests.SetServer(phone, server);
-			Assert.StartsWith("== Home", SignInTests.SignIn(phone, "demo\\super", "super123"));
-			return phone;
-		}
+		private static Phone SignedInSupervisor(EmployeesApiServer server) => SignInTests.SignedIn(server, "demo\\super", "super123");
 
 		/// <summary>Home CREATE, "Emergency", step 1 for Harbour Point Annex, step 2 from a template: the server stores it and the phone shows it was sent.</summary>
 		private static string OpenStep2ForAnnex(Phone phone)

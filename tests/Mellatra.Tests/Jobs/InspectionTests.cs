@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using Mellatra.Model.Inspections;
 using Mellatra.Stubs.EmployeesApi;
@@ -9,13 +8,7 @@ namespace Mellatra.Tests.Jobs
 	/// <summary>Jobs 26-30: property inspections, on the phone stand-in against the server stand-in, as demo\super.</summary>
 	public class InspectionTests
 	{
-		private static Phone SignedIn(EmployeesApiServer server)
-		{
-			var phone = new Phone(Directory.CreateTempSubdirectory("mellatra-phone-").FullName);
-			SignInTests.SetServer(phone, server);
-			Assert.StartsWith("== Home", SignInTests.SignIn(phone, "demo\\super", "super123"));
-			return phone;
-		}
+		private static Phone SignedIn(EmployeesApiServer server) => SignInTests.SignedIn(server, "demo\\super", "super123");
 
 		/// <summary>Home MY WORK → Overview → My Property Inspections.</summary>
 		private static string OpenMyInspections(Phone phone)

@@ -1,24 +1,16 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using Mellatra.Employees.Api.Models;
 using Mellatra.Stubs.EmployeesApi;
 using Xunit;
+using static Mellatra.Tests.Jobs.SignInTests;
 
 namespace Mellatra.Tests.Jobs
 {
 	/// <summary>Jobs 18-25: preventive-maintenance work orders and equipment asset tags, on the phone stand-in against the server stand-in.</summary>
 	public class PmWorkTests
 	{
-		private static Phone SignedIn(EmployeesApiServer server, string user, string password)
-		{
-			var phone = new Phone(Directory.CreateTempSubdirectory("mellatra-phone-").FullName);
-			SignInTests.SetServer(phone, server);
-			Assert.StartsWith("== Home", SignInTests.SignIn(phone, user, password));
-			return phone;
-		}
-
 		/// <summary>Home MY WORK → My PM Work Orders → the PM in that row of the list (0: 20002 fire pump, 1: 20001 AHU-1).</summary>
 		private static string OpenMyPm(Phone phone, int row)
 		{

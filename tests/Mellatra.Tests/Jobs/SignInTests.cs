@@ -25,6 +25,15 @@ namespace Mellatra.Tests.Jobs
 			return phone.Do("tap login_btn");
 		}
 
+		/// <summary>A new phone, pointed at the server and signed in as that user: Home.</summary>
+		internal static Phone SignedIn(EmployeesApiServer server, string user, string password)
+		{
+			var phone = new Phone(Directory.CreateTempSubdirectory("mellatra-phone-").FullName);
+			SetServer(phone, server);
+			Assert.StartsWith("== Home", SignIn(phone, user, password));
+			return phone;
+		}
+
 		[Fact]
 		public void NewUserSignsInReachesHomeAndStaysSignedIn()
 		{

@@ -11,20 +11,13 @@ using Mellatra.Tests.Core;
 using Mellatra.Workflow;
 using Mellatra.Workflow.Equity;
 using Xunit;
+using static Mellatra.Tests.Jobs.SignInTests;
 
 namespace Mellatra.Tests.Jobs
 {
 	/// <summary>Jobs 13-17: services, lease, messages and attachments of a tenant request, and creating one, on the phone stand-in against the server stand-in.</summary>
 	public class TrDetailTests
 	{
-		private static Phone SignedIn(EmployeesApiServer server, string user, string password)
-		{
-			var phone = new Phone(Directory.CreateTempSubdirectory("mellatra-phone-").FullName);
-			SignInTests.SetServer(phone, server);
-			Assert.StartsWith("== Home", SignInTests.SignIn(phone, user, password));
-			return phone;
-		}
-
 		/// <summary>The technician's own TR 10001 (WO 5001, Blue Fin Cafe): Home MY WORK → My Tenant Requests → first row.</summary>
 		private static void OpenMyTr(Phone phone)
 		{

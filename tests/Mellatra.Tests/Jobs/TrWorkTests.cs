@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -7,20 +6,13 @@ using Mellatra.Employees.Api.Models;
 using Mellatra.Stubs.EmployeesApi;
 using Mellatra.Stubs.EmployeesApi.Data;
 using Xunit;
+using static Mellatra.Tests.Jobs.SignInTests;
 
 namespace Mellatra.Tests.Jobs
 {
 	/// <summary>Jobs 6-12: work lists, TR queues and search, and a tenant request's detail, history, actions, dispatch and close.</summary>
 	public class TrWorkTests
 	{
-		private static Phone SignedIn(EmployeesApiServer server, string user, string password)
-		{
-			var phone = new Phone(Directory.CreateTempSubdirectory("mellatra-phone-").FullName);
-			SignInTests.SetServer(phone, server);
-			Assert.StartsWith("== Home", SignInTests.SignIn(phone, user, password));
-			return phone;
-		}
-
 		/// <summary>The list row (of the printed lists) whose text holds the given text.</summary>
 		private static int Row(string screen, string text)
 		{
