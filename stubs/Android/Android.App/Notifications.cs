@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Android.Content;
 using Android.OS;
 using Android.Runtime;
@@ -145,12 +146,12 @@ namespace Android.App
 		Rtc = 1,
 	}
 
-	/// <summary>Alarms wait on the UI queue and send their pending intent at their wall-clock time.</summary>
+	/// <summary>Alarms wait for their wall-clock time, then go onto the UI queue and send their pending intent.</summary>
 	public class AlarmManager : Java.Lang.Object
 	{
 		internal static AlarmManager Instance { get; } = new AlarmManager();
 
-		private readonly List<(PendingIntent Operation, Action Fire)> alarms = new List<(PendingIntent, Action)>();
+		private readonly List<(PendingIntent Operation, Timer Timer, Action Fire)> alarms = new List<(PendingIntent, Timer, Action)>();
 
 		/// <summary>Sends the operation at triggerAtMillis (milliseconds since 1970, UTC); it replaces an alarm for the same operation.</summary>
 		public void Set(AlarmType type, long triggerAtMillis, PendingIntent operation)
@@ -160,30 +161,33 @@ namespace Android.App
 			fire = () =>
 			{
 				lock (alarms)
-					alarms.RemoveAll(a => a.Fire == fire);
+					if (alarms.RemoveAll(a => a.Fire == fire) == 0)
+						return;
 				operation.Send();
 			};
+			long wait = Math.Max(0, triggerAtMillis - DateTimeOffset.UtcNow.ToUnixTimeMilliseconds());
+			var timer = new Timer(_ => UiQueue.Post(fire));
 			lock (alarms)
-				alarms.Add((operation, fire));
-			UiQueue.Post(fire, TimeSpan.FromMilliseconds(triggerAtMillis - DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()), this);
+				alarms.Add((operation, timer, fire));
+			timer.Change(wait, Timeout.Infinite);
 		}
 
 		public void Cancel(PendingIntent operation)
 		{
-			List<Action> gone;
 			lock (alarms)
 			{
-				gone = alarms.Where(a => a.Operation.SameAs(operation)).Select(a => a.Fire).ToList();
-				alarms.RemoveAll(a => gone.Contains(a.Fire));
+				alarms.Where(a => a.Operation.SameAs(operation)).ToList().ForEach(a => a.Timer.Dispose());
+				alarms.RemoveAll(a => a.Operation.SameAs(operation));
 			}
-			foreach (var fire in gone)
-				UiQueue.Remove(this, null, fire);
 		}
 
 		internal void Clear()
 		{
 			lock (alarms)
+			{
+				alarms.ForEach(a => a.Timer.Dispose());
 				alarms.Clear();
+			}
 		}
 	}
 }

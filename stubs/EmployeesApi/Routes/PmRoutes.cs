@@ -96,6 +96,7 @@ namespace Mellatra.Stubs.EmployeesApi.Routes
 					TaskLines = new[] { new PmTaskLine { ID = s.NextId("pmtaskline"), TaskID = taskId, Detail = "Work done", Type = "C" } },
 					DateUpdated = DateTime.Now
 				});
+				s.PmTaskMinutes[taskId] = wo.MinutesEstimated;
 				s.Touch("pmtask", taskId);
 				WorkOrderItemRoutes.AddHistory(s, wo.ID, WoHistoryEvent.WorkOrderCreated, c.UserID, c.UserID, wo.Title);
 				if (wo.EmployeeAssignedID > 0)

@@ -228,8 +228,6 @@ namespace Mellatra.Stubs.EmployeesApi.Routes
 			if (wos.Comment != null && wos.Comment.Length > 1024)
 				return Answers.Failed2("Comment", "The comment is too long.");
 
-			double qty = wos.Quantity <= 0 ? 1 : wos.Quantity;
-			wos.Quantity = qty;
 			wos.Description = wos.Description ?? service.Description;
 			wos.ServiceIsBillable = service.IsBillable;
 			wos.ServiceLabourAmount = service.LabourAmount;
@@ -242,19 +240,7 @@ namespace Mellatra.Stubs.EmployeesApi.Routes
 			wos.ServiceMarkupTaxRate = service.MarkupTaxRate;
 			wos.IsAdminFixed = service.AdminFixed;
 			wos.IsMarkupFixed = service.MarkupFixed;
-			// The app computes the amounts and their taxes (billing workflow, tax-exempt tenants): kept as sent; a line
-			// sent without amounts gets the catalogue's.
-			if (wos.LabourAmount == 0 && wos.MaterialAmount == 0)
-			{
-				wos.LabourAmount = Math.Round(service.LabourAmount * qty, 2);
-				wos.MaterialAmount = Math.Round(service.MaterialAmount * qty, 2);
-				wos.AdminAmount = service.AdminFixed ? service.AdminAmount : Math.Round(service.AdminAmount * qty, 2);
-				wos.MarkupAmount = service.MarkupFixed ? service.MarkupAmount : Math.Round(service.MarkupAmount * qty, 2);
-				wos.LabourTaxAmount = Math.Round(wos.LabourAmount * service.LabourTaxRate / 100, 2);
-				wos.MaterialTaxAmount = Math.Round(wos.MaterialAmount * service.MaterialTaxRate / 100, 2);
-				wos.AdminTaxAmount = Math.Round(wos.AdminAmount * service.AdminTaxRate / 100, 2);
-				wos.MarkupTaxAmount = Math.Round(wos.MarkupAmount * service.MarkupTaxRate / 100, 2);
-			}
+			// The app computes the quantity, the amounts and their taxes (billing workflow, tax-exempt tenants): kept as sent.
 
 			WorkOrderService existing = wos.ID > 0 ? s.WorkOrderServices.FirstOrDefault(x => x.ID == wos.ID) : null;
 			if (existing != null)

@@ -79,45 +79,50 @@ namespace Mellatra.Tests.Jobs
 		}
 
 		[Fact]
-		public void Job19_ChecklistLinesTaskTimesAndItemsAreSaved()
+		public void Job19_ChecklistLinesTaskTimesAndItemsGoToTheServerWithTheCompletedPm()
 		{
 			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
 			using (var phone = SignedIn(server, "demo\\tech", "tech123"))
 			{
+				// 20001 checks for missing values: every line, a time on each task, each item and gauge, before it completes
 				OpenMyPm(phone, 1);
-				string tasks = Menu(phone, "Tasks");
-				Assert.Contains("[0] Replace filters", tasks);
-
-				string task = phone.Do("pick PMTasksList 0");
-				Assert.Contains("[1] [ ] | Filters replaced", task);
+				Menu(phone, "Tasks");
+				Assert.Contains("[1] [ ] | Filters replaced", phone.Do("pick PMTasksList 0"));
 				phone.Do("tap taskLineCheckbox");
 				phone.Do("type taskLineEditText 120");
-				Assert.StartsWith("== PMTaskList", phone.Do("back"));
-
-				// the lines are written to the phone's database in the background: open the task again once they are
-				string again = phone.Do("pick PMTasksList 0");
-				for (int i = 0; i < 10 && !again.Contains("| 120"); i++)
-				{
-					phone.Do("back");
-					Thread.Sleep(200);
-					again = phone.Do("pick PMTasksList 0");
-				}
-				Assert.Contains("[1] [x] | Filters replaced", again);
-				Assert.Contains("[2] Pressure drop after (Pa) | 120", again);
-
-				// the task's time in two entries, 2 hours 10 minutes then 20 minutes; each history goes to the server at once
-				Assert.StartsWith("== PMTaskList", EnterTaskTime(phone, 2, 10, "2hr 10min"));
+				phone.Do("back");
+				// the first task's time in two entries, 2 hours 10 minutes then 20 minutes
+				phone.Do("pick PMTasksList 0");
+				EnterTaskTime(phone, 2, 10, "2hr 10min");
 				phone.Do("pick PMTasksList 0");
 				EnterTaskTime(phone, 0, 20, "0hr 20min");
-				Assert.Contains("TaskTimeResult TextView \"Time spent: 2hr 30min\"", phone.Do("pick PMTasksList 0"));
-				lock (server.Store)
-					Assert.Contains(server.Store.Histories, h => h.WorkOrderID == 6001 && h.WoTaskId == 7001 && h.TimeTaken == 20);
+
+				phone.Do("pick PMTasksList 1");
+				phone.Do("tap taskLineCheckbox");
+				phone.Do("tap taskChecklistButton");
+				phone.Do("pick dialog 1");
+				EnterTaskTime(phone, 0, 45, "0hr 45min");
 				phone.Do("back");
 
-				string items = Menu(phone, "Items");
-				Assert.Contains("[0] [ ] Pass | [ ] Fail | 1. Filter 24x24x2 (x4) | Part | AHU-1 cabinet", items);
-				Assert.Contains("[0] [x] Pass | [ ] Fail | 1.", phone.Do("tap passBtn"));
-				Assert.Contains("[0] [ ] Pass | [x] Fail | 1.", phone.Do("tap failBtn"));
+				Menu(phone, "Gauges");
+				phone.Do("type gauge_value_text 14.5");
+				phone.Do("done gauge_value_text");
+				phone.Do("back");
+				Menu(phone, "Items");
+				Assert.Contains("[0] [x] Pass | [ ] Fail | 1. Filter 24x24x2 (x4)", phone.Do("tap passBtn"));
+				phone.Do("back");
+				Menu(phone, "Complete");
+				Assert.StartsWith("== TRListing", phone.Do("tap actionSubmitBtn"));
+
+				WaitForServer(phone, server, () => server.Store.WorkOrdersPm.Single(x => x.ID == 6001).DateCompleted != null);
+				lock (server.Store)
+				{
+					PmTask task = server.Store.PmTasks.Single(x => x.ID == 7001);
+					Assert.Equal(150, task.TimeTaken);
+					Assert.Equal(1, task.TaskLines.Single(x => x.ID == 7101).CheckingValue);
+					Assert.Equal("120", task.TaskLines.Single(x => x.ID == 7102).ReadingValue);
+					Assert.Equal(1, server.Store.PmScheduledItems.Single(x => x.ID == 7201).State);
+				}
 			}
 		}
 

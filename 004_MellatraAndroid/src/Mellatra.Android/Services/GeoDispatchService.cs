@@ -285,6 +285,9 @@ namespace Mellatra.Android.Services
             StopLocationUpdates();
             if (MellatraService.instance != null)
                 MellatraService.StopService(context);
+            // turned off by the user: no more working-hours reminders (Restart runs while it stays on, after Home set them)
+            if (!Enabled)
+                CancelAllShiftNotifications();
         }
 
         public void Restart()
