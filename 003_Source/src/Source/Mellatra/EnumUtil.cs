@@ -57,7 +57,7 @@ namespace Mellatra
             // get the max valid flags value possible
             // verify the user value is a valid flag
             int maxValidFlags = validValues.Aggregate((z, y) => z | y);
-            return value <= maxValidFlags && (maxValidFlags & value) > 0;
+            return value <= maxValidFlags && value != 0 && (maxValidFlags & value) == value;
         }
 
         public static bool IsValidFlagValue<TFlagsEnum>(string valueString, char delim = ',')
@@ -71,7 +71,8 @@ namespace Mellatra
                    values.All(x =>
                    {
                        TFlagsEnum result;
-                       return Enum.TryParse(x, true, out result);
+                       return Enum.TryParse(x, true, out result) &&
+                              IsValidFlagValue<TFlagsEnum>(Convert.ToInt32(result));
                    });
         }
 
