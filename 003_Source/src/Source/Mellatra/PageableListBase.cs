@@ -24,7 +24,6 @@ namespace Mellatra.Paging
 
             if (pageSize < itemList.Count) throw new ArgumentOutOfRangeException("pageSize", pageSize, "PageSize cannot be less than the number of items.");
             if (totalItemCount < itemList.Count) throw new ArgumentOutOfRangeException("totalItemCount", totalItemCount, "TotalItemCount cannot be less than the number of items.");
-            if (totalItemCount < pageSize) throw new ArgumentOutOfRangeException("totalItemCount", totalItemCount, "TotalItemCount cannot be less than the pageSize.");
 
             PageNumber = pageNumber;
             PageSize = pageSize;
