@@ -5,6 +5,8 @@ namespace Mellatra
 {
     public struct SetOnce<T>
     {
+        private static readonly object DefaultSyncLock = new object();
+
         private readonly object _syncLock;
         private readonly bool _throwIfNotSet;
 
@@ -23,7 +25,7 @@ namespace Mellatra
         {
             get
             {
-                lock (_syncLock)
+                lock (_syncLock ?? DefaultSyncLock)
                 {
                     if (!_set && _throwIfNotSet)
                         throw new InvalidOperationException("Value has not yet been set.");
@@ -32,7 +34,7 @@ namespace Mellatra
             }
             set
             {
-                lock (_syncLock)
+                lock (_syncLock ?? DefaultSyncLock)
                 {
                     if (_set)
                         throw new InvalidOperationException("Value has already been set.");
@@ -75,7 +77,9 @@ namespace Mellatra
 
         public override bool Equals(object obj)
         {
-            return Value.Equals(obj);
+            if (obj is SetOnce<T>)
+                obj = ((SetOnce<T>)obj).Value;
+            return object.Equals(Value, obj);
         }
     }
 }
