@@ -99,8 +99,7 @@ namespace Mellatra.Model
                 unchecked
                 {
                     int result = (int)2166136261;
-                    result *= 16777619 ^ Duration.GetHashCode();
-                    result *= 16777619 ^ Unit.GetHashCode();
+                    result *= 16777619 ^ TotalSeconds.GetHashCode();
                     return result;
                 }
             }
