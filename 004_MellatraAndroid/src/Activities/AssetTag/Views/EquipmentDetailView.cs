@@ -524,7 +524,13 @@ namespace Mellatra.Android.Activities.AssetTag.Views
         {
             global::Android.Net.Uri uri = global::Android.Net.Uri.Parse(reference.Reference);
             Intent intent = new Intent(Intent.ActionView, uri);
-            this.mContext.StartActivity(intent);
+            try
+            {
+                this.mContext.StartActivity(intent);
+            }
+            catch (ActivityNotFoundException)
+            {
+            }
         }
     }
 }
