@@ -200,7 +200,7 @@ namespace Mellatra.Android.Activities.Base
 
                 var content =  SupportFragmentManager.FindFragmentById(Resource.Id.contentFrame);
 
-                if (content == null || fragment.GetType() != content.GetType())
+                if (fragment != null && (content == null || fragment.GetType() != content.GetType()))
                 {
                     fragment.ViewModel = viewModel;
                     UiHelper.ReplaceFragment(SupportFragmentManager, Resource.Id.contentFrame, fragment, GetAddToBackStack(request));
