@@ -62,7 +62,7 @@ namespace Mellatra.Android
 
         protected void OnClockClicked(object sender, EventArgs e)
         {
-            SelectedItemID = ((View)sender).Id;
+            SelectedItemID = ((View)((View)sender).Parent).Id;
             ClockSelectEvent?.Invoke(sender, e);
         }
     }
