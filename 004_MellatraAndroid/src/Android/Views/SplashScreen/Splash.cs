@@ -390,6 +390,15 @@ namespace Mellatra.Android.Activities
             {
                 isLoginGood = true;
             }
+            else
+            {
+                RunOnUiThread(() =>
+                {
+                    global::Android.Widget.Toast.MakeText(this, errorMessage, global::Android.Widget.ToastLength.Long).Show();
+                    StartActivity(typeof(Login));
+                    Finish();
+                });
+            }
 
             return isLoginGood;
         }
