@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
@@ -82,7 +83,10 @@ namespace Mellatra.Android.Activities.AssetTag
         private void OnGaugeSelected(object sender, AdapterView.ItemSelectedEventArgs e)
         {
             var gaugeId = (int)gaugeDropDown.SelectedItemId;
-            mGaugeReadingListView.Adapter = new GaugeReadingHistoryAdapter(this, GetGaugeReadingHistory(gaugeId));
+            UiHelper.DataBindAsync<IEnumerable<GaugeReading>>(this,
+                                                              Task.Run(() => GetGaugeReadingHistory(gaugeId)),
+                                                              result => {
+            mGaugeReadingListView.Adapter = new GaugeReadingHistoryAdapter(this, result);
             if (mGaugeReadingListView.Adapter.Count == 0 && gaugeDropDown.SelectedItemId != 0)
             {
                 FindViewById<TextView>(Resource.Id.no_result_tv).Visibility = ViewStates.Visible;
@@ -92,6 +96,8 @@ namespace Mellatra.Android.Activities.AssetTag
             {
                 FindViewById<TextView>(Resource.Id.no_result_tv).Visibility = ViewStates.Gone;
             }
+                                                                  UiHelper.StopLoading(this);
+                                                              });
         }
 
         protected override void OnResume()
@@ -122,7 +128,7 @@ namespace Mellatra.Android.Activities.AssetTag
             ((ArrayAdapter)gaugeDropDown.Adapter).NotifyDataSetChanged();
             if (mDataSource.Count == 1)
             {
-                gaugeDropDown.SetSelection(1);
+                gaugeDropDown.SetSelection(0);
             }
         }
 
