@@ -70,6 +70,10 @@ namespace Mellatra.Android.Activities.AssetTag
                 viewHolder.titleTv.Text = data[position].WorkOrderTitle.ToString();
 
             }
+            else
+            {
+                viewHolder.titleTv.Text = "";
+            }
             //set frequency
             if (data[position].WorkOrderType == WorkOrderType.OnDemand)
             {
