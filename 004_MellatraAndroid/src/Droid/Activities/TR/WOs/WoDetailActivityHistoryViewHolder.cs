@@ -90,6 +90,8 @@ namespace Mellatra.Android.Activities.TR.Adapters {
 			// only set the notes if they contain values
 			if (!this.HideHistoryNotes(dt))
 				this.DetailNoteText.Text = dt.Notes;
+			else
+				this.DetailNoteText.Text = string.Empty;
 
 			string time_taken = string.Empty;
 
