@@ -74,6 +74,7 @@ namespace Mellatra.Android
         {
             if (e.ObjectType != typeof(EquipmentAttachment)) return false;
             if (e.Deletes > 0) return true;
+            if (this.pm == null) return false;
             return e.ObjectsUpdated.Cast<EquipmentAttachment>().Any(x => x.EquipmentID == this.pm.EquipmentID)
                 || e.ObjectsCreated.Cast<EquipmentAttachment>().Any(x => x.EquipmentID == this.pm.EquipmentID);
         }
@@ -82,6 +83,7 @@ namespace Mellatra.Android
         {
             if (e.ObjectType != typeof(FileAttachment)) return false;
             if (e.Deletes > 0) return true;
+            if (pm == null) return false;
             return e.ObjectsUpdated.Cast<FileAttachment>().Any(x => x.WorkOrderID == pm.ID)
                 || e.ObjectsCreated.Cast<FileAttachment>().Any(x => x.WorkOrderID == pm.ID);
         }
@@ -136,7 +138,7 @@ namespace Mellatra.Android
 			if (this.type != MenuType.Tasks)
 			{
 				Intent i;
-				if (pm.TaskCount == 1)
+				if (pm != null && pm.TaskCount == 1)
 				{
 					i = new Intent(this, typeof(PMTaskDetail));
 					i.PutExtra("TimeTaken", 0);
