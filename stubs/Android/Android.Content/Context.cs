@@ -81,6 +81,7 @@ namespace Android.Content
 		public virtual bool StopService(Intent service) => ServiceRegistry.Stop(service);
 
 		public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) => StandInHost.RegisterReceiver(receiver, filter);
+		public virtual void UnregisterReceiver(BroadcastReceiver receiver) => StandInHost.UnregisterReceiver(receiver);
 
 		public virtual Permission CheckSelfPermission(string permission) => StandInHost.IsPermissionGranted(permission) ? Permission.Granted : Permission.Denied;
 

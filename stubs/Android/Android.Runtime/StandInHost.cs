@@ -537,6 +537,12 @@ namespace Android.Runtime
 			return null;
 		}
 
+		internal static void UnregisterReceiver(BroadcastReceiver receiver)
+		{
+			lock (receivers)
+				receivers.RemoveAll(r => r.Receiver == receiver);
+		}
+
 		/// <summary>Sends a broadcast to the registered receivers whose filter has its action (on the UI queue).</summary>
 		public static void SendBroadcast(Intent intent)
 		{

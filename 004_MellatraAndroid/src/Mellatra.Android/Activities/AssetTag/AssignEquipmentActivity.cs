@@ -379,6 +379,14 @@ namespace Mellatra.Android.Activities.AssetTag
             paused = true;
         }
 
+        protected override void OnDestroy()
+        {
+            NetworkConnectionStatusUpdate.NetworkStatusChanged -= OnNetworkStatusChanged;
+            _networkConnectionStatusUpdate.OnNetworkStatusChanged -= OnNetworkStatusChanged;
+            Application.Context.UnregisterReceiver(_networkConnectionStatusUpdate);
+            base.OnDestroy();
+        }
+
         #endregion
 
         #region Events handling
@@ -492,7 +500,7 @@ namespace Mellatra.Android.Activities.AssetTag
             };
             suitesList.Add(all);
             var buildingId = (int)buildingDropDown.SelectedItemId;
-            var floorId = floorDropDown.SelectedItemName;
+            var floorId = floorDropDown.SelectedItemId == 0 ? allFloorsSuites : floorDropDown.SelectedItemName;
             UiHelper.DataBindAsync(this, Data.Areas.GetSuiteList(buildingId, floorId, Module.WO), x =>
             {
                 if (x.Any())
