@@ -20,6 +20,8 @@ namespace Mellatra.Android.Activities.AssetTag
 
 		public RelativeLayout baseLayout { get; set; }
 
+		public int position { get; set; }
+
 		public EquipmentsViewHolder(View view) {
 			deviceId = view.FindViewById<TextView> (Resource.Id.layout_equipment_adapter_name);
 			address = view.FindViewById<TextView> (Resource.Id.layout_equipment_adapter_address);
@@ -80,6 +82,9 @@ namespace Mellatra.Android.Activities.AssetTag
                 convertView = context.LayoutInflater.Inflate(Resource.Layout.layout_equipment_adapter, parent, false);
                 holder = new EquipmentsViewHolder(convertView);
                 convertView.Tag = holder;
+                holder.baseLayout.Click += async delegate {
+                    OnItemClicked(holder, holder.position);
+                };
             }
 
             holder.deviceId.Text = data[position].Description + "";
@@ -105,9 +110,7 @@ namespace Mellatra.Android.Activities.AssetTag
                 holder.baseLayout.SetBackgroundResource(Resource.Drawable.layout_item_bg_white_border);
 			}
 
-			holder.baseLayout.Click += async delegate {
-                OnItemClicked(holder, position);
-            };
+			holder.position = position;
 			return convertView;
 		}
 
