@@ -276,7 +276,6 @@ namespace Mellatra.Android.Activities.Inspections.MyWork
 
                             attachmentImageContainer.AddView(thumbImageView);
                         }
-                        thumbImageView.Dispose();
                     }
                 }
             }
@@ -305,7 +304,6 @@ namespace Mellatra.Android.Activities.Inspections.MyWork
                             thumbImageView.SetImageBitmap(rotatedBitmap);
                             attachmentImageContainer.AddView(thumbImageView);
                         }
-                        thumbImageView.Dispose();
                     }
                 }
             }
@@ -316,7 +314,7 @@ namespace Mellatra.Android.Activities.Inspections.MyWork
             var img = sender as global::Android.Widget.ImageView;
             try
             {
-                var attachments = ViewModel.getAttachmentsIfExists();
+                var attachments = RemoveNullElementsFromArray(ViewModel.getAttachmentsIfExists());
                 ViewModel.OnViewPhoto((int)img.Tag, attachments[(int)img.Tag].FileName);
             }
             catch (Exception)
