@@ -74,7 +74,9 @@ namespace Mellatra.Android.Bindings
         {
             valueInText = ConvertEmptyText(valueInText);
 
-            var value = Convert.ToDecimal(valueInText.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
+            decimal value;
+            if (!decimal.TryParse(valueInText.Replace(',', '.'), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out value))
+                return;
             if (EditText.Id != 2131231532)
             {
                 value = Math.Round(value, 2);
