@@ -101,6 +101,7 @@ namespace Mellatra.Android.Activities.Controller
         void SetupInfo()
         {
             var table = FindViewById<TableLayout>(Resource.Id.tableLayout);
+            table.RemoveAllViews();
 
             foreach (var info in infoList)
             {
