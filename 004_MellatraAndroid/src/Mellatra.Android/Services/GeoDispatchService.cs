@@ -303,7 +303,8 @@ namespace Mellatra.Android.Services
         {
             if (TrackingLocation || !PermissionGranted)
                 return;
-            bool gps = GpsMode != GPSMode.BatterySaving;
+            bool gps = GpsMode != GPSMode.BatterySaving
+                && context.CheckSelfPermission(Manifest.Permission.AccessFineLocation) == Permission.Granted;
             var interval = gps ? Constants.GeoDispatch.GpsInterval : Constants.GeoDispatch.WifiGpsInterval;
             var filter = gps ? Constants.GeoDispatch.GpsFilter : Constants.GeoDispatch.WifiGpsFilter;
             LocationManager.RequestLocationUpdates(gps ? LocationManager.GpsProvider : LocationManager.NetworkProvider,
