@@ -75,9 +75,7 @@ namespace Mellatra.Android.Activities.Controller
 
         private void CancelButton_Click(object sender, System.EventArgs e)
         {
-            if (this._onCancel == null) return;
-
-            this._onCancel();
+            this._onCancel?.Invoke();
             this.Dismiss();
         }
 
