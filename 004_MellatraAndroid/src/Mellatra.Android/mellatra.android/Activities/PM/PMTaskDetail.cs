@@ -391,7 +391,7 @@ namespace Mellatra.Android
 			}
 			else
 			{
-				if (pm.TaskCount == 1)
+				if (pm != null && pm.TaskCount == 1)
 				{
 					ExitToDetail();
 				}
