@@ -236,7 +236,7 @@ namespace Mellatra.Android.Activities.TR
 		{
 			Finish();
 			var pms = new Dictionary<string , string>();
-			pms.Add( "woId" , WorkOrder.ID.ToString() );
+			pms.Add( "woId" , WorkOrderID.ToString() );
 			var request = Cirrious.MvvmCross.ViewModels.MvxViewModelRequest.GetDefaultRequest( typeof( WorkOrderServiceListViewModel ) );
 			request.ParameterValues = pms;
 			var intent = AndroidViewModelRequestTranslator.GetIntentFor( request );
@@ -247,7 +247,7 @@ namespace Mellatra.Android.Activities.TR
 		{
 			Finish();
 			var pms = new Dictionary<string,string>();
-			pms.Add( "woId", WorkOrder.ID.ToString());
+			pms.Add( "woId", WorkOrderID.ToString());
 			var request =  Cirrious.MvvmCross.ViewModels.MvxViewModelRequest.GetDefaultRequest( typeof( Mellatra.Core.ViewModels.Tr.Actions.CloseWorkOrderViewModel ) );
 			request.ParameterValues = pms;
 			var intent = AndroidViewModelRequestTranslator.GetIntentFor( request );
