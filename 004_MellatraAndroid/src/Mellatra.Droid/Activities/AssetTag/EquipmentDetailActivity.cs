@@ -194,6 +194,17 @@ namespace Mellatra.Android.Activities.AssetTag
 			paused = true;
 		}
 
+		protected override void OnDestroy()
+		{
+			NetworkConnectionStatusUpdate.NetworkStatusChanged -= OnNetworkStatusChanged;
+			if (_networkConnectionStatusUpdate != null) {
+				_networkConnectionStatusUpdate.OnNetworkStatusChanged -= OnNetworkStatusChanged;
+				global::Android.App.Application.Context.UnregisterReceiver(_networkConnectionStatusUpdate);
+				_networkConnectionStatusUpdate = null;
+			}
+			base.OnDestroy();
+		}
+
 		public void OnSelectedPage1(){
 			showWOListPage();
 			AS.Google.Analytics.Droid.GoogleAnalyticsTracker.GetInstance("YOUR_ANALYTICS_TRACKING_ID",
