@@ -179,7 +179,8 @@ namespace Mellatra.Android.Activities.TR.Service
         private void ApplyCurrencyFormat(EditText editText)
         {
             double amount;
-            if (editText.Text.Length > 0 && double.TryParse(editText.Text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.CurrentCulture, out amount))
+            string text = editText.Text.Replace(",", ".").Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
+            if (text.Length > 0 && double.TryParse(text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.CurrentCulture, out amount))
             {
                 editText.Text = string.Format(CultureInfo.CurrentCulture, "{0:f2}", amount);
 			}
