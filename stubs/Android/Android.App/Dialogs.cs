@@ -102,6 +102,8 @@ namespace Android.App
 
 		public void SetOnDismissListener(IDialogInterfaceOnDismissListener listener) => dismissListener = listener;
 
+		public event EventHandler CancelEvent;
+
 		protected virtual void OnCreate(Bundle savedInstanceState)
 		{
 		}
@@ -144,6 +146,7 @@ namespace Android.App
 		public virtual void Cancel()
 		{
 			cancelListener?.OnCancel(this);
+			CancelEvent?.Invoke(this, EventArgs.Empty);
 			Dismiss();
 		}
 

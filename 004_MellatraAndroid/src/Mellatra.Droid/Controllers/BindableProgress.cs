@@ -31,6 +31,7 @@ namespace Mellatra.Android
 			};
 			dialog.SetMessage(Text);
 			dialog.SetCancelable(Cancel != null);
+			dialog.CancelEvent += (s, e) => { visible = false; OnCancel(); };
 			dialog.Show();
 		}
 
