@@ -99,7 +99,7 @@ namespace Mellatra.Android
 
 		protected virtual void OnNetworkStatusChange(object sender, NetworkStatusChangedEventArgs e)
 		{
-            if (FindViewById(Resource.Id.NetStatus) == null) { return; }
+            if (FindViewById(Resource.Id.NetStatus) == null || saveBkgColor == -1) { return; }
 			SetHeaderBackgroundColor(saveBkgColor,e);
 		}
 
