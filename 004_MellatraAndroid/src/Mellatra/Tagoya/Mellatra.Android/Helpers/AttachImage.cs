@@ -257,7 +257,7 @@ namespace Mellatra.Android
 			{
 				cursor.MoveToFirst();
 				int colIndex = cursor.GetColumnIndex(folderProjections[0]);
-				return cursor.GetString(colIndex);
+				return cursor.GetString(colIndex) ?? string.Empty;
 			}
 		}
 
