@@ -195,6 +195,11 @@ namespace Mellatra.Tests.Jobs
 				string picked = phone.Do("pick tabView " + Row(assignees, "Terry Tech"));
 				Assert.Contains("assigneeText TextView \"Terry Tech\"", picked);
 				phone.Do("type notesText Please check today");
+				// offline the assignment is refused and the instructions stay for the next try
+				phone.Do("network off");
+				Assert.Contains("\"You must be online to assign a work order.\"", phone.Do("tap saveBtn"));
+				phone.Do("button neutral");
+				Assert.Contains("notesText EditText \"Please check today\"", phone.Do("network on"));
 				queue = phone.Do("tap saveBtn");
 				Assert.StartsWith("== TRListing", queue);
 

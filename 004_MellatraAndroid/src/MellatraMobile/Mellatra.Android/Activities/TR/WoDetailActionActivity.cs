@@ -214,10 +214,6 @@ namespace Mellatra.Android.Activities.TR
                 UiHelper.DataBindAsync(this, Data.WoHistories.Save(CreateNewAction()), OnHistorySave);
             }
 
-            if (historyEvent == WoHistoryEvent.Assign || historyEvent == WoHistoryEvent.TimeTaken)
-            {
-                noteText.Text = "";
-            }
 		}
 
 		private void OnHistorySave(Core.SaveResult result)
@@ -225,6 +221,10 @@ namespace Mellatra.Android.Activities.TR
 			if (result.IsValid)
 			{
 				TrackTREvents();
+                if (historyEvent == WoHistoryEvent.Assign || historyEvent == WoHistoryEvent.TimeTaken)
+                {
+                    noteText.Text = "";
+                }
                 switch (historyEvent)
                 {
                     case WoHistoryEvent.Assign:
@@ -304,7 +304,7 @@ namespace Mellatra.Android.Activities.TR
                                            x =>
                                            {   
                                                AssembleTimeTakenText(x.TimeTaken, x.Services);
-                                               WorkOrder.ServiceCount = x.Services.Count();
+                                               WorkOrder.ServiceCount = x.Services?.Count() ?? 0;
                                                UpdateServiceCount(WorkOrder.ServiceCount);
 
                                             var str = AppGlobal.Resources.GetString("Close_Work_Order");
