@@ -368,7 +368,9 @@ namespace Mellatra.Android
 				mask.RequestDisallowInterceptTouchEvent(true);
 			}
 
-			isAnimate = (bool)new DoSlide().Execute(new Java.Lang.Object[] { moveView, menu, curx, max, step, _root }).Get();
+			var slide = new DoSlide();
+			slide.Done = r => { isAnimate = r; };
+			slide.Execute(new Java.Lang.Object[] { moveView, menu, curx, max, step, _root });
 		}
 		#endregion
 	}
@@ -384,6 +386,13 @@ namespace Mellatra.Android
 	/// </summary>
 	class DoSlide : AsyncTask
 	{
+		public Action<bool> Done;
+
+		protected override void OnPostExecute(Java.Lang.Object result)
+		{
+			if (Done != null) { Done((bool)result); }
+		}
+
 		protected override Java.Lang.Object DoInBackground(params Java.Lang.Object[] values)
 		{
             var mv = (RelativeLayout)values[0];
@@ -406,8 +415,9 @@ namespace Mellatra.Android
             int mLeft = sx + x * step;
 
 			while (mLeft > endx && mLeft < 0) {
-                param.LeftMargin = mLeft;
-                _root.RunOnUiThread(() => { mv.LayoutParameters = param; });
+                var stepParam = new RelativeLayout.LayoutParams(mv.Width, hei);
+                stepParam.LeftMargin = mLeft;
+                _root.RunOnUiThread(() => { mv.LayoutParameters = stepParam; });
 
 				System.Threading.Thread.Sleep(1);
 				mLeft += x * step;

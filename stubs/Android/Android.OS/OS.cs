@@ -178,22 +178,20 @@ namespace Android.OS
 		}
 	}
 
-	/// <summary>Runs DoInBackground on a worker thread.</summary>
+	/// <summary>Runs DoInBackground on a worker thread, then OnPostExecute on the UI queue.</summary>
 	public abstract class AsyncTask : Java.Lang.Object
 	{
-		private Task<Java.Lang.Object> task;
-
 		protected abstract Java.Lang.Object DoInBackground(params Java.Lang.Object[] @params);
 
 		public AsyncTask Execute(params Java.Lang.Object[] @params)
 		{
-			task = Task.Run(() => DoInBackground(@params));
+			Task.Run(() => DoInBackground(@params))
+				.ContinueWith(t => UiQueue.Post(() => OnPostExecute(t.Result)), TaskContinuationOptions.OnlyOnRanToCompletion);
 			return this;
 		}
 
-		public Java.Lang.Object Get()
+		protected virtual void OnPostExecute(Java.Lang.Object result)
 		{
-			return task?.GetAwaiter().GetResult();
 		}
 	}
 }
