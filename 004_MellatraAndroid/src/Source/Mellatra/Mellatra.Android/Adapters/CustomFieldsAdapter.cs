@@ -32,8 +32,8 @@ namespace Mellatra.Android
 			if (view == null) view = context.LayoutInflater.Inflate(Resource.Layout.CustomFieldsCellLayout, null);
 			view.Clickable = false;
 			view.Focusable = false;
-			view.FindViewById<TextView>(Resource.Id.labelField).Text = item.Data;
-            view.FindViewById<TextView>(Resource.Id.valueField).Text = item.Label;
+			view.FindViewById<TextView>(Resource.Id.labelField).Text = item.Label;
+            view.FindViewById<TextView>(Resource.Id.valueField).Text = item.Data;
 
 			return view;
 		}
