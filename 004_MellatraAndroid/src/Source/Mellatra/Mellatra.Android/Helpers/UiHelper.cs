@@ -204,7 +204,7 @@ namespace Mellatra.Android
 					{
 						if(showLoading) context.StopLoading();
 
-						context.NotifyAppError(x.Exception);
+						context.NotifyAppError(x.Exception, onError);
 
 						return;
 					}
