@@ -108,7 +108,8 @@ namespace Mellatra.Android
         void IActivityLifecycleCallbacks.OnActivityStopped(Activity activity)
         {
             Mvx.Trace(String.Format("Stoppped activity {0}", activity));
-            currentActivity = null;
+            if (currentActivity == activity)
+                currentActivity = null;
             numActivitiesStarted--;
             if(numActivitiesStarted == 0)
             {
