@@ -525,11 +525,11 @@ namespace Mellatra.Android.Activities.Create
         {
             var errorText = "";
 
-            fileAttachment = RemoveNullElementsFromArray(fileAttachment);
+            var attachments = RemoveNullElementsFromArray(fileAttachment);
 
             ResetErrorStatus();
             var workOrderPm = SaveToObject();
-            UiHelper.DataBindAsync(this, Data.PmWorkOrders.Create(workOrderPm, fileAttachment), saved =>
+            UiHelper.DataBindAsync(this, Data.PmWorkOrders.Create(workOrderPm, attachments), saved =>
             {
                 if (saved.IsValid)
                 {
