@@ -214,7 +214,6 @@ namespace Mellatra.Android
 						imgAttachment.SetImageBitmap(rotatedBitmap);
 						attachment_static_view.AddView(imgAttachment);
 					}
-					imgAttachment.Dispose();
 				}
 				else if (requestCode == 2)
 				{
@@ -306,14 +305,17 @@ namespace Mellatra.Android
 				fileAttachment = null;
 				attachment_static_view.RemoveAllViews();
 
-				ManageAttachBtnVisiblity();
-
-				if (attachBtn == null)
+				if (!inspDisableAttachments)
 				{
-					attachBtn = FindViewById<RelativeLayout>(Resource.Id.create_tropen_attach_rb);
+					ManageAttachBtnVisiblity();
+
+					if (attachBtn == null)
+					{
+						attachBtn = FindViewById<RelativeLayout>(Resource.Id.create_tropen_attach_rb);
+					}
+					attachBtn.Click -= OnAttachBtnClick;
+					attachBtn.Click += OnAttachBtnClick;
 				}
-				attachBtn.Click -= OnAttachBtnClick;
-				attachBtn.Click += OnAttachBtnClick;
 			}
 			else
 			{
@@ -362,7 +364,6 @@ namespace Mellatra.Android
 						imgAttachment.SetImageBitmap(rotatedBitmap);
 						attachment_static_view.AddView(imgAttachment);
 					}
-					imgAttachment.Dispose();
 				}
 			}
 		}
@@ -451,7 +452,7 @@ namespace Mellatra.Android
 
 		private void OnCreateBtnClick(object sender, EventArgs e)
 		{
-			fileAttachment = RemoveNullElementsFromArray(fileAttachment);
+			var createAttachments = RemoveNullElementsFromArray(fileAttachment);
 
 			string messageForUser = "";
 			var model = new Mellatra.Employees.Api.Client.v2Models.Tr.Args.WoCreateArgs();
@@ -512,7 +513,7 @@ namespace Mellatra.Android
 			}
 
 			// databinding
-			this.DataBindAsync(Mellatra.Core.Data.TrWorkOrders.Create(model, fileAttachment), saved => {
+			this.DataBindAsync(Mellatra.Core.Data.TrWorkOrders.Create(model, createAttachments), saved => {
 				if (saved.IsValid)
 				{
 					deleteImageFromAppStorage();
@@ -761,9 +762,9 @@ namespace Mellatra.Android
 			}
 			else
 			{
-				((ArrayAdapter) buildingDropDown.Adapter).Clear();
+				ClearAdapter(buildingDropDown);
 			}
-			((ArrayAdapter) buildingDropDown.Adapter).NotifyDataSetChanged();
+			((ArrayAdapter) buildingDropDown.Adapter)?.NotifyDataSetChanged();
 		}
 
 		private void UpdateFloorData()
