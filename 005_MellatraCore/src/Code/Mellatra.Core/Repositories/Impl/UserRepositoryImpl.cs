@@ -223,7 +223,7 @@ namespace Mellatra.Core.Repositories.Impl
 						AppGlobal.InitializeRefreshToken(token.AccessToken, token.RefreshToken);
 					}
 
-					return token.AccessToken;
+					return token != null ? token.AccessToken : null;
 				}
 			);
 		}
