@@ -126,7 +126,7 @@ namespace Mellatra.Core.Infrastructure.Impl
 
 					var dbFileList = Directory
 						.GetFiles(Constants.DatabaseDirectory, "*.db3", SearchOption.TopDirectoryOnly)
-						.OrderBy(x => new FileInfo(x).LastAccessTime).ToList();
+						.OrderByDescending(x => new FileInfo(x).LastAccessTime).ToList();
 
 					if (dbFileList.Count > 0)
 					{
