@@ -58,6 +58,7 @@ namespace Mellatra.Core.Services.Impl
                     var isTokenRefreshed = CheckResponse(response);
                     if (isTokenRefreshed)
                     {
+                        await UpdateToken().ConfigureAwait(false);
                         client.DefaultRequestHeaders.Authorization =
                             new AuthenticationHeaderValue("Bearer", AppGlobal.User.AccessToken);
                         response = await client.GetAsync(url).ConfigureAwait(false);
@@ -136,6 +137,7 @@ namespace Mellatra.Core.Services.Impl
                     var isTokenRefreshed = CheckResponse(response);
                     if (isTokenRefreshed)
                     {
+                        await UpdateToken().ConfigureAwait(false);
                         client.DefaultRequestHeaders.Authorization =
                             new AuthenticationHeaderValue("Bearer", AppGlobal.User.AccessToken);
                         response = await client.PostAsync(url, content, cancelToken).ConfigureAwait(false);
@@ -160,6 +162,7 @@ namespace Mellatra.Core.Services.Impl
                     var isTokenRefreshed = CheckResponse(response);
                     if (isTokenRefreshed)
                     {
+                        await UpdateToken().ConfigureAwait(false);
                         client.DefaultRequestHeaders.Authorization =
                             new AuthenticationHeaderValue("Bearer", AppGlobal.User.AccessToken);
 
@@ -182,6 +185,7 @@ namespace Mellatra.Core.Services.Impl
                     var isTokenRefreshed = CheckResponse(response);
                     if (isTokenRefreshed)
                     {
+                        await UpdateToken().ConfigureAwait(false);
                         client.DefaultRequestHeaders.Authorization =
                             new AuthenticationHeaderValue("Bearer", AppGlobal.User.AccessToken);
 
@@ -207,6 +211,7 @@ namespace Mellatra.Core.Services.Impl
                     var isTokenRefreshed = CheckResponse(response);
                     if (isTokenRefreshed)
                     {
+                        await UpdateToken().ConfigureAwait(false);
                         client.DefaultRequestHeaders.Authorization =
                             new AuthenticationHeaderValue("Bearer", AppGlobal.User.AccessToken);
                         response = await client.PostAsync(url, content).ConfigureAwait(false);
@@ -267,9 +272,21 @@ namespace Mellatra.Core.Services.Impl
                         var isTokenRefreshed = CheckResponse(response);
                         if (isTokenRefreshed)
                         {
+                            await UpdateToken().ConfigureAwait(false);
                             client.DefaultRequestHeaders.Authorization =
                                 new AuthenticationHeaderValue("Bearer", AppGlobal.User.AccessToken);
-                            response = await client.PostAsync(url, multipart, cancelToken).ConfigureAwait(false);
+                            using (var retryFs = fileService.OpenFileStream(fileName))
+                            {
+                                var retryContent = new StreamContent(retryFs);
+                                retryContent.Headers.ContentDisposition =
+                                    new ContentDispositionHeaderValue("file")
+                                    {
+                                        FileName = Path.GetFileName(fileName)
+                                    };
+                                var retryMultipart = new MultipartFormDataContent();
+                                retryMultipart.Add(retryContent);
+                                response = await client.PostAsync(url, retryMultipart, cancelToken).ConfigureAwait(false);
+                            }
                         }
 
                         return await ProcessResult<TResult>(response, op);
@@ -314,6 +331,7 @@ namespace Mellatra.Core.Services.Impl
                     var isTokenRefreshed = CheckResponse(responseNew);
                     if (isTokenRefreshed)
                     {
+                        await UpdateToken().ConfigureAwait(false);
                         client.DefaultRequestHeaders.Authorization =
                             new AuthenticationHeaderValue("Bearer", AppGlobal.User.AccessToken);
                         responseNew = await client.GetAsync(url, HttpCompletionOption.ResponseHeadersRead, cancelToken);
