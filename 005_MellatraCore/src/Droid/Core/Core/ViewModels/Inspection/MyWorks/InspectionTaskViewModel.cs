@@ -181,9 +181,9 @@ namespace Mellatra.Core.ViewModels.Inspection.MyWorks
 		{
 			get
 			{
-				if (!HasAttachment) return null;
+				if (!HasNewAttachment) return null;
 
-				return _attachments != null ? _attachments : null;
+				return RemoveNullElementsFromArray(_attachments);
 			}
 		}
 
