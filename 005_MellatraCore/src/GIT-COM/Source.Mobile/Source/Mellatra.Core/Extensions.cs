@@ -215,11 +215,11 @@ namespace Mellatra.Core
                 }
                 else if (obj is DateTime)
                 {
-                    ret = String.Format("'{0}'", obj);
+                    ret = String.Format(CultureInfo.InvariantCulture, "'{0:yyyy-MM-dd HH:mm:ss}'", obj);
                 }
                 else
                 {
-                    ret = obj.ToString();
+                    ret = Convert.ToString(obj, CultureInfo.InvariantCulture);
                 }
             }
 
