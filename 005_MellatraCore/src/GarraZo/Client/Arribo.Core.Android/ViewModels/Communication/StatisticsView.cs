@@ -134,27 +134,27 @@ namespace Mellatra.Core.ViewModels.Communication
 
         public bool Response1Visible
         {
-            get { return this.Statistic.Response1Text != null; }
+            get { return this.Statistic != null && this.Statistic.Response1Text != null; }
         }
 
         public bool Response2Visible
         {
-            get { return this.Statistic.Response2Text != null; }
+            get { return this.Statistic != null && this.Statistic.Response2Text != null; }
         }
 
         public bool Response3Visible
         {
-            get { return this.Statistic.Response3Text != null; }
+            get { return this.Statistic != null && this.Statistic.Response3Text != null; }
         }
 
         public bool Response4Visible
         {
-            get { return this.Statistic.Response4Text != null; }
+            get { return this.Statistic != null && this.Statistic.Response4Text != null; }
         }
 
         public bool Response5Visible
         {
-            get { return this.Statistic.Response5Text != null; }
+            get { return this.Statistic != null && this.Statistic.Response5Text != null; }
         }
 
         public ICommand RefreshData
