@@ -74,7 +74,7 @@ namespace Mellatra.Core.Sql
             if (target.IsEnum)
                 return value is string ? Enum.Parse(target, (string)value, true) : Enum.ToObject(target, Convert.ToInt64(value, CultureInfo.InvariantCulture));
             if (target == typeof(bool) && value is string)
-                return ((string)value) == "1" || bool.Parse((string)value);
+                return ((string)value) == "1" || (((string)value) != "0" && bool.Parse((string)value));
             if (target == typeof(DateTime) && value is string)
                 return DateTime.Parse((string)value, CultureInfo.InvariantCulture);
             if (target == typeof(DateTimeOffset))
