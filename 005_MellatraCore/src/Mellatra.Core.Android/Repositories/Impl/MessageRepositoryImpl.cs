@@ -248,7 +248,7 @@ ORDER BY m.DateSent DESC";
         {
             var records = DataHelper.GetList<Message>(
                 DB,
-                @"SELECT MessageID as ID, EmployeeFromID, WorkOrderID, Subject, Body, DateSent, DateReceived FROM messages WHERE MessageID < 0");
+                @"SELECT MessageID as ID, EmployeeFromID, WorkOrderID, RequestID, Subject, Body, FromAddress, ToAddress, ContactID, ContactName, DateSent, DateReceived FROM messages WHERE MessageID < 0");
 
             int records_pushed = 0;
             records.Each(x => SyncMessageToServer(x, ref records_pushed));
