@@ -255,7 +255,7 @@ namespace Mellatra.Core.ViewModels.Tr.Service
 		{
 			base.ReloadFromBundle(state);
 
-			if (!string.IsNullOrEmpty(state.Data["woservice"]))
+			if (state.Data.ContainsKey("woservice") && !string.IsNullOrEmpty(state.Data["woservice"]))
 			{
 				var woService = JsonConvert.DeserializeObject<Employees.Api.Models.WorkOrderService>(state.Data["woservice"]);
 				WoService = new WorkOrderServiceViewModel(woService, workflowResolver);
