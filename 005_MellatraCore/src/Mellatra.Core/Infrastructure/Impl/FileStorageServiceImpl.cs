@@ -114,7 +114,7 @@ namespace Mellatra.Core.Infrastructure.Impl
                 if (!Directory.Exists(parent_dir))
                     Directory.CreateDirectory(parent_dir);
 
-                File.Copy(src_file, tgt_file, false);
+                File.Copy(src_file, tgt_file, true);
             });
 
             Directory.GetFiles(target_dir, "*.*", SearchOption.AllDirectories).ToList()
