@@ -357,7 +357,7 @@ WHERE EmployeeID = @EmployeeID";
             }
             catch
             {
-
+                throw;
             }
         }
 
