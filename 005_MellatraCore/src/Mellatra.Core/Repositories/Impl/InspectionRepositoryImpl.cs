@@ -760,6 +760,9 @@ WHERE InspectionId = @InspectionID";
 
                 var server_result = SaveRemoteHistory(args).WaitResult();
 
+                if (!server_result.Success)
+                    return;
+
                 using (var conection = DB.GetConnection(true))
                 {
                     DataHelper.ExecuteNonQuery(
