@@ -479,9 +479,10 @@ VALUES (
         private void SyncUpdate(WorkOrderPm wo, IDbConnection conn)
         {
             userRepository.AddOrUpdatePools(wo.EmployeeAssignedID);
+            var unReject = ShouldUnReject(conn, wo.ID, wo.DateDispatched);
             Update(wo, conn);
 
-            if (ShouldUnReject(conn, wo.ID, wo.DateDispatched))
+            if (unReject)
             {
                 DataHelper.ExecuteNonQuery(conn, "UPDATE WorkOrderPm SET DateRejected = NULL WHERE WorkOrderID = @WorkOrderID", DB.CreateParameter("@WorkOrderID", wo.ID));
             }
@@ -840,6 +841,7 @@ VALUES (
             if (!result.Success)
             {
                 Log.Error("PM WO complete {0} returned unsuccessful", wo.WorkOrderID);
+                return;
             }
 
             using (var conn = DB.GetConnection(true))
@@ -853,7 +855,7 @@ VALUES (
             var ret = DataHelper.ExecuteScalar(conn, "SELECT DateDispatched FROM WorkOrderPm WHERE WorkOrderId = @WorkOrderID", DB.CreateParameter("@WorkOrderID", woid));
 
             if (ret == DBNull.Value) return false;
-            return (DateTime)ret <= dateDispatched;
+            return (DateTime)ret < dateDispatched;
         }
         #endregion
     }
