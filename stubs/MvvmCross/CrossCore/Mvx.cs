@@ -109,5 +109,10 @@ namespace Cirrious.CrossCore
 		{
 			MvxTrace.TaggedTrace(MvxTraceLevel.Warning, MvxTrace.DefaultTag, message, args);
 		}
+
+		public static void Error(string message, params object[] args)
+		{
+			MvxTrace.TaggedTrace(MvxTraceLevel.Error, MvxTrace.DefaultTag, message, args);
+		}
 	}
 }

@@ -42,6 +42,8 @@ namespace Mellatra.Core.ViewModels.Communication
                 .ContinueWith(x =>
                     {
                         ObservableCollection<MenuItem> temp = new ObservableCollection<MenuItem>();
+                        if (x.IsFaulted)
+                            Cirrious.CrossCore.Mvx.Error("Failed to load recipient counts: {0}", x.Exception.GetBaseException().Message);
 
                         temp.Add(new MenuItem
                         {
@@ -95,8 +97,8 @@ namespace Mellatra.Core.ViewModels.Communication
                             TextColor = new Cirrious.CrossCore.UI.MvxColor(89, 89, 89),
                             SelectionColor = new Cirrious.CrossCore.UI.MvxColor(56, 111, 169),
                             IconVisible = true,
-                            Count = x.Result.ContactCount,
-                            CountVisible = true,
+                            Count = x.IsFaulted ? 0 : x.Result.ContactCount,
+                            CountVisible = !x.IsFaulted,
                             IconName = "assign_icon",
                             IsVisible = true
                         });
@@ -108,8 +110,8 @@ namespace Mellatra.Core.ViewModels.Communication
                             TextColor = new Cirrious.CrossCore.UI.MvxColor(89, 89, 89),
                             SelectionColor = new Cirrious.CrossCore.UI.MvxColor(56, 111, 169),
                             IconVisible = true,
-                            Count = x.Result.EmployeeCount,
-                            CountVisible = true,
+                            Count = x.IsFaulted ? 0 : x.Result.EmployeeCount,
+                            CountVisible = !x.IsFaulted,
                             IconName = "assign_icon",
                             IsVisible = true
                         });
