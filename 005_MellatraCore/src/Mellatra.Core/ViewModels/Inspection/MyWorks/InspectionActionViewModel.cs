@@ -158,7 +158,7 @@ namespace Mellatra.Core.ViewModels.Inspection.MyWorks
                 {
                     this.maxScaleValue = scaleDefinitions
                         .Where(x => x.Value.HasValue)
-                        .Max(x => x.Value.Value);
+                        .Max(x => x.Value) ?? 0;
                 }
 
                 this.totalTasksMaxScore = tasks
@@ -617,7 +617,7 @@ namespace Mellatra.Core.ViewModels.Inspection.MyWorks
             var now = Instant.FromUtc(DateTime.UtcNow.Year, DateTime.UtcNow.Month, DateTime.UtcNow.Day, DateTime.UtcNow.Hour, DateTime.UtcNow.Minute);
 
             if (!string.IsNullOrEmpty(this.Inspection.IanaTimeZoneId))
-                tz = DateTimeZoneProviders.Tzdb[this.Inspection.IanaTimeZoneId];
+                tz = DateTimeZoneProviders.Tzdb.GetZoneOrNull(this.Inspection.IanaTimeZoneId);
 
             history.HistoryDate = tz == null ? now.ToDateTimeOffset() : now.InZone(tz).ToDateTimeOffset();
 
@@ -678,7 +678,7 @@ namespace Mellatra.Core.ViewModels.Inspection.MyWorks
                 this.WorkStartedTime.Hours,
                 this.WorkStartedTime.Minutes);
 
-            return timezone == null ? workStartedLocalDateTime.InUtc().ToDateTimeOffset() : workStartedLocalDateTime.InZoneStrictly(timezone).ToDateTimeOffset();
+            return timezone == null ? workStartedLocalDateTime.InUtc().ToDateTimeOffset() : workStartedLocalDateTime.InZoneLeniently(timezone).ToDateTimeOffset();
         }
 
         private bool RequiresUpdate(InspectionHistoryArgs history)
