@@ -203,9 +203,18 @@ namespace Mellatra.Core.ViewModels.Inspection.MyWorks
 
                 if (AppServices.IsOnline && attachment.AttachmentId > 0)
                 {
-                    var result = await this.attachmentRepository.Delete(attachment.AttachmentId);
-                    if (result != null && result.Success)
-                        this.attachmentRepository.ForceDeleteLocal(attachment.AttachmentId);
+                    try
+                    {
+                        var result = await this.attachmentRepository.Delete(attachment.AttachmentId);
+                        if (result != null && result.Success)
+                            this.attachmentRepository.ForceDeleteLocal(attachment.AttachmentId);
+                    }
+                    catch (Exception ex)
+                    {
+                        Log.Error(ex, "Deleting attachment failed AttachmentID={AttachmentId}", attachment.AttachmentId);
+                        this.DisplayErrorDialog(ex.Message, this["Error"]);
+                        return;
+                    }
                 }
                 else
                 {
