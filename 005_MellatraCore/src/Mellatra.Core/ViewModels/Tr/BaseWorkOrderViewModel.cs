@@ -172,7 +172,11 @@ namespace Mellatra.Core.ViewModels.Tr
 
             if (rebind)
             {
-                DataBind();
+                DataBind().ContinueWith(t =>
+                {
+                    IsBinding = false;
+                    t.Exception.Handle(ex => true);
+                }, TaskContinuationOptions.OnlyOnFaulted);
             }
         }
 
