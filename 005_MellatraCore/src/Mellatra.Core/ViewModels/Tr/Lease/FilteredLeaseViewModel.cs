@@ -239,6 +239,7 @@ namespace Mellatra.Core.ViewModels.Tr.Lease
             }
             catch (Exception ex)
             {
+                IsLoading = false;
                 Log.Error(
                     ex,
                     "UpdateLeaseSelection Failed LeaseID={LeaseId} WoID={WorkOrderId}",
