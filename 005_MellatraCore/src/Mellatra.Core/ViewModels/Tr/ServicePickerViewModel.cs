@@ -48,20 +48,30 @@ namespace Mellatra.Core.ViewModels.Tr
         public async void LoadServicePicker(WorkOrderTr wo)
         {
             IsLoading = true;
-            servicePickerView = await serviceRepository.GetServices(new ServiceQuery()
+            try
             {
-                PropertyID = wo.PropertyID,
-                RequestTypeID = wo.RequestTypeID,
-                SearchText = SearchText,
-                TenantID = wo.TenantID,
-                WorkOrderID = wo.ID,
-                OrderBy = new string[] { "Description ASC" }
-            });
-            RequestTypeText = wo.RequestTypeDescription;
-            this.Services = servicePickerView.RequestTypeServices;
-            pickerType = ServicePickerType.RequestType;
-            this.RaisePropertyChanged(() => RequestTypeListShown);
-            IsLoading = false;
+                servicePickerView = await serviceRepository.GetServices(new ServiceQuery()
+                {
+                    PropertyID = wo.PropertyID,
+                    RequestTypeID = wo.RequestTypeID,
+                    SearchText = SearchText,
+                    TenantID = wo.TenantID,
+                    WorkOrderID = wo.ID,
+                    OrderBy = new string[] { "Description ASC" }
+                });
+                RequestTypeText = wo.RequestTypeDescription;
+                this.Services = servicePickerView.RequestTypeServices;
+                pickerType = ServicePickerType.RequestType;
+                this.RaisePropertyChanged(() => RequestTypeListShown);
+            }
+            catch (Exception ex)
+            {
+                Mvx.Trace("Loading services failed: {0}", ex.Message);
+            }
+            finally
+            {
+                IsLoading = false;
+            }
         }
 
         protected override void ReloadFromBundle(IMvxBundle state)
@@ -183,7 +193,8 @@ namespace Mellatra.Core.ViewModels.Tr
                 return new MvxCommand(
                     () =>
                     {
-                        this.Services = this.Services.Where(x => x.Description.ToLower().Contains(SearchText.ToLower()));
+                        var source = pickerType == ServicePickerType.RequestType ? servicePickerView.RequestTypeServices : servicePickerView.AllOtherServices;
+                        this.Services = source.Where(x => x.Description.ToLower().Contains(SearchText.ToLower()));
                     });
             }
         }
