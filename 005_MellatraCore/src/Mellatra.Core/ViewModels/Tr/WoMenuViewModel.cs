@@ -42,7 +42,7 @@ namespace Mellatra.Core.ViewModels.Tr
                 protected override void ReloadFromBundle(IMvxBundle state)
                 {
                     base.ReloadFromBundle(state);
-                    this.initialSelection = (WoMenuSelection)Convert.ToInt32(state.Data["initialselection"]);
+                    this.initialSelection = (WoMenuSelection)Enum.Parse(typeof(WoMenuSelection), state.Data["initialselection"]);
                 }
 
                 protected override void SaveStateToBundle(IMvxBundle bundle)
