@@ -34,8 +34,17 @@ namespace Mellatra.Core.ViewModels.Inspection.MyWorks
         {
             this.IsLoading = true;
             base.Start();
-            await this.LoadHistories();
-            this.IsLoading = false;
+            try
+            {
+                await this.LoadHistories();
+            }
+            catch (Exception)
+            {
+            }
+            finally
+            {
+                this.IsLoading = false;
+            }
         }
 
         public override void IsResumed()
