@@ -94,7 +94,7 @@ namespace Mellatra.Core.ViewModels.Inspection
             }
             PageNumber = string.Format("{0} {1} {2} {3}", this["Page"], currentPage, this["of"], maxPage);
             PagingBarVisible = maxPage > 1;
-            SetResultList(result.Results);
+            SetResultList(result.Results ?? new T[0]);
 
             NoData = result.Results == null || result.Results.Length == 0;
 
