@@ -8,7 +8,7 @@ namespace Mellatra.Teldevia.Core.Converters
 	{
 		protected override string Convert (string value, Type targetType, object parameter, CultureInfo culture)
 		{
-			return value.Trim().ToUpper();
+			return value == null ? null : value.Trim().ToUpper();
 		}
 	}
 }
