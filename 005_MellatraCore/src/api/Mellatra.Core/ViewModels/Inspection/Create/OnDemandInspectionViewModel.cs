@@ -503,15 +503,27 @@ namespace Mellatra.Core.ViewModels.Inspection.Create
 
         private async Task LoadFromScheduleArgs(ScheduleCreateArgs args)
         {
-            if (args.PropertyId > 0)
+            if (Properties == null)
+            {
+                Buildings = new List<GenericListView> { emptyListView };
+                Floors = new List<GenericListView> { emptyListView };
+            }
+
+            if (Properties == null || args.PropertyId > 0)
             {
                 await GetProperties();
             }
 
             SelectedProperty = Properties.FirstOrDefault(x => x.ID == args.PropertyId);
-            SelectedBuilding = Buildings.FirstOrDefault(x => x.ID == args.BuildingId);
+            if (SelectedProperty != emptyListView)
+            {
+                await GetBuildings(SelectedProperty.ID);
+                await GetTemplates(SelectedProperty.ID);
+            }
+            SelectedBuilding = Buildings.FirstOrDefault(x => x.ID == args.BuildingId) ?? emptyListView;
+            await GetFloors(SelectedBuilding.ID);
             SelectedFloor = Floors.FirstOrDefault(x => x.ID == args.AreaIds.FirstOrDefault());
-            SelectedTemplate = Templates.FirstOrDefault(x => x.ID == args.TemplateId);
+            if (Templates != null) SelectedTemplate = Templates.FirstOrDefault(x => x.ID == args.TemplateId);
             LocationDetails = args.LocationDetails;
             GeneralInspectionNotes = args.GeneralInspectionNote;
             TimeTakenInMin = args.EstimatedCompletionTimeInMinutes;
