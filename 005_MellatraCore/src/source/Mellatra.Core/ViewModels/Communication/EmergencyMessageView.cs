@@ -544,11 +544,11 @@ namespace Mellatra.Core.ViewModels.Communication
                            IsSms = isSms,
                            IsVoice = isVoice,
                            IsTest = false,
-                           Subject = Subject.Trim(),
+                           Subject = Subject == null ? string.Empty : Subject.Trim(),
                            Message = Message.TrimStart().TrimEnd().Replace("\n", "\r"),
-                           SenderEmail = SenderEmail.Trim(),
-                           SenderName = SenderName.Trim(),
-                           SenderPhone = SenderPhone.Trim(),
+                           SenderEmail = SenderEmail == null ? string.Empty : SenderEmail.Trim(),
+                           SenderName = SenderName == null ? string.Empty : SenderName.Trim(),
+                           SenderPhone = SenderPhone == null ? string.Empty : SenderPhone.Trim(),
                            Response1 = Response1 == null ? string.Empty: Response1.Trim(),
                            Response2 = Response2 == null ? string.Empty: Response2.Trim(),
                            Response3 = Response3 == null ? string.Empty: Response3.Trim(),
@@ -566,6 +566,12 @@ namespace Mellatra.Core.ViewModels.Communication
                 .ContinueWith(x =>
                 {
                     IsLoading = false;
+
+                    if (x.IsFaulted || x.IsCanceled)
+                    {
+                        DisplayErrorDialog(x.Exception != null ? x.Exception.GetBaseException().Message : string.Empty, this["Validation_Error"]);
+                        return;
+                    }
 
                     if (x.Result.IsValid)
                     {
