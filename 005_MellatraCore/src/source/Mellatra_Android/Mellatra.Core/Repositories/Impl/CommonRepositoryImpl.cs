@@ -37,7 +37,7 @@ namespace Mellatra.Core.Repositories.Impl
 
         private readonly IDatabaseProvider db;
         private const string SYNC_SQL = @"
-SELECT COUNT(*) FROM WorkOrderPm WHERE DateCompleted IS NOT NULL AND DateRejected IS NOT NULL;
+SELECT COUNT(*) FROM WorkOrderPm WHERE DateCompleted IS NOT NULL OR DateRejected IS NOT NULL;
 SELECT COUNT(*) FROM FileAttachments WHERE FileAttachmentID < 0;
 SELECT COUNT(*) FROM WoHistory WHERE WoHistoryID < 0;
 SELECT COUNT(*) FROM Messages WHERE MessageID < 0;";
