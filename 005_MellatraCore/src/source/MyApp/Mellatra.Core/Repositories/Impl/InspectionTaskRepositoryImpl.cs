@@ -696,7 +696,7 @@ WHERE TaskID = @TaskID";
             // always apply the work order's requires correction
             if (inspectionTask != null && inspectionTask.WorkOrderId.HasValue)
             {
-                IDbConnection conn = DB.GetConnection(true);
+                using (IDbConnection conn = DB.GetConnection(true))
                 DataHelper.ExecuteNonQuery(conn, SQL_UPDATE_INSPECTION_TASK_WORK_ORDER_ID,
                     DB.CreateParameter("@WorkOrderId", inspectionTask.WorkOrderId),
                     DB.CreateParameter("@RequiresCorrection", inspectionTask.RequiresCorrection),
@@ -704,7 +704,7 @@ WHERE TaskID = @TaskID";
                 return inspectionTask;
             }
             else
-                return null;
+                return inspectionTask;
         }
         #endregion
     }
