@@ -236,7 +236,7 @@ WHERE WorkOrderID = @WorkOrderID";
                 if (wo == null && AppGlobal.IsOnline())
                     return RemoteFactory.Create<WorkOrderTrService>().GetByDisplayID(displayID, token);
 
-                return wo.ID;
+                return wo != null ? wo.ID : 0;
             }, token);
         }
 
@@ -630,7 +630,7 @@ WHERE WorkOrderID = @WorkOrderID";
             var scalarResult = DataHelper.ExecuteScalar(conn, SQL_GETDISPATCHED, this.DB.CreateParameter("@WorkOrderID", woid));
             if (scalarResult == DBNull.Value)
                 return false;
-            return ((DateTime)scalarResult) <= dateDispatched;
+            return ((DateTime)scalarResult) < dateDispatched;
         }
 
         #region IDataSynchronization
@@ -657,8 +657,9 @@ WHERE WorkOrderID = @WorkOrderID";
         private void SyncUpdate(WorkOrderTr wo, IDbConnection conn)
         {
             this.userRepository.AddOrUpdatePools(wo.EmployeeAssignedID);
+            bool shouldUnReject = this.ShouldUnReject( conn, wo.ID, wo.DateDispatched);
             this.Update(wo, conn);
-            if( this.ShouldUnReject( conn, wo.ID, wo.DateDispatched))
+            if( shouldUnReject)
             {
                 DataHelper.ExecuteNonQuery(conn,
                     "UPDATE WorkOrderTr SET DateRejected = NULL WHERE WorkOrderID = @WorkOrderID",
