@@ -84,7 +84,8 @@ namespace Mellatra.Employees.Api.Client
 			url = Uri.EscapeUriString(url);
 
 			var result = DownloadObject<QueryResult<T>>(url);
-			Log.Warning(result.Results.ToString());
+			if (result != null && result.Results != null)
+				Log.Warning(result.Results.ToString());
 			return result;
 		}
 
