@@ -22,6 +22,20 @@ namespace Mellatra.Employees.Api.Client
 
         }
 
+        private static HttpWebResponse GetResponseOrError(HttpWebRequest request)
+        {
+            try
+            {
+                return (HttpWebResponse)request.GetResponse();
+            }
+            catch (WebException ex)
+            {
+                var resp = ex.Response as HttpWebResponse;
+                if (resp == null || resp.StatusCode != HttpStatusCode.Unauthorized) throw;
+                return resp;
+            }
+        }
+
         public Task<FileDownloadResult> Download(int id, System.Threading.CancellationToken cancelToken, Action<DownloadProgressEventArgs> progress = null)
         {
             var url = GetUrl("download", id);
@@ -39,7 +53,10 @@ namespace Mellatra.Employees.Api.Client
                     var boundary = "---------------------------" + DateTime.Now.Ticks.ToString("x");
                     byte[] boundarybytes = System.Text.Encoding.ASCII.GetBytes("\r\n--" + boundary + "\r\n");
 
-                    var wr = (HttpWebRequest)HttpWebRequest.Create(url);
+                    HttpWebRequest wr = null;
+                    Action sendRequest = () =>
+                    {
+                    wr = (HttpWebRequest)HttpWebRequest.Create(url);
                     wr.ContentType = "multipart/form-data; boundary=" + boundary;
                     wr.Method = "POST";
                     wr.KeepAlive = true;
@@ -71,7 +88,7 @@ namespace Mellatra.Employees.Api.Client
                         int bytesRead = 0;
                         byte[] buffer = new byte[8192];
 
-                        using (var fileStream = new FileStream(filePath, FileMode.Open))
+                        using (var fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read))
                         {
                             while ((bytesRead = fileStream.Read(buffer, 0, buffer.Length)) != 0)
                             {
@@ -82,8 +99,10 @@ namespace Mellatra.Employees.Api.Client
                         byte[] trailer = System.Text.Encoding.ASCII.GetBytes("\r\n--" + boundary + "--\r\n");
                         rs.Write(trailer, 0, trailer.Length);
                     }
+                    };
+                    sendRequest();
 
-                    using (var wresp = (HttpWebResponse)wr.GetResponse())
+                    using (var wresp = GetResponseOrError(wr))
                     {
                         var newResponse = wresp;
                         if (newResponse.StatusCode == HttpStatusCode.Unauthorized)
@@ -100,9 +119,9 @@ namespace Mellatra.Employees.Api.Client
                                     {
                                         Log.Debug("AbstractService - AccessToken Refreshed {0}", x.Result);
                                         AccessToken = x.Result;
-                                        wr.Headers.Add("Authorization", $"Bearer {AccessToken}");
+                                        sendRequest();
 
-                                        using (var resp = (HttpWebResponse)wr.GetResponse())
+                                        using (var resp = GetResponseOrError(wr))
                                         {
                                             newResponse = resp;
                                         }
