@@ -74,7 +74,7 @@ namespace Mellatra.Employees.Api.Models
             {
                 case "C":
                 case "N":
-                    CheckingValue = int.Parse(value);
+                    CheckingValue = string.IsNullOrWhiteSpace(value) ? (int?)null : int.Parse(value);
                     break;
 
                 case "R":
