@@ -11,7 +11,7 @@ namespace Mellatra.Employees.Api.Models
             var sb = new System.Text.StringBuilder(base.ToQueryString());
 
             if (TenantID > 0) sb.AppendFormat("&tenantid={0}", TenantID);
-            if (Name != null) sb.AppendFormat("&name={0}", Name);
+            if (Name != null) sb.AppendFormat("&name={0}", System.Uri.EscapeDataString(Name));
 
             return sb.ToString();
         }
