@@ -120,8 +120,8 @@ namespace Mellatra.Android.Activities
 		private void OnNetworkStatusChanged (object sender, NetworkStatusChangedEventArgs args)
 		{
 			actionBar.BackgroundColorRaw = args.isConnect 
-				? 2131034238
-				: 2131034114;
+				? Resource.Color.myactionbar_background
+				: Resource.Color.HeaderBkgWarning;
 
 			actionBar.Invalidate ();
 		}
@@ -135,12 +135,12 @@ namespace Mellatra.Android.Activities
 				TouchModeAbove = TouchMode.Fullscreen,
 				BehindOffset = 125,
 				ShadowWidth = 15,
-				ShadowDrawableRes = 2131165441
+				ShadowDrawableRes = Resource.Drawable.Sliding_Menu_Shadow
 			};
 
 			rightMenu.AttachToActivity (this, SlideStyle.Content);
 
-			rightMenu.SetMenu (2131361872);
+			rightMenu.SetMenu (Resource.Layout.MenuBottomInFragmentActivity);
 		}
 
 		protected virtual void LoadSlidingMenu(IMenuViewModel menu)
@@ -158,7 +158,7 @@ namespace Mellatra.Android.Activities
 			var fragment = GetMenuTypeFromViewModel (menu.MenuView);
 			fragment.ViewModel = menu.MenuView;
 
-			UiHelper.ReplaceFragment (SupportFragmentManager, 2131231421, fragment, false);
+			UiHelper.ReplaceFragment (SupportFragmentManager, Resource.Id.menu_frame, fragment, false);
 
 			//Don't forget to enable sliding
 			rightMenu.IsSlidingEnabled = true;

@@ -77,7 +77,7 @@ namespace Mellatra.Android.Bindings
             decimal value;
             if (!decimal.TryParse(valueInText.Replace(',', '.'), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out value))
                 return;
-            if (EditText.Id != 2131231532)
+            if (EditText.Id != Resource.Id.quantity)
             {
                 value = Math.Round(value, 2);
             }

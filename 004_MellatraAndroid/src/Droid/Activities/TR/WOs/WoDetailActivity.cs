@@ -35,7 +35,7 @@ namespace Mellatra.Android.Activities.TR {
 
 		protected override void OnCreate(Bundle bundle) 
 		{
-			this.contentLayout = 2131361960;
+			this.contentLayout = Resource.Layout.WoDetail;
 			base.OnCreate (bundle);
 
 			this.SetHeaderTitle(AppGlobal.Resources.GetString("Details").ToUpper());

@@ -25,7 +25,7 @@ namespace Mellatra.Android.Activities.TR {
 
 		protected override void OnCreate (Bundle bundle)
 		{
-			this.contentLayout = 2131361963;
+			this.contentLayout = Resource.Layout.WoDetailAttachment;
 			base.OnCreate (bundle);
 
 			this.SetHeaderTitle(AppGlobal.Resources.GetString ("Attachments").ToUpper());
@@ -34,7 +34,7 @@ namespace Mellatra.Android.Activities.TR {
 			this.newBtn = FindViewById<Button>(Resource.Id.newBtn);
 
 			this.adapter = new MellatraAdapter<AttachmentViewHolder, FileAttachment>(this, Resource.Layout.AttachmentListItem, this.OnBindItemView);
-			this.attachList = FindViewById<AttachmentList>(2131231751);
+			this.attachList = FindViewById<AttachmentList>(Resource.Id.trdetail_childlist);
 
 			this.attachList.Adapter = this.adapter;
 

@@ -21,7 +21,7 @@ namespace Mellatra.Android.Activities.TR {
 
 		protected override void OnCreate (Bundle bundle)
 		{
-			this.contentLayout = 2131361965;
+			this.contentLayout = Resource.Layout.WoDetailHistory;
 			base.OnCreate (bundle);
 
 			this.SetHeaderTitle(AppGlobal.Resources.GetString ("History").ToUpper());
@@ -29,7 +29,7 @@ namespace Mellatra.Android.Activities.TR {
 
 			// Create your application here
 			this.adapter = new HistoryAdapter(this);
-			this.listView = FindViewById<ListView> (2131231751);
+			this.listView = FindViewById<ListView> (Resource.Id.trdetail_childlist);
 			this.listView.Adapter = this.adapter;
 
 			TextView emptyText = FindViewById<TextView>(Resource.Id.empty);
