@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Mellatra.Tests.Jobs
 {
-	/// <summary>Jobs 2-5 (account), 31-32 (directory) and 35 (geo-dispatch), on the phone stand-in against the server stand-in.</summary>
+	/// <summary>Account, directory and geo-dispatch, on the phone stand-in against the server stand-in.</summary>
 	public class AccountTests
 	{
 		private static string NewDataFolder()

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Mellatra.Tests.Jobs
 {
-	/// <summary>Jobs 33 and 34: emergency communications in MainFrame, as the supervisor demo\super, on the phone against the server.</summary>
+	/// <summary>Emergency communications in MainFrame, as the supervisor demo\super, on the phone against the server.</summary>
 	public class EmergencyTests
 	{
 		private static Phone SignedInSupervisor(EmployeesApiServer server) => SignInTests.SignedIn(server, "demo\\super", "super123");

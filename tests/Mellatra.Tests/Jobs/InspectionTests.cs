@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Mellatra.Tests.Jobs
 {
-	/// <summary>Jobs 26-30: property inspections, on the phone stand-in against the server stand-in, as demo\super.</summary>
+	/// <summary>Property inspections, on the phone stand-in against the server stand-in, as demo\super.</summary>
 	public class InspectionTests
 	{
 		private static Phone SignedIn(EmployeesApiServer server) => SignInTests.SignedIn(server, "demo\\super", "super123");
@@ -18,7 +18,7 @@ namespace Mellatra.Tests.Jobs
 		}
 
 		[Fact]
-		public void Job26_ListMyInspectionsOpenOneAndSeeItsHistory()
+		public void ListMyInspectionsOpenOneAndSeeItsHistory()
 		{
 			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
 			using (var phone = SignedIn(server))
@@ -50,7 +50,7 @@ namespace Mellatra.Tests.Jobs
 		}
 
 		[Fact]
-		public void Job27_RateATaskWithNotesAndPhotoAndApplyOneRatingToASection()
+		public void RateATaskWithNotesAndPhotoAndApplyOneRatingToASection()
 		{
 			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
 			using (var phone = SignedIn(server))
@@ -97,7 +97,7 @@ namespace Mellatra.Tests.Jobs
 		}
 
 		[Fact]
-		public void Job28_LogTimeThenCompleteAndTheInspectionLeavesMyList()
+		public void LogTimeThenCompleteAndTheInspectionLeavesMyList()
 		{
 			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
 			using (var phone = SignedIn(server))
@@ -144,7 +144,7 @@ namespace Mellatra.Tests.Jobs
 		}
 
 		[Fact]
-		public void Job28_CompleteIsRefusedWhileATaskIsUnrated()
+		public void CompleteIsRefusedWhileATaskIsUnrated()
 		{
 			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
 			using (var phone = SignedIn(server))
@@ -165,7 +165,7 @@ namespace Mellatra.Tests.Jobs
 		}
 
 		[Fact]
-		public void Job29_RaiseACorrectiveWorkOrderFromAPendingFinding()
+		public void RaiseACorrectiveWorkOrderFromAPendingFinding()
 		{
 			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
 			using (var phone = SignedIn(server))
@@ -203,7 +203,7 @@ namespace Mellatra.Tests.Jobs
 		}
 
 		[Fact]
-		public void Job30_CreateAnOnDemandInspectionThatThenShowsInMyInspections()
+		public void CreateAnOnDemandInspectionThatThenShowsInMyInspections()
 		{
 			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
 			using (var phone = SignedIn(server))

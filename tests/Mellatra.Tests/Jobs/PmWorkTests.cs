@@ -8,7 +8,7 @@ using static Mellatra.Tests.Jobs.SignInTests;
 
 namespace Mellatra.Tests.Jobs
 {
-	/// <summary>Jobs 18-25: preventive-maintenance work orders and equipment asset tags, on the phone stand-in against the server stand-in.</summary>
+	/// <summary>Preventive-maintenance work orders and equipment asset tags, on the phone stand-in against the server stand-in.</summary>
 	public class PmWorkTests
 	{
 		/// <summary>Home MY WORK → My PM Work Orders → the PM in that row of the list (0: 20002 fire pump, 1: 20001 AHU-1).</summary>
@@ -44,7 +44,7 @@ namespace Mellatra.Tests.Jobs
 		}
 
 		[Fact]
-		public void Job18_ReviewPmDetailsReferencesHistoryAndAttachments()
+		public void ReviewPmDetailsReferencesHistoryAndAttachments()
 		{
 			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
 			using (var phone = SignedIn(server, "demo\\tech", "tech123"))
@@ -79,7 +79,7 @@ namespace Mellatra.Tests.Jobs
 		}
 
 		[Fact]
-		public void Job19_ChecklistLinesTaskTimesAndItemsGoToTheServerWithTheCompletedPm()
+		public void ChecklistLinesTaskTimesAndItemsGoToTheServerWithTheCompletedPm()
 		{
 			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
 			using (var phone = SignedIn(server, "demo\\tech", "tech123"))
@@ -127,7 +127,7 @@ namespace Mellatra.Tests.Jobs
 		}
 
 		[Fact]
-		public void Job20_GaugeReadingIsSavedAndPastReadingsAreShown()
+		public void GaugeReadingIsSavedAndPastReadingsAreShown()
 		{
 			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
 			using (var phone = SignedIn(server, "demo\\tech", "tech123"))
@@ -151,7 +151,7 @@ namespace Mellatra.Tests.Jobs
 		}
 
 		[Fact]
-		public void Job21_NoteGoesToTheServerACompletedPmLeavesMyPmsAndThePoolsPmIsAccepted()
+		public void NoteGoesToTheServerACompletedPmLeavesMyPmsAndThePoolsPmIsAccepted()
 		{
 			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
 			using (var phone = SignedIn(server, "demo\\tech", "tech123"))
@@ -198,7 +198,7 @@ namespace Mellatra.Tests.Jobs
 		}
 
 		[Fact]
-		public void Job22_ImpairmentTimerStartsAndStopsOnTheServer()
+		public void ImpairmentTimerStartsAndStopsOnTheServer()
 		{
 			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
 			using (var phone = SignedIn(server, "demo\\tech", "tech123"))
@@ -254,7 +254,7 @@ namespace Mellatra.Tests.Jobs
 		}
 
 		[Fact]
-		public void Job23_OnDemandPmIsCreatedForTheChosenEquipment()
+		public void OnDemandPmIsCreatedForTheChosenEquipment()
 		{
 			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
 			using (var phone = SignedIn(server, "demo\\tech", "tech123"))
@@ -318,7 +318,7 @@ namespace Mellatra.Tests.Jobs
 		}
 
 		[Fact]
-		public void Job24_ScannedEquipmentShowsItsWorkHistoryFilesGaugesAndAVirtualWorkOrderIsTakenByMe()
+		public void ScannedEquipmentShowsItsWorkHistoryFilesGaugesAndAVirtualWorkOrderIsTakenByMe()
 		{
 			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
 			using (var phone = SignedIn(server, "demo\\super", "super123"))
@@ -361,7 +361,7 @@ namespace Mellatra.Tests.Jobs
 		}
 
 		[Fact]
-		public void Job25_UnknownTagIsRegisteredToTheChosenEquipment()
+		public void UnknownTagIsRegisteredToTheChosenEquipment()
 		{
 			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
 			using (var phone = SignedIn(server, "demo\\super", "super123"))

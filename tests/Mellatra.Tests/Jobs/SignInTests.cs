@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Mellatra.Tests.Jobs
 {
-	/// <summary>Job 1: sign in with user name and password and stay signed in, on the phone stand-in against the server stand-in.</summary>
+	/// <summary>Sign in with user name and password and stay signed in, on the phone stand-in against the server stand-in.</summary>
 	public class SignInTests
 	{
 		/// <summary>Points the app at the server the way the Login screen offers it: the logo opens the server address dialog.</summary>

@@ -15,7 +15,7 @@ using static Mellatra.Tests.Jobs.SignInTests;
 
 namespace Mellatra.Tests.Jobs
 {
-	/// <summary>Jobs 13-17: services, lease, messages and attachments of a tenant request, and creating one, on the phone stand-in against the server stand-in.</summary>
+	/// <summary>Services, lease, messages and attachments of a tenant request, and creating one, on the phone stand-in against the server stand-in.</summary>
 	public class TrDetailTests
 	{
 		/// <summary>The technician's own TR 10001 (WO 5001, Blue Fin Cafe): Home MY WORK → My Tenant Requests → first row.</summary>
@@ -46,7 +46,7 @@ namespace Mellatra.Tests.Jobs
 		}
 
 		[Fact]
-		public void Job13_ServiceLinesFromTheCatalogueAreSavedAsTheAppBillsThem()
+		public void ServiceLinesFromTheCatalogueAreSavedAsTheAppBillsThem()
 		{
 			// the Equity company: its external labour is tax-free
 			string seed = Path.Combine(Directory.CreateTempSubdirectory("mellatra-seed-").FullName, "seed.json");
@@ -102,7 +102,7 @@ namespace Mellatra.Tests.Jobs
 		}
 
 		[Fact]
-		public void Job14_AnotherLeaseOfTheTenantIsChosenAndShownOnTheServiceList()
+		public void AnotherLeaseOfTheTenantIsChosenAndShownOnTheServiceList()
 		{
 			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
 			using (var phone = SignedIn(server, "demo\\super", "super123"))
@@ -129,7 +129,7 @@ namespace Mellatra.Tests.Jobs
 		}
 
 		[Fact]
-		public void Job15_NewMessageIsSentAndAppearsInTheThread()
+		public void NewMessageIsSentAndAppearsInTheThread()
 		{
 			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
 			using (var phone = SignedIn(server, "demo\\tech", "tech123"))
@@ -157,7 +157,7 @@ namespace Mellatra.Tests.Jobs
 		}
 
 		[Fact]
-		public void Job16_PhotoIsAttachedAndAnAttachmentOpens()
+		public void PhotoIsAttachedAndAnAttachmentOpens()
 		{
 			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
 			using (var phone = SignedIn(server, "demo\\tech", "tech123"))
@@ -187,7 +187,7 @@ namespace Mellatra.Tests.Jobs
 		}
 
 		[Fact]
-		public void Job17_TenantRequestIsCreatedWithItsLocationTenantAndPhoto()
+		public void TenantRequestIsCreatedWithItsLocationTenantAndPhoto()
 		{
 			using (var server = EmployeesApiServer.Start("http://127.0.0.1:0"))
 			using (var phone = SignedIn(server, "demo\\tech", "tech123"))
@@ -228,7 +228,7 @@ namespace Mellatra.Tests.Jobs
 		}
 	}
 
-	/// <summary>Job 13's billing rule: the user's company picks the TR billing workflow, which decides whether external labour is taxed.</summary>
+	/// <summary>The service lines' billing rule: the user's company picks the TR billing workflow, which decides whether external labour is taxed.</summary>
 	[Collection("Core")]
 	public class TrDetailBillingTests
 	{

@@ -10,7 +10,7 @@ using static Mellatra.Tests.Jobs.SignInTests;
 
 namespace Mellatra.Tests.Jobs
 {
-	/// <summary>Jobs 6-12: work lists, TR queues and search, and a tenant request's detail, history, actions, dispatch and close.</summary>
+	/// <summary>Work lists, TR queues and search, and a tenant request's detail, history, actions, dispatch and close.</summary>
 	public class TrWorkTests
 	{
 		/// <summary>The list row (of the printed lists) whose text holds the given text.</summary>
