@@ -100,11 +100,13 @@ namespace Mellatra.Core.ViewModels.Communication
 			{
 				IsLoading = true;
 				communicationRepository.GetContactRecipient(RecipientId).ContinueWith(x => {
-					if (x != null && !x.IsFaulted)
+					if (x != null && !x.IsFaulted && !x.IsCanceled && x.Result != null)
 					{
 						Recipient = x.Result;
 						Calls = Recipient.Calls.Select(y => new CommunicationCallViewModel(y, Recipient, systemServices, emailTask, smsTask, phoneCallTask));
 					}
+					else
+						DisplayErrorDialog(this["ServerError"], this["Error"]);
 					IsLoading = false;
 				});
 			}

@@ -106,13 +106,15 @@ namespace Mellatra.Core.ViewModels.Communication
                 .GetEmployeeRecipient(RecipientId)
                 .ContinueWith(x =>
                 {
-                    if (x != null && !x.IsFaulted)
+                    if (x != null && !x.IsFaulted && !x.IsCanceled && x.Result != null)
                     {
                         this.Recipient = x.Result;
                         this.Calls = Recipient.Calls.Select(y => new CommunicationCallViewModel(y, Recipient,
                             systemServices,
                             this.emailTask, this.smsTask, this.phoneCallTask));
                     }
+                    else
+                        DisplayErrorDialog(this["ServerError"], this["Error"]);
 
                     IsLoading = false;
                 });

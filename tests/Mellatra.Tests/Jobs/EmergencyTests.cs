@@ -143,6 +143,15 @@ namespace Mellatra.Tests.Jobs
 				Assert.Contains("[0] Voice | 555-0101 | Answered |", phone.Do("tap Terry Tech"));
 				Assert.Contains("-- confirm: \"555-0101\" [Call | Cancel]", phone.Do("tap 555-0101"));
 				Assert.Contains("-- intent: android.intent.action.DIAL tel:555-0101", phone.Do("button positive"));
+
+				// A recipient the server no longer has: an error, and the screen stops loading.
+				phone.Do("back");
+				lock (server.Store)
+					foreach (var communication in server.Store.Communications)
+						communication.Employees.Clear();
+				string gone = phone.Do("tap Terry Tech");
+				Assert.Contains("A server error occurred. Please try again later.", gone);
+				Assert.DoesNotContain("-- loading", gone);
 			}
 		}
 	}
