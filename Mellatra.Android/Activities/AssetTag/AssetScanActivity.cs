@@ -152,6 +152,9 @@ namespace Mellatra.Android.Activities.AssetTag
 
         protected override void OnDestroy()
         {
+            NetworkConnectionStatusUpdate.NetworkStatusChanged -= OnNetworkStatusChanged;
+            _networkConnectionStatusUpdate.OnNetworkStatusChanged -= OnNetworkStatusChanged;
+            Application.Context.UnregisterReceiver(_networkConnectionStatusUpdate);
             base.OnDestroy();
             StopScanning();
         }
@@ -188,12 +191,12 @@ namespace Mellatra.Android.Activities.AssetTag
 
             if (AutoFocusBtn.Text.Equals(AF_ON_TEXT))
             {
-                scannerView.SetAutoFocus(true);
+                scannerView.SetAutoFocus(false);
                 AutoFocusBtn.Text = AF_OFF_TEXT;
             }
             else
             {
-                scannerView.SetAutoFocus(false);
+                scannerView.SetAutoFocus(true);
                 AutoFocusBtn.Text = AF_ON_TEXT;
             }
         }
