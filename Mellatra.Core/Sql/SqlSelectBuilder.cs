@@ -135,7 +135,7 @@ namespace Mellatra.Core.Sql
             var param1 = string.Format("@{0}1", paramName);
             this.Where(string.Format("({0} LIKE {1} OR {0} LIKE {2})", column, param0, param1));
             this.Parameters.Add(AppGlobal.DatabaseProvider.CreateParameter(param0, value + " %"));
-            this.Parameters.Add(AppGlobal.DatabaseProvider.CreateParameter(param1, " %" + value + "%"));
+            this.Parameters.Add(AppGlobal.DatabaseProvider.CreateParameter(param1, "% " + value + "%"));
             return this;
         }
 
